@@ -1,0 +1,13 @@
+namespace TelsaRio.Common.Communications
+{
+    /// <summary>
+    /// Empty class with no members.
+    /// </summary>
+    public class CloudCommunication
+    {
+        public CloudCommunication()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using TelsaRio.Common.Common;
+using TelsaRio.Common.Common.Model;
+using TelsaRio.Common.Functionallity;
+using TelsaRio.Common.Services;
+using TelsaRio.Common.ViewModels.Alert;
+
+namespace TelsaRio.Common.ViewModels.Base
+{
+    public static class RobotBaseViewModelExtensions
+    {
+        /// <summary>
+        /// Both critical states and the low-and-unknown state count as too low; everything else
+        /// does not.
+        /// </summary>
+        public static bool IsTooLow(this BatteryStatus batteryStatus)
+        {
+            switch (batteryStatus)
+            {
+                case BatteryStatus.Critical_TooLow:
+                case BatteryStatus.Critical_Unknown:
+                case BatteryStatus.Low_LowAndUnknown:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        public static string LocalizedText(this BatteryStatus batteryStatus)
+        {
+            // Text only appears when the battery is too low; otherwise the result is empty so the
+            // label hides.
+            if (batteryStatus.IsTooLow())
+            {
+                return string.Format(Language.Get("BatteryStatus_ErrorText"), RobotManager.Instance.Scope.Data.BatteryStatusAsText);
+            }
+            else
+            {
+                return "";
+            }
+        }
+    }
+}

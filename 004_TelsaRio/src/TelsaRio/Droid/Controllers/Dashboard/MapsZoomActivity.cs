@@ -1,0 +1,53 @@
+using System;
+using System.Net;
+using Android.App;
+using Android.Content.PM;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.OS;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+
+namespace TelsaRio.Droid.Controllers.Dashboard
+{
+    [Activity(Label = "MapsZoomActivity", ScreenOrientation = ScreenOrientation.Portrait, Theme = "@style/BratazoMapTheme")]
+	public class MapsZoomActivity : ActivityWithBackbutton	{
+		/// <summary>
+		/// Standard Content
+		/// </summary>
+		/// <param name="savedInstanceState"></param>
+		protected override void OnCreate(Bundle savedInstanceState){
+			base.OnCreate(savedInstanceState);
+			SetContentView(Resource.Layout.mapdetail_zoom);
+			UiHelper.ConfigureGUI(this, this.FindViewById<ViewGroup>(Resource.Id.topLayout));
+
+			if ((int)Android.OS.Build.VersionCodes.Lollipop <= (int)Android.OS.Build.VERSION.SdkInt)
+			{
+				ActionBar.SetBackgroundDrawable(new ColorDrawable(this.Resources.GetColor(Resource.Color.blue_low)));
+			}
+            // A missing extra becomes an empty string, which DownloadData rejects with an
+            // exception.
+            string imageurl = Intent.GetStringExtra("Imageurl") ?? "";
+			var ivMap = this.FindViewById<ImageView>(Resource.Id.iv1);
+			Bitmap imgbitmap = GetImageBitmapFromUrl(imageurl);
+			ivMap.SetImageBitmap(imgbitmap);
+		}
+		/// <summary>
+		/// Downloads synchronously on the calling thread, here the UI thread, and returns null when
+		/// no bytes arrive or decoding fails.
+		/// </summary>
+		Bitmap GetImageBitmapFromUrl(string url){
+			Bitmap imageBitmap = null;
+			using (var webClient = new WebClient())//WebClient class inherits IDisposable
+			{
+				var imageBytes = webClient.DownloadData(url);//Download the image as byte[] array
+				if (imageBytes != null && imageBytes.Length > 0)
+				{
+					imageBitmap = BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
+				}
+			}//dispose WebClient
+			return imageBitmap;
+		}
+	}
+}

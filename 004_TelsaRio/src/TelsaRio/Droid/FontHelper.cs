@@ -1,0 +1,34 @@
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+
+
+namespace TelsaRio.Droid
+{
+	/// <summary>
+	/// Extension methods on AssetManager that load the bundled fonts from the assets "fonts"
+	/// folder.
+	/// </summary>
+	public static class FontHelper
+	{
+
+		public static Android.Graphics.Typeface GetFontRegular(this AssetManager _context)
+		{
+			// A new Typeface is created from the asset on every call; nothing is cached.
+			var font = Typeface.CreateFromAsset(_context, "fonts/Regular.otf");
+			return font;
+		}
+
+		public static Android.Graphics.Typeface GetFontSemiBold(this AssetManager _context)
+		{
+			var font = Typeface.CreateFromAsset(_context, "fonts/SemiBold.otf");
+			return font;
+		}
+
+		public static Android.Graphics.Typeface GetFontLight(this AssetManager _context)
+		{
+			var font = Typeface.CreateFromAsset(_context, "fonts/Light.otf");
+			return font;
+		}
+	}
+}
