@@ -1,5 +1,4 @@
 using Bratazo.Common.Api.CleanedArea;
-using BratazoCloud.Common.Models.Robot.MessageList;
 using TelsaRio.Common.CleaningSessions;
 using TelsaRio.Common.Functionallity;
 using TelsaRio.Common.CleanedAreas;

@@ -1,4 +1,5 @@
 using BratazoCloud.Common.Models.Robot;
+using Bratazo.WebSocketClient.Client;
 using TelsaRio.Common.Common;
 using TelsaRio.Common.Common.Model;
 using TelsaRio.Common.Functionallity;

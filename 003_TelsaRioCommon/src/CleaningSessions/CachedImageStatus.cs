@@ -8,6 +8,7 @@ namespace TelsaRio.Common.CleaningSessions
         none,
         fetching,
         fetched,
-        failed
+        failed,
+        invalid
     }
 }

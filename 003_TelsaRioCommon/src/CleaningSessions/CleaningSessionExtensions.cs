@@ -199,7 +199,7 @@ namespace TelsaRio.Common.CleaningSessions
 			{
 				// The fetching branch counts only when a partial image stream already exists, so a
 				// map that has started downloading but holds no data yet is not treated as live.
-				if (cachedImage.State == CachedImageStatus.fetched || (cachedImage.State == CachedImageStatus.fetching && cachedImage != null && cachedImage.ImageMemStream != null))
+				if (cachedImage != null && (cachedImage.State == CachedImageStatus.fetched || (cachedImage.State == CachedImageStatus.fetching && cachedImage.ImageMemStream != null)))
 				{
 					if (cleaningSession.RobotPoseImageCoordinates != null)
 					{
@@ -284,7 +284,7 @@ namespace TelsaRio.Common.CleaningSessions
 
 			switch (cleaningSession.MessageType)
 			{
-			case CleaningSessionMessageType.Message:
+			case CleaningSessionMessageType.Normal:
 				{
 					if (cleaningSession.RobotInternalError != null) {
 						messageText = cleaningSession.RobotInternalError.Value.LocalizedText();
@@ -297,7 +297,7 @@ namespace TelsaRio.Common.CleaningSessions
 					}
 					break;
 				}
-			case CleaningSessionMessageType.RobotError:
+			case CleaningSessionMessageType.Error:
 				{
 					// "?" marks a robot-error session that carries no error code.
 					messageText = (cleaningSession.RobotInternalError != null) ? cleaningSession.RobotInternalError.Value.LocalizedText () : "?";

@@ -222,7 +222,7 @@ namespace TelsaRio.Common.CleaningSessions
             catch (Exception e)
             {
                 ConsoleEx.WriteLine(e, "");
-                ConsoleEx.LogInCloud(e, null);
+                ConsoleEx.LogInCloud(e);
             }
         }
 
@@ -343,7 +343,7 @@ namespace TelsaRio.Common.CleaningSessions
                             }
                         }
                     }
-                    else if (session.Action == CleaningSessionAction.New)
+                    else if (session.Action == CleaningSessionAction.Update)
                     {
                         CleaningSessions.Insert(0, session);
                         update.Added.Insert(0, id);
@@ -368,7 +368,7 @@ namespace TelsaRio.Common.CleaningSessions
                             needData.Add(session.Id);
                         }
                     }
-                    else if (session.Action == CleaningSessionAction.New)
+                    else if (session.Action == CleaningSessionAction.Update)
                     {
                         CachedImages[id] = new CachedImage(id, session.MapImageUrl);
                         if (session.HasImage())

@@ -83,7 +83,7 @@ namespace TelsaRio.Common.Common
             }
         }
 
-        public static void WriteLine(System.Exception ex, string parameters = "")
+        public static void WriteLine(this System.Exception ex, string parameters = "")
 		{
             try {
 			    System.Console.WriteLine(GetClass() + GetMethod(2, parameters) + " --> "+ex.GetType().Name +" <-- " +ex.Message.Replace("\n"," "));
@@ -114,7 +114,7 @@ namespace TelsaRio.Common.Common
             InnerLog(line);
         }
 
-		public static void Log(System.Exception ex, string parameters = "")
+		public static void Log(this System.Exception ex, string parameters = "")
 		{
 			InnerLog("️--> " + ex.GetType().Name + " <-- " + ex.Message.Replace("\n", " "), "☠", parameters);
 		}

@@ -56,7 +56,7 @@ namespace TelsaRio.Common.Common
             }
             if (e is Cloud.GlobalMessageException)
             {
-				if ((e as Cloud.GlobalMessageException).GMessage == Cloud.GMessage.NoMessage)
+				if ((e as Cloud.GlobalMessageException).GMessage == GMessage.None)
 				{
 					title = Get("ResponseException_Title");
 					body = Get("ResponseException_Body");

@@ -495,7 +495,7 @@ namespace TelsaRio.Common.Common
 
         public void SetThumbprintValid(string robotid, bool valid)
         {
-            Ints["vthumb" + robotid] = valid ? (int)ThumbprintStatus.Valid : (int)ThumbprintStatus.NotValid;
+            Ints["vthumb" + robotid] = valid ? (int)ThumbprintStatus.Valid : (int)ThumbprintStatus.Invalid;
         }
 
         public void SetThumbprint(string robotid, string value)

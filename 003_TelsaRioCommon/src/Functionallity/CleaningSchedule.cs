@@ -87,7 +87,7 @@ namespace TelsaRio.Common.Functionallity
                         emptyEntry.Minute = 0;
                         emptyEntry.Id = Guid.NewGuid().ToString();
                         emptyEntry.PersistentMapId = null;
-                        emptyEntry.Repeat = Bratazo.Common.InteractiveMaps.ScheduleV2Repeat.Week;
+                        emptyEntry.Repeat = Bratazo.Common.InteractiveMaps.ScheduleV2Repeat.EveryWeek;
                         emptyEntry.PowerModes = null;
                         emptyEntry.WeekDays[i] = true;
                         _robotSchedule2.Entries.Add(emptyEntry);

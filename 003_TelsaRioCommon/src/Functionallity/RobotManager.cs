@@ -3,7 +3,6 @@ using TelsaRio.Common.CleaningSessions;
 using TelsaRio.Common.InteractiveMaps;
 using TelsaRio.Common.RobotCommunications;
 using TelsaRio.Common.Services;
-using BratazoCloud.Common.Http;
 using BratazoCloud.Common.Models.Robot;
 using System;
 using System.Collections.Generic;
@@ -440,7 +439,7 @@ namespace TelsaRio.Common.Functionallity
 		private async Task StartTcpCommunication(FoundRobot found, TaskCompletionSource<object> stop)
 		{
 			RobotClient.Response responseCode;
-			using (client = await RobotClient.Create(found.RobotIDRef, found.IPAdress))
+			using (client = await RobotClient.Create(found.RobotIDRef, found.IPAdress, false))
 			{
 				client.OnReceivedOB += HandleOnReceivedOB;
 				responseCode = client.ResponseCode;
@@ -637,24 +636,24 @@ namespace TelsaRio.Common.Functionallity
 								{
 									PlatformSpecific.Instance.Popup("Developer Warning", $"Onboarding not completed.\nPlease re-onboard the robot");
 								}
-								else if (!CloudConnection.Hosts.Any(h => h.number == robotHostId))
+								else if (!CloudConnection.Hosts.Any(h => h.Code == robotHostId))
 								{
 									PlatformSpecific.Instance.Popup("Developer Warning", $"Onboarding corrupt.\nUnknown host id {hostid} on robot");
 								}
-								else if (robotHostId != CloudConnection.CurrentHost.number)
+								else if (robotHostId != CloudConnection.CurrentHost.Code)
 								{
-									PlatformSpecific.Instance.Popup("Developer Warning", $"Mismatch cloud host server.\nApp: { CloudConnection.CurrentHost.name}\nRobot: {CloudConnection.Hosts.Single(h => h.number == robotHostId).name}");
+									PlatformSpecific.Instance.Popup("Developer Warning", $"Mismatch cloud host server.\nApp: { CloudConnection.CurrentHost.Description}\nRobot: {CloudConnection.Hosts.Single(h => h.Code == robotHostId).Description}");
 								}
 							}
 							else
 							{
-								if (!CloudConnection.Hosts.Any((h) => { return h.number == robotHostId; }))
+								if (!CloudConnection.Hosts.Any((h) => { return h.Code == robotHostId; }))
 								{
 									ConsoleEx.LogInCloud(new Exception("Onboarding corrupt. Unknown host on robot"), new List<string> { $"Robot host: {hostid}" });
 								}
-								else if (robotHostId != CloudConnection.CurrentHost.number)
+								else if (robotHostId != CloudConnection.CurrentHost.Code)
 								{
-									ConsoleEx.LogInCloud(new Exception("Mismatch cloud host server"), new List<string> { $"App: {CloudConnection.CurrentHost.name}", $"Robot: {CloudConnection.Hosts.Single(h => h.number == robotHostId).name}" });
+									ConsoleEx.LogInCloud(new Exception("Mismatch cloud host server"), new List<string> { $"App: {CloudConnection.CurrentHost.Description}", $"Robot: {CloudConnection.Hosts.Single(h => h.Code == robotHostId).Description}" });
 								}
 							}
 						}

@@ -3,7 +3,6 @@ using Bratazo.Common;
 using BratazoCloud.Common.Models.Robot;
 using TelsaRio.Common.Common;
 using TelsaRio.Common.Common.Model;
-using TelsaRio.Common.Common.Server.Data;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -102,9 +101,9 @@ namespace TelsaRio.Common.Functionallity
                 {
                     switch (this.Data.BatteryStatus)
                     {
-                        case BatteryStatus.MustBeCharged:
-                        case BatteryStatus.LowBatteryWarning:
-                        case BatteryStatus.Empty:
+                        case BatteryStatus.CriticalLow:
+                        case BatteryStatus.Low:
+                        case BatteryStatus.Dead:
                             return BatteryGuiStatus.BlinkingZeroBars;
                         case BatteryStatus.Medium:
                             return BatteryGuiStatus.AnimatedOneToFive;
@@ -116,9 +115,9 @@ namespace TelsaRio.Common.Functionallity
                 {
                     switch (this.Data.BatteryStatus)
                     {
-                        case BatteryStatus.MustBeCharged:
-                        case BatteryStatus.LowBatteryWarning:
-                        case BatteryStatus.Empty:
+                        case BatteryStatus.CriticalLow:
+                        case BatteryStatus.Low:
+                        case BatteryStatus.Dead:
                             return BatteryGuiStatus.ZeroBars;
                         // A medium battery while not charging shows no icon. A higher charge shows
                         // five bars only while sleeping and no icon in every other state.

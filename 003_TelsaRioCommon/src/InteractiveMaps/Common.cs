@@ -3,7 +3,8 @@ namespace TelsaRio.Common.InteractiveMaps
     public enum GuiType
     {
         Rect,
-        Polygon
+        Polygon,
+        GuardianZone
     }
 
     /// <summary>

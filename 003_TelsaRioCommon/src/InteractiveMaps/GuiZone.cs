@@ -265,7 +265,7 @@ namespace TelsaRio.Common.InteractiveMaps
         [Obsolete]
         public void AddAvoidZoneToMap(string name)
         {
-            AddToMap(ZoneType.Avoid, RoomCategory.Custom, name);
+            AddToMap(ZoneType.Avoid, RoomCategory.Other, name);
         }
 
         private void PrintImageCoordinate()

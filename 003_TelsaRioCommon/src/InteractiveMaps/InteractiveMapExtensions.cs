@@ -8,6 +8,7 @@ using Bratazo.Common.Math2d;
 using BratazoCloud.Common.Models.Robot;
 using TelsaRio.Common.Capabilities;
 using TelsaRio.Common.Common;
+using Model = TelsaRio.Common.Common.Model;
 using TelsaRio.Common.Functionallity;
 
 namespace TelsaRio.Common.InteractiveMaps {

@@ -1,5 +1,4 @@
 using TelsaRio.Common.Services.Delta.Messages;
-using TelsaRio.Common.Services.Delta.Messages.Robots;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,7 +1,5 @@
 using TelsaRio.Common.Common;
-using TelsaRio.Common.Services.Delta.Actions.CreateActions;
 using TelsaRio.Common.Services.Delta.Messages;
-using TelsaRio.Common.Services.Delta.Messages.Robots.Robot;
 using System.Collections.Generic;
 using System.ComponentModel;
 

@@ -72,7 +72,7 @@ namespace TelsaRio.Common.RobotCommunications
 				// Must have signature if minor is cooke sign response
 				if(ob.header.minor == OBMinor.COOKIE_SIGN_RESPONSE) {
 					if(ob.header.major != Major.StringBlobMapMessage) { return null; }
-					var map = ob.StringBlobMapMessage();
+					var map = StringBlobMapMessage(ob);
 					if(!map.ContainsKey( "Signature" )) { return null; }
 					if(map["Signature"].Length == 0) { return null; }
 				}
@@ -884,6 +884,10 @@ namespace TelsaRio.Common.RobotCommunications
 			}
 		}
 
+
+		public static string ToStringExtension(this RobotScheduleObject schedule) {
+			return string.Join(", ", schedule.Days.Select(d => (d.Enabled ? "on " : "off ") + d.Hour + ":" + d.Minute));
+		}
 
 		public static RobotScheduleObject RobotScheduleObject(this BratazoBinary ob) {
 			var map = IntIntMapMessage(ob);

@@ -12,7 +12,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using TelsaRio.Common.Common;
 using TelsaRio.Common.Common.Model;
-using TelsaRio.Common.Extensions;
 using TelsaRio.Common.Functionallity;
 using TelsaRio.Common.Services;
 

@@ -7,9 +7,9 @@ using System.Security.Cryptography;
 
 namespace TelsaRio.Common.Services
    {
-   public class Checksum
+   public static class Checksum
       {
-      public static string SimpleHashPassword(string str)
+      public static string SimpleHashPassword(this string str)
          {
          str += "PASSWORD_SALT_PLACEHOLDER";
          char[] password = str.ToCharArray();

@@ -242,7 +242,10 @@ namespace TelsaRio.Common.Services
                 if (Hosts.Any(v => v.Host == value))
                 {
                     if (SharedDataManager.Instance.Data.BaseUrlHost != value)
+                    {
                         SharedDataManager.Instance.Data.BaseUrlHost = value;
+                        Cloud.setClientBaseAdress(new Uri(BaseUrl + "/"));
+                    }
                 }
             }
         }

@@ -213,6 +213,8 @@ namespace TelsaRio.Common.ViewModels
 
             AppEvents.Instance.OnWillEnterForeground -= AppWillEnterForeground;
             AppEvents.Instance.OnDidEnterBackground -= AppDidEnterBackground;
+
+            base.OnPaused();
         }
 
         private void CleaningSchedule_PropertyChanged(object sender, PropertyChangedEventArgs e)

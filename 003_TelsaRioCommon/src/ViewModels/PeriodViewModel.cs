@@ -1,4 +1,5 @@
 using TelsaRio.Common.CleanedAreas;
+using TelsaRio.Common.CleaningSessions;
 using TelsaRio.Common.Common;
 using TelsaRio.Common.ViewModels.Base;
 using System.Linq;

@@ -2,8 +2,6 @@ using System;
 
 namespace TelsaRio.Common.ViewModels
 {
-    public delegate bool CommandEnabled();
-
     /// <summary>
     /// Wraps an action with a check that decides whether it may run.
     /// </summary>

@@ -14,8 +14,7 @@ using TelsaRio.Common.InteractiveMaps;
 using TelsaRio.Common.CleaningSessions;
 using Bratazo.Common.CleaningSessions;
 using System.Linq;
-using TelsaRio.Common.RobotMachine;
-using static TelsaRio.Common.Localization.Language;
+using static TelsaRio.Common.Common.Language;
 using System.Net;
 using Bratazo.Common.Api.CleanedArea;
 using Bratazo.Common.PushNotifications;
@@ -47,17 +46,20 @@ namespace TelsaRio.Common.Common.Model
 
 		static Cloud()
 		{
-			Client = new HttpClient();
-			Client.BaseAddress = new Uri(CloudConnection.BaseUrl + "/");
-			Client.DefaultRequestHeaders.Accept.Clear();
-			Client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-			Client.Timeout = TimeSpan.FromSeconds(15);
+			setClientBaseAdress(new Uri(CloudConnection.BaseUrl + "/"));
 			InteractiveMapsHandler.Start();
 		}
 
+		/// <summary>
+		/// An HttpClient that has sent a request keeps its base address, so a new client is made.
+		/// </summary>
 		public static void setClientBaseAdress(Uri uri)
 		{
+			Client = new HttpClient();
 			Client.BaseAddress = uri;
+			Client.DefaultRequestHeaders.Accept.Clear();
+			Client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+			Client.Timeout = TimeSpan.FromSeconds(15);
 		}
 
 		public class NoResponseException : Exception

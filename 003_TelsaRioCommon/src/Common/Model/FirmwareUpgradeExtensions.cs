@@ -1,4 +1,3 @@
-using BratazoCloud.Common.Models.Bratazo;
 using Bratazo.Common.Api;
 using System;
 using System.Collections.Generic;

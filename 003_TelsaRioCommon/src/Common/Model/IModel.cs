@@ -40,6 +40,7 @@ namespace TelsaRio.Common.Common.Model
     /// </summary>
     public enum OBMinor
     {
+        _FAILED_ = 0,
         PING = -1000,
         PONG = -999,
         GET_ADDRESS_REQUEST = -998,

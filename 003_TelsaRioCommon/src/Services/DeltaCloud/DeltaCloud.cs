@@ -318,7 +318,7 @@ namespace TelsaRio.Common.Services.DeltaCloud
                         Client.DefaultRequestHeaders.Authorization = header;
                     }
 
-                    HttpResponseMessage response = await Client.PostAsync(requestUri, requestObject.ToJSON());
+                    HttpResponseMessage response = await Client.PostAsync(requestUri, ToJSON(requestObject));
                     if (!response.IsSuccessStatusCode)
                     {
                         ResponseException.Throw(response.StatusCode, response.ReasonPhrase);

@@ -33,7 +33,7 @@ namespace TelsaRio.InteractiveMaps
         {
             Console.WriteLine("AddGuiZone");
             // Guardian zones only log here; no sorting happens before the add.
-            if (guiZone.guiType == GuiTypes.GuardianZone)
+            if (guiZone.guiType == GuiType.GuardianZone)
             {
                 Console.WriteLine("Sort");
             }

@@ -398,7 +398,7 @@ namespace TelsaRio.Common.ViewModels.Base
 
          PauseCommand = new RelayCommand(() =>
             {
-               SendCommand(CleaningCommand.Play);
+               SendCommand(CleaningCommand.Pause);
             },
             () =>
                {

@@ -2,7 +2,6 @@ using TelsaRio.Common.Common;
 using TelsaRio.Common.Common.Model;
 using TelsaRio.Common.Functionallity;
 using TelsaRio.Common.Services;
-using TelsaRio.Common.ViewModels.Alert;
 
 namespace TelsaRio.Common.ViewModels.Base
 {
@@ -16,9 +15,9 @@ namespace TelsaRio.Common.ViewModels.Base
         {
             switch (batteryStatus)
             {
-                case BatteryStatus.Critical_TooLow:
-                case BatteryStatus.Critical_Unknown:
-                case BatteryStatus.Low_LowAndUnknown:
+                case BatteryStatus.CriticalLow:
+                case BatteryStatus.Dead:
+                case BatteryStatus.Low:
                     return true;
                 default:
                     return false;
