@@ -373,7 +373,7 @@ namespace TelsaRio.Common.Common
             /// Each tuple is (display text, dialable number). Example: "+52 555 0138 [en la Ciudad
             /// de Mexico]" gives ("+52 555 0138 (en la Ciudad de Mexico)", "+52 555 0138").
             /// </summary>
-            public List<(string, string)> Numbers { get; private set; }
+            public List<(string Title, string Number)> Numbers { get; private set; }
             public string Country { get; private set; }
 
             /// <summary>

@@ -7,6 +7,22 @@ namespace TelsaRio.Common.Functionallity
 {
     public static class HelperFunctions
     {
+        /// <summary>
+        /// The access point a robot opens while it is being set up.
+        /// </summary>
+        public static string GetRobotWifi(string robotId)
+        {
+            return "3Dvision-" + robotId;
+        }
+
+        /// <summary>
+        /// An open network has no password; a WPA key has 8 to 63 characters.
+        /// </summary>
+        public static bool ValidateHomeWifiPassword(string password)
+        {
+            return string.IsNullOrEmpty(password) || (password.Length >= 8 && password.Length <= 63);
+        }
+
         private static readonly Dictionary<string, CancellationTokenSource> waiting = new Dictionary<string, CancellationTokenSource>();
 
         public static Task InvokeWithDelay(Action action, string key, int milliseconds)

@@ -32,6 +32,7 @@ namespace TelsaRio.Common.RobotCommunications
             IncompatibleProtocolVersions,
             UnknownError,
             AuthenticationError,
+            Phase2,
         }
         #endregion
         #region Public properties

@@ -337,18 +337,18 @@ namespace ViewPagerIndicator
                 imageMap.Visibility = ViewStates.Visible;
                 switch (CleaningSessionsHandler.Instance.GetImage(cleaning.Id).State)
                 {
-                    case CachedImageStatus.Error:
-                    case CachedImageStatus.NoMap:
+                    case CachedImageStatus.failed:
+                    case CachedImageStatus.invalid:
                         return;
 
-                    case CachedImageStatus.Loading:
+                    case CachedImageStatus.fetching:
                         imageMap.SetImageResource(Resource.Drawable.AnimationLeftBluePulse);
                         var anim = AnimationUtils.LoadAnimation(
                             Android.App.Application.Context, Resource.Animation.Pulse);
                         imageMap.StartAnimation(anim);
                         break;
 
-                    case CachedImageStatus.Loaded:
+                    case CachedImageStatus.fetched:
                         imageMap.SetImageResource(Resource.Drawable.no_loc);
                         break;
 

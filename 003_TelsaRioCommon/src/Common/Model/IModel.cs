@@ -276,7 +276,9 @@ namespace TelsaRio.Common.Common
         Error,
         Pitstop,
         ManualSteering,
-        FWUpgrade
+        FWUpgrade,
+        Offline,
+        IncompatibleFirmwareVersion
     }
 
     public enum ThumbprintStatus

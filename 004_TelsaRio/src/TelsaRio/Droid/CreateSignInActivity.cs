@@ -2,7 +2,6 @@ using Android.App;
 using Android.Content;
 using Android.Graphics;
 using Android.OS;
-using Android.Support.V4.Content;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
@@ -13,7 +12,6 @@ using System;
 using System.Linq;
 using TelsaRio.Common.Functionallity;
 using static TelsaRio.Common.Common.Language;
-using TelsaRio.Droid.Common;
 using TelsaRio.Common.Services;
 
 namespace TelsaRio.Droid

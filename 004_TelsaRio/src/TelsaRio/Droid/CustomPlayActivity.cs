@@ -73,7 +73,7 @@ namespace TelsaRio.Droid
             this.FindViewById<View>(Resource.Id.scheduleChooseMapNoZones).Visibility = ViewStates.Gone;
             this.FindViewById<View>(Resource.Id.scheduleChooseMapZones).Visibility = ViewStates.Visible;
             // Only user-defined zones are offered; other zone types on the map are never listed.
-            var tmpdata = maps[pos].Zones.Where(zone => zone.ZoneType == ZoneType.UserZone);
+            var tmpdata = maps[pos].Zones.Where(zone => zone.ZoneType == ZoneType.Clean);
             foreach (Zone cz in tmpdata)
             {
                 adapter.Items.Add(cz);

@@ -15,7 +15,6 @@ namespace TelsaRio.Droid
 	using Android.Views.Animations;
 	using Android.Widget;
 	using Android.Graphics;
-	using TelsaRio.Droid.Common;
 	using TelsaRio.Common;
 	using TelsaRio.Common.Common;
 	using TelsaRio.Common.Functionallity;
@@ -53,7 +52,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
             magnifymap = 1;
         }
 
-        TelsaRio.Droid.Common.MapHelper.magnifymap = magnifymap;
+        MapHelper.magnifymap = magnifymap;
 
         chargerOrg = BitmapFactory.DecodeResource(Application.Context.Resources, Resource.Drawable.charger);
         robotInCharger = BitmapFactory.DecodeResource(
@@ -65,9 +64,9 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 
         // The sprites are static and shared with MapHelper; they are decoded again every time the
         // view is created.
-        TelsaRio.Droid.Common.MapHelper.chargerOrg = DashboardFragment.chargerOrg;
-        TelsaRio.Droid.Common.MapHelper.robotInCharger = DashboardFragment.robotInCharger;
-        TelsaRio.Droid.Common.MapHelper.robotInMap = DashboardFragment.robotInMap;
+        MapHelper.chargerOrg = DashboardFragment.chargerOrg;
+        MapHelper.robotInCharger = DashboardFragment.robotInCharger;
+        MapHelper.robotInMap = DashboardFragment.robotInMap;
 
 
 
@@ -100,10 +99,10 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 
                 btnPlay.Visibility = ViewStates.Gone;
                 btnPause.Visibility = ViewStates.Visible;
-                SendRobotCommand(CleaningCommand.PLAY);
+                SendRobotCommand(CleaningCommand.Play);
 
             } else {
-                SendRobotCommand(CleaningCommand.STOP);
+                SendRobotCommand(CleaningCommand.Stop);
                 btnPlay.Visibility = ViewStates.Visible;
                 btnPause.Visibility = ViewStates.Gone;
             }
@@ -117,10 +116,10 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 			// sent.
 			if (btnHome.Visibility == ViewStates.Visible)
 			{
-				SendRobotCommand(CleaningCommand.HOMECLEAN);
+				SendRobotCommand(CleaningCommand.Home);
 			}
 			else {
-				SendRobotCommand(CleaningCommand.VARIABLECLEAN);
+				SendRobotCommand(CleaningCommand.Spot);
 			}
 		};
 
@@ -277,7 +276,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 
 			switch (record.State)
 			{
-				case CachedImageStatus.DOWNLOADING:
+				case CachedImageStatus.fetching:
 					imageMap.SetEnableZoom(false);
 
 					imageMap.SetImageResource(Resource.Drawable.loading_indicator);
@@ -289,13 +288,13 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 					imageMap.StartAnimation(animation);
 
 					break;
-				case CachedImageStatus.DOWNLOADED:
+				case CachedImageStatus.fetched:
 					// stop the animation
 					imageMap.ClearAnimation();
 
 					MakeMap(cleaning, record.ImageMemStream.ToArray(), imageMap, imageRobot, Resource.Drawable.shared_nomap, Resource.Drawable.error_sharp);
 					break;
-				case CachedImageStatus.ERROR:
+				case CachedImageStatus.failed:
 
 					imageMap.SetEnableZoom(false);
 
@@ -483,7 +482,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 			// available and 0 unavailable, both of which show them.
 			if (context.IsAvailable)
 			{
-				if (context.Data.RobotStatus == RobotStatus.EMPTYING_DUSTBIN) {
+				if (context.Data.RobotStatus == RobotStatus.Pitstop) {
                     return 2;
                 }
 			}	
@@ -507,7 +506,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
                 // While the facade reports error mode, the battery warning stays hidden whatever
                 // the battery state.
                 if (DashBoardFacade.ErrorMode() == false) {
-                    if (newValue == BatteryGuiStatus.LOW_AND_NOT_CHARGING || newValue == BatteryGuiStatus.Critical) {
+                    if (newValue == BatteryGuiStatus.ZeroBars || newValue == BatteryGuiStatus.BlinkingZeroBars) {
                         view.FindViewById<ImageView>(Resource.Id.imagebattery).Visibility = ViewStates.Visible;
                     } else {
                         view.FindViewById<ImageView>(Resource.Id.imagebattery).Visibility = ViewStates.Gone;
@@ -594,7 +593,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
         if (RobotManager.Instance.IsBatteryLow())
             return;
 
-        if (RobotManager.Instance.Scope.Data.RobotStatus == RobotStatus.EMPTYING_DUSTBIN)
+        if (RobotManager.Instance.Scope.Data.RobotStatus == RobotStatus.Pitstop)
             return;
 
         // The flag is set before the await, so a second availability change while the check runs

@@ -15,12 +15,10 @@ using Android.Widget;
 using TelsaRio.Common;
 using TelsaRio.Common.Common;
 using TelsaRio.Common.CleaningSessions;
-using BratazoCloud.Common.Models.Robot.MessageList;
 using Bratazo.Common.CleaningSessions;
 using Bratazo.Common.Api;
 using TelsaRio.Common.Functionallity;
 using TelsaRio.Common.CleanedAreas;
-using TelsaRio.Droid.Common;
 using TelsaRio.Droid.Controllers.LeftMenu;
 using Microsoft.AppCenter.Analytics;
 
@@ -199,7 +197,7 @@ namespace TelsaRio.Droid
                 view.FindViewById<View>(Resource.Id.textCleaningArea).Visibility = ViewStates.Invisible;
                 view.FindViewById<View>(Resource.Id.image_last_clean_letter).Visibility = ViewStates.Invisible;
 
-                SendRobotCommand(CleaningCommand.Start);
+                SendRobotCommand(CleaningCommand.Play);
             };
 
             fabCustomPlay.Click += delegate
@@ -219,7 +217,7 @@ namespace TelsaRio.Droid
             {
                 Analytics.TrackEvent("Fab:Home");
 
-                SendRobotCommand(CleaningCommand.ReturnToCharger);
+                SendRobotCommand(CleaningCommand.Home);
 
             };
             fabCancel.Click += delegate
@@ -454,19 +452,19 @@ namespace TelsaRio.Droid
 					{
 						// The cached image can be Failed, Completed or Updating. Any other state
 						// leaves the view unchanged.
-						case CachedImageStatus.Failed:
+						case CachedImageStatus.failed:
 							scalePreview.SetEnableZoom(false);
                             if (this.pd != null)
                                 AlertMessage.Dismiss(ref this.pd);
 
 							scalePreview.SetImageResource(Resource.Drawable.errorimage2);
 							break;
-						case CachedImageStatus.Completed:
+						case CachedImageStatus.fetched:
                             if (this.pd != null)
                                 AlertMessage.Dismiss(ref this.pd);
                             MakeMap(cleaning, image.ImageMemStream.ToArray(), scalePreview, imagePosition, Resource.Drawable.mapbackground, Resource.Drawable.errorsharp);
 							break;
-						case CachedImageStatus.Updating:
+						case CachedImageStatus.fetching:
                             scalePreview.SetEnableZoom(false);
                             // Only one loading dialog is opened. Failed and Completed dismiss it,
                             // so repeated Updating events do not stack dialogs.
@@ -631,7 +629,7 @@ namespace TelsaRio.Droid
                      .ToProperty(context => { 
                         if (context.IsAvailable)
                         {
-                            if (context.Data.RobotStatus == RobotStatus.Off)
+                            if (context.Data.RobotStatus == RobotStatus.Sleeping)
                             {
                                 return 2;
                             }}
@@ -663,7 +661,7 @@ namespace TelsaRio.Droid
                     // the warning icon.
                     if (DashBoardFacade.ErrorMode() == false)
                     {
-                        if (newValue == BatteryGuiStatus.Low || newValue == BatteryGuiStatus.Critical)
+                        if (newValue == BatteryGuiStatus.ZeroBars || newValue == BatteryGuiStatus.BlinkingZeroBars)
                         {
                             view.FindViewById<ImageView>(Resource.Id.image_battery_status).Visibility = ViewStates.Visible;
                         }
@@ -953,7 +951,7 @@ namespace TelsaRio.Droid
                 return;
             }
 
-            if (RobotManager.Instance.Scope.Data.RobotStatus == RobotStatus.Off)
+            if (RobotManager.Instance.Scope.Data.RobotStatus == RobotStatus.Sleeping)
             {
                 return;
             }

@@ -10,7 +10,6 @@ using Android.Support.V7.Widget.Helper;
 using Android.Views;
 using Android.Widget;
 using Bratazo.Common;
-using Bratazo.Common.ExtensionMethods;
 using Bratazo.Common.InteractiveMaps;
 using TelsaRio.Common;
 using TelsaRio.Common.Capabilities;
@@ -169,7 +168,7 @@ namespace TelsaRio.Droid
             }
 
             // Now add items that are not selected
-            foreach (var zone in maps[pos].Zones.Where((zone) => zone.ZoneType == ZoneType.WorkingSpace))
+            foreach (var zone in maps[pos].Zones.Where((zone) => zone.ZoneType == ZoneType.Clean))
             {
                 if (CleaningSchedule.Instance.Schedule.Entries[weekday].GoZoneIds != null)
                 {
@@ -351,7 +350,7 @@ namespace TelsaRio.Droid
             // opens in whole-map mode.
             DisableZoneChoiseIfNoMap();
             // Power level support.
-            if (CapabilitiesExtensions.IsActive(Capability.CLEAN_AT))
+            if (CapabilitiesExtensions.IsActive(Capability.CustomPlay))
             {
                 EnableSave(true);
                 PowerLevel force;
@@ -366,15 +365,15 @@ namespace TelsaRio.Droid
                     {
                         force = (PowerLevel) modes[0];
                     }
-                    if (force == PowerLevel.Normal)
+                    if (force == PowerLevel.Medium)
                     {
                         FindViewById<RadioButton>(Resource.Id.normalModeRadioButton).Checked = true;
                     }
-                    if (force == PowerLevel.Eco)
+                    if (force == PowerLevel.Low)
                     {
                         FindViewById<RadioButton>(Resource.Id.ecoModeRadioButton).Checked = true;
                     }
-                    if (force == PowerLevel.Boost)
+                    if (force == PowerLevel.High)
                     {
                         FindViewById<RadioButton>(Resource.Id.boostModeRadioButton).Checked = true;
                     }
@@ -387,11 +386,11 @@ namespace TelsaRio.Droid
                         // switch on. So the switch shows Checked when the robot's eco mode is on.
                         if (RobotManager.Instance.Scope.Data.Settings.EcoMode)
                         {
-                            force = PowerLevel.Normal;
+                            force = PowerLevel.Medium;
                         }
                         else
                         {
-                            force = PowerLevel.Eco;
+                            force = PowerLevel.Low;
                         }
                     }
                     else
@@ -399,7 +398,7 @@ namespace TelsaRio.Droid
                         force = (PowerLevel) modes[0];
                     }
 
-                    if (force == PowerLevel.Normal)
+                    if (force == PowerLevel.Medium)
                     {
                         FindViewById<Switch>(Resource.Id.ecoModeSwitch).Checked = true;
                     }
@@ -434,7 +433,7 @@ namespace TelsaRio.Droid
             // Mode codes: 1 = normal, 2 = eco, 3 = boost. Any checked power radio button overrides
             // the value taken from the switch.
             int force = 0;
-            if (CapabilitiesExtensions.IsActive(Capability.CLEAN_AT))
+            if (CapabilitiesExtensions.IsActive(Capability.CustomPlay))
             {
                 if (RobotManager.Instance.Scope.Data.Capabilities?.PowerLevels == null)
                 {
@@ -551,7 +550,7 @@ namespace TelsaRio.Droid
             {
                 // With CLEAN_AT active, the power row shown depends on the robot's capability.
                 // Power levels use powerLayout; otherwise the eco switch is used.
-                if (CapabilitiesExtensions.IsActive(Capability.CLEAN_AT))
+                if (CapabilitiesExtensions.IsActive(Capability.CustomPlay))
                 {
                     if (RobotManager.Instance.Scope.Data.Capabilities?.PowerLevels != null)
                     {
@@ -578,7 +577,7 @@ namespace TelsaRio.Droid
             }
             else
             {
-                if (CapabilitiesExtensions.IsActive(Capability.CLEAN_AT))
+                if (CapabilitiesExtensions.IsActive(Capability.CustomPlay))
                 {
                     FindViewById(Resource.Id.powerLayout).Visibility = ViewStates.Gone;
                     FindViewById(Resource.Id.ecoLayout).Visibility = ViewStates.Gone;

@@ -12,9 +12,7 @@ using TelsaRio.Common;
 using TelsaRio.Common.CleanedAreas;
 using TelsaRio.Common.CleaningSessions;
 using TelsaRio.Common.Common;
-using TelsaRio.Common.Common.Exceptions;
 using TelsaRio.Common.Functionallity;
-using TelsaRio.Droid.Common;
 namespace TelsaRio.Droid
 {
     /// <summary>
@@ -103,7 +101,7 @@ namespace TelsaRio.Droid
         public Android.Graphics.Bitmap LoadScaledDownBitmapForDisplayAsync(BitmapFactory.Options options, int reqWidth, int reqHeight, byte[] arr)
         {
             options.InSampleSize =
-                TelsaRio.Droid.Common.MapHelper.CalculateInSampleSize(options, reqWidth, reqHeight);
+                MapHelper.CalculateInSampleSize(options, reqWidth, reqHeight);
             options.InJustDecodeBounds = false;
 
             return BitmapFactory.DecodeByteArray(arr, 0, arr.Length, options);
@@ -238,7 +236,7 @@ namespace TelsaRio.Droid
 
                 switch (cimg.State)
                 {
-                    case CachedImageStatus.InProgress:
+                    case CachedImageStatus.fetching:
                         imageMap.SetImageResource(Resource.Drawable.maploading);
                         var anim = Android.Views.Animations.AnimationUtils.LoadAnimation(Application.Context, Resource.Animation.fade_in);
                         imageMap.StartAnimation(anim);
@@ -251,10 +249,10 @@ namespace TelsaRio.Droid
                             MakeMap(cleaning, cimg.ImageMemStream.ToArray(), imageMap, imageRobot);
                         });
                         break;
-                    case CachedImageStatus.Fetched:
+                    case CachedImageStatus.fetched:
                         MakeMap(cleaning, cimg.ImageMemStream.ToArray(), imageMap, imageRobot);
                         break;
-                    case CachedImageStatus.Failed:
+                    case CachedImageStatus.failed:
                         {
                             imageMap.ClearAnimation();
                             imageMap.SetImageResource(Resource.Drawable.nomap);

@@ -5,7 +5,6 @@ using Android.Widget;
 using TelsaRio.Common.Common.Model;
 using Android.App;
 using Android.Content;
-using Android.Provider;
 using Android.Support.V4.App;
 
 

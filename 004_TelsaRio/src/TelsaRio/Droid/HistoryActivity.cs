@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using TelsaRio.Common.Common;
 using Bratazo.Common.Api.CleanedArea;
 using TelsaRio.Common.CleanedAreas;
-using TelsaRio.Common.Common.Exceptions;
 using TelsaRio.Common.CleaningSessions;
 
 namespace TelsaRio.Droid

@@ -7,7 +7,6 @@ using Android.Views;
 using Android.Widget;
 using TelsaRio.Common;
 using TelsaRio.Common.Common;
-using TelsaRio.Common.Common.Exceptions;
 
 namespace TelsaRio.Droid
 {

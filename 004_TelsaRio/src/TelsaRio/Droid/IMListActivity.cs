@@ -12,10 +12,7 @@ using Android.Support.V7.Widget;
 using Android.Support.Design.Widget;
 using TelsaRio.Common.Functionallity;
 using TelsaRio.Common.Common;
-using TelsaRio.Common.Common.Model.Analytics;
 using Bratazo.Common.InteractiveMaps;
-using TelsaRio.Common.InteractiveMaps.Requests;
-using TelsaRio.Common.RobotReactiveStates;
 using TelsaRio.Common.Capabilities;
 
 namespace TelsaRio.Droid
@@ -41,9 +38,9 @@ namespace TelsaRio.Droid
             ContextHelp contextHelp;
             // The help key depends on the capabilities and must match the keys chosen in
             // ShowContextHelp.
-            if (CapabilitiesExtensions.IsActive(Capability.Versatile))
+            if (CapabilitiesExtensions.IsActive(Capability.AvoidZones))
             {
-                if (CapabilitiesExtensions.IsActive(Capability.SharedMap))
+                if (CapabilitiesExtensions.IsActive(Capability.FreezeMapOnDemand))
                 {
                     contextHelp = new ContextHelp("FloorPlanner");
                 }
@@ -130,9 +127,9 @@ namespace TelsaRio.Droid
         private void ShowContextHelp()
         {
             Intent helpActivityIntent = new Intent(this, typeof(HelpActivity));
-            if (CapabilitiesExtensions.IsActive(Capability.Versatile))
+            if (CapabilitiesExtensions.IsActive(Capability.AvoidZones))
             {
-                if (CapabilitiesExtensions.IsActive(Capability.SharedMap))
+                if (CapabilitiesExtensions.IsActive(Capability.FreezeMapOnDemand))
                 {
                     helpActivityIntent.PutExtra("ContextHelp", "FloorPlanner");
                 }

@@ -13,7 +13,6 @@ using TelsaRio.Common;
 using TelsaRio.Common.Common;
 using TelsaRio.Common.Functionallity;
 using TelsaRio.Common.InteractiveMaps;
-using TelsaRio.Droid.Common;
 using TelsaRio.InteractiveMaps;
 using static Android.Widget.ExpandableListView;
 using static Bratazo.Common.InteractiveMaps.RoomCategory;
@@ -244,7 +243,7 @@ namespace TelsaRio.Droid
                     FindViewById<LinearLayout>(Resource.Id.zoneTypeAvoidForm).Visibility = ViewStates.Gone;
                     if (guizone != null)
                     {
-                        guizone.zoneRef.ZoneType = ZoneType.ZONETYPE_CLEAN;
+                        guizone.zoneRef.ZoneType = ZoneType.Clean;
                         guizone.zoneRef.Name = editTextName.Text;
                     }
 
@@ -257,7 +256,7 @@ namespace TelsaRio.Droid
                         FindViewById<LinearLayout>(Resource.Id.zoneTypeAvoidForm).Visibility = ViewStates.Visible;
                         if (guizone != null)
                         {
-                            guizone.zoneRef.ZoneType = ZoneType.ZONETYPE_BLOCK;
+                            guizone.zoneRef.ZoneType = ZoneType.Avoid;
                             guizone.zoneRef.Name = editTextAvoidName.Text;
                         }
                     }
@@ -305,7 +304,7 @@ namespace TelsaRio.Droid
                 {
                     ExtraText = Language.Get("Zones_DeleteZoneWithCleanings_Warning_Sept");
                 }
-                else if (v.currentMarkedZone.zoneRef.ZoneType == ZoneType.ZONETYPE_CLEAN)
+                else if (v.currentMarkedZone.zoneRef.ZoneType == ZoneType.Clean)
                 {
                     ExtraText = Language.Get("Zones_DeleteZone_Warning");
                 }
@@ -463,7 +462,7 @@ namespace TelsaRio.Droid
             FindViewById<TextView>(Resource.Id.ZoneNameView).Text = guiZone.zoneRef.Name;
             
 
-            if (guiZone.zoneRef.ZoneType == ZoneType.ZONETYPE_CLEAN)
+            if (guiZone.zoneRef.ZoneType == ZoneType.Clean)
             {
                 FindViewById<TextView>(Resource.Id.ZoneTypeTextview).Text = Language.Get("Zones_CleanZone");
                 FindViewById<ImageView>(Resource.Id.ZoneTypeImageView).SetImageResource(Resource.Drawable.ic_cleanzone);
@@ -563,7 +562,7 @@ namespace TelsaRio.Droid
                 case Resource.Id.menu_help_button:
                     Intent help = new Intent(this, typeof(HelpActivity));
                     // Which help topic opens depends on whether the IMS1 capability is active.
-                    if(TelsaRio.Common.Capabilities.CapabilitiesExtensions.IsActive(TelsaRio.Common.Capabilities.Capability.IMS1))
+                    if(TelsaRio.Common.Capabilities.CapabilitiesExtensions.IsActive(TelsaRio.Common.Capabilities.Capability.InteractiveMaps))
                     {
                         help.PutExtra("ContextHelp", "Zones");
                     }

@@ -195,8 +195,8 @@ namespace TelsaRio.Droid
             tmpPoints.Add(new MapPoint(-_posX / _scaleFactor + 200 / _scaleFactor, -_posY / _scaleFactor + (300 + rectSize) / _scaleFactor));
             
 
-            GuiZone poly = new GuiZone(GuiType.FloorPlanner, IMActivity.mapManager.guimap, tmpPoints);
-            AddZoneToMap(poly, ZoneType.CleanZone, GenerateAvoidZoneName());
+            GuiZone poly = new GuiZone(GuiType.Polygon, IMActivity.mapManager.guimap, tmpPoints);
+            AddZoneToMap(poly, ZoneType.Clean, GenerateAvoidZoneName());
             Invalidate();
             return poly;
         }
@@ -208,7 +208,7 @@ namespace TelsaRio.Droid
             var poly = CreateGuiZone();
             if (avoid) //Make the zone avoid
             {
-                AddZoneToMap(poly, ZoneType.AvoidZone, GenerateAvoidZoneName());
+                AddZoneToMap(poly, ZoneType.Avoid, GenerateAvoidZoneName());
             }
             else
             {
@@ -221,7 +221,7 @@ namespace TelsaRio.Droid
                     () =>
                     {
                         SetMode(mapmode.Pointer);
-                        AddZoneToMap(poly, UiHelper.goZone ? ZoneType.CleanZone : ZoneType.AvoidZone, GenerateCleanZoneName(UiHelper.zoneName));
+                        AddZoneToMap(poly, UiHelper.goZone ? ZoneType.Clean : ZoneType.Avoid, GenerateCleanZoneName(UiHelper.zoneName));
                     },TelsaRio.Common.Common.Language.Get("Cancel"), TelsaRio.Common.Common.Language.Get("Ok"));
             }
             Invalidate();
@@ -271,13 +271,13 @@ namespace TelsaRio.Droid
 
         private void AddZoneToMap(GuiZone poly, ZoneType zoneType, string zoneName)
         {
-            if (zoneType == ZoneType.AvoidZone)
+            if (zoneType == ZoneType.Avoid)
             {
                 poly.AddAvoidZoneToMap(zoneName);
             }
             else
             {
-                poly.AddCleanZoneToMap(RoomCategory.kitchen, null);
+                poly.AddCleanZoneToMap(RoomCategory.Kitchen, null);
             }
             
             SetMode(mapmode.Pointer);
@@ -325,7 +325,7 @@ namespace TelsaRio.Droid
 
                     if (mode == mapmode.Pointer) //Modifying zones
                     {
-                        markFunction = MarkFunction.Vertex0;
+                        markFunction = MarkFunction.Inside;
                         //If we know the zone we are editing...
                         if (!string.IsNullOrEmpty(markedZoneId))
                         {
@@ -429,10 +429,10 @@ namespace TelsaRio.Droid
                         // and index 2.
                         switch (markFunction)
                         {
-                            case MarkFunction.Vertex0:
+                            case MarkFunction.Inside:
                                 markedzone.Move(deltax / _scaleFactor, deltay / _scaleFactor);
                                 break;
-                            case MarkFunction.Vertex1:
+                            case MarkFunction.CornerLeftUp:
 
                                 oldy = markedzone.ImageVertices[0].Y;
                                 oldx = markedzone.ImageVertices[0].X;
@@ -459,7 +459,7 @@ namespace TelsaRio.Droid
                                 ResizeCornerLeftUp(oldy, oldx, markedzone, out newx1, out newy1, out newx2, out newy2);
                                 break;
 
-                            case MarkFunction.Vertex2:
+                            case MarkFunction.CornerRightDown:
                                 oldy = markedzone.ImageVertices[2].Y;
                                 oldx = markedzone.ImageVertices[2].X;
 
@@ -503,7 +503,7 @@ namespace TelsaRio.Droid
                         tmpPoints.Add(new MapPoint(tmpX2, tmpY2));
                         tmpPoints.Add(new MapPoint(tmpX, tmpY2));
 
-                        GuiZone newgpoly = new GuiZone(GuiType.FloorPlanner, IMActivity.mapManager.guimap, tmpPoints);
+                        GuiZone newgpoly = new GuiZone(GuiType.Polygon, IMActivity.mapManager.guimap, tmpPoints);
                         
 
                         UiHelper.AddZon(
@@ -516,7 +516,7 @@ namespace TelsaRio.Droid
                             {
                                 if (UiHelper.goZone)
                                 {
-                                    newgpoly.AddCleanZoneToMap(RoomCategory.kitchen, null);
+                                    newgpoly.AddCleanZoneToMap(RoomCategory.Kitchen, null);
                                 }
                                 else
                                 {

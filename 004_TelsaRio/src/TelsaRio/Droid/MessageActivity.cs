@@ -6,7 +6,6 @@ using System.Diagnostics;
 using Android.Support.Design.Widget;
 using Android.Support.V7.App;
 using Android.Widget;
-using TelsaRio.Droid.Common;
 using Android.OS;
 
 namespace TelsaRio.Droid

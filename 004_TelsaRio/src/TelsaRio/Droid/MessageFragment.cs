@@ -7,7 +7,6 @@ using System;
 using Android.Content;
 using Android.Net;
 using TelsaRio.Common.Services.Delta.Messages;
-using TelsaRio.Droid.Common;
 
 namespace TelsaRio.Droid
 {

@@ -8,8 +8,6 @@ using Android.Widget;
 using TelsaRio.Common;
 using TelsaRio.Common.Common;
 using TelsaRio.Common.Services;
-using TelsaRio.Common.Settings;
-using TelsaRio.Droid.Common;
 
 namespace TelsaRio.Droid
 {

@@ -9,9 +9,7 @@ using Android.Graphics;
 using Android.OS;
 using Android.Runtime;
 using Android.Support.V4.App;
-using Android.Support.V4.Content;
 using Android.Support.V4.View;
-using Android.Support.V4.Widget;
 using Android.Util;
 using Android.Animation;
 using Android.Views;
@@ -19,7 +17,6 @@ using Android.Widget;
 using Android.Text;
 using Android.Text.Style;
 
-using Java.Interop;
 using TelsaRio.Common;
 using TelsaRio.Common.Functionallity;
 using BratazoCloud.Common.Models.Robot;
@@ -154,7 +151,7 @@ namespace TelsaRio.Droid
 
                 SetState(State.Completed);
             }
-            catch (Common.Common.Model.Cloud.GlobalMessageException exception) when (exception.GMessage == Common.Common.Model.GMessage.UnauthorizedAccess)
+            catch (Common.Common.Model.Cloud.GlobalMessageException exception) when (exception.GMessage == Common.Common.Model.GMessage.WrongEmailOrPassword)
             {
                 // The user is sent to sign-in only while the fragment is still active; otherwise
                 // the failure is dropped and the spinner state is left as is.

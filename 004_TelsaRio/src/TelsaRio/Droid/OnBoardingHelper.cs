@@ -11,7 +11,7 @@ namespace TelsaRio.Droid
         /// Appends the blue dots first, then the grey ones, each 26 dp square. Existing children
         /// are kept, so calling this twice doubles the dots.
         /// </summary>
-        public static void ShowStepline(Android.App.Activity activity, int numberofbluedot, int numberofgreydot)
+        public static void ShowStepline(Android.App.Activity activity, int numberofbluedot, int numberofgreydot = 0)
         {
             LinearLayout WifisignalLayout = activity.FindViewById<LinearLayout>(Resource.Id.linearsteplines);
             float densityinpixels = activity.Resources.DisplayMetrics.Density;

@@ -22,8 +22,7 @@ using Android.Net;
 using Android.Net.Wifi;
 using Android.Support.V4.App;
 using ZXing;
-using TelsaRio.Common.Common.Model.Cloud;
-using Android.Locations;
+using static TelsaRio.Common.Common.Model.Cloud;
 
 namespace TelsaRio.Droid
 {
@@ -380,7 +379,7 @@ namespace TelsaRio.Droid
             var robotClient = await RobotClient.Create(robot.RobotID, robot.IPAdress ,true);
             // Only a robot answering Phase1 goes on to pairing. Its thumbprint is fetched first,
             // and a failure there throws out of this method.
-            if (robotClient.ResponseCode == RobotClient.Response.Phase1)
+            if (robotClient.ResponseCode == RobotClient.Response.Ok)
             {
                 // The next activity is only started after this completes.
                 await SharedDataManager.Instance.GetOrDownloadThumbprintThrows(robot.RobotID);

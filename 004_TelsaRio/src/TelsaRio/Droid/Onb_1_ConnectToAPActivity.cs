@@ -6,10 +6,10 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using TelsaRio.Common;
+using TelsaRio.Common.Common;
 using System.Net.Http;
 using System.Threading.Tasks;
 using TelsaRio.Common.Functionallity;
-using Java.Net;
 using Android.Net;
 using TelsaRio.Common.RobotCommunications;
 

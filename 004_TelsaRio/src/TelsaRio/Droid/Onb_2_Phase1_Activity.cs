@@ -10,7 +10,6 @@ using Android.Text;
 using Android.Views;
 using Android.Widget;
 using Microsoft.AppCenter.Analytics;
-using TelsaRio.Common.Constants;
 using TelsaRio.Common.Functionallity;
 using TelsaRio.Common.Services;
 
@@ -261,7 +260,7 @@ namespace TelsaRio.Droid
             next.Click += ConfirmWifiClicked;
 
             OnBoardingHelper.ShowStepline(this, 6, 3);
-            Common.Util.ShowKeyboard(editTextWifiPW);
+            Util.ShowKeyboard(editTextWifiPW);
         }
 
         private async void ConfirmWifiClicked(object sender, EventArgs e)

@@ -331,7 +331,7 @@ namespace TelsaRio.Droid
                         {
                             throw new IncompatibleProtocolVersionsException();
                         }
-                    case RobotClient.Response.OK:
+                    case RobotClient.Response.Ok:
                         {
                             // Good. Continue setup
                             break;
@@ -387,13 +387,13 @@ namespace TelsaRio.Droid
             string cookie = await Cloud.GenerateCookie();
             string OriginalCookie = cookie;
 
-            BratazoBinary ob_SignCookieResp = await robotClient.SendWithCallback(OB.SignCookieRequest(OriginalCookie), OBMinor.SetSignCookieResp);
+            BratazoBinary ob_SignCookieResp = await robotClient.SendWithCallback(OB.SignCookieRequest(OriginalCookie), OBMinor.COOKIE_SIGN_RESPONSE);
             if (ob_SignCookieResp == null)
             {
                 throw new LocalizedException("LostConnectionToRobot");
             }
             byte[] cookieSignature = null;
-            OB.SignCookieResponse(ob_SignCookieResp, ref cookieSignature);
+            OB.SignCookieResponse(ob_SignCookieResp, out cookieSignature);
             string SignedCookieBase64 = Convert.ToBase64String(cookieSignature);
             // The same generated password goes to the cloud and then to the robot, so both sides
             // must succeed.
@@ -415,7 +415,7 @@ namespace TelsaRio.Droid
             await Cloud.AddRobotToAccount(awr);
 
             var ob_SetRobotPSW = OB.SetRobotCloudPasswordClearRequest(RobotPassword);
-            if (await robotClient.SendWithCallback(ob_SetRobotPSW, OBMinor.SetRobotCloudPasswordClearResp) == null)
+            if (await robotClient.SendWithCallback(ob_SetRobotPSW, OBMinor.SET_ROBOT_CLOUDPASSWORD_RESPONSE) == null)
             {
                 throw new LocalizedException("ConnectionToRobotError");
             }

@@ -38,7 +38,7 @@ namespace TelsaRio.Droid
             IPAddress ip = IPAddress.Parse(ipaddr);
             // Try to connect to robot
             robotClient = await RobotClient.Create(robotId, ip, true);
-            if (robotClient.ResponseCode != RobotClient.Response.OK)
+            if (robotClient.ResponseCode != RobotClient.Response.Ok)
             {
                 if(robotClient.ResponseCode == RobotClient.Response.IncompatibleProtocolVersions)
                 {
@@ -78,10 +78,10 @@ namespace TelsaRio.Droid
             // networks is public, so a list set from outside stops the robot from being asked.
             if (networks == null)
             {
-                BratazoBinary oB = await robotClient.SendWithCallback(OB.GetNetworksList(), OBMinor.NetworksList);
+                BratazoBinary oB = await robotClient.SendWithCallback(OB.GetNetworksList(), OBMinor.NETWORKS_LIST);
                 if (oB != null)
                 {
-                    OB.NetworksList(oB, ref networks);
+                    OB.NetworksList(oB, out networks);
                     // An empty list is an error, so callers always get at least one network.
                     if (networks.Count < 1)
                     {
@@ -109,7 +109,7 @@ namespace TelsaRio.Droid
             // The cloud host value goes with the Wi-Fi details so the robot can reach the cloud
             // after joining.
             var ob = OB.SetHomeWIFIClearRequest(BratazoBinary.StringToBytes(this.WifiName), BratazoBinary.StringToBytes(this.WifiPassword), CloudConnection.CurrentHost.Item3);
-            var reply1 = await robotClient.SendWithCallback(ob, OBMinor.SetHomeWifiClearResp);
+            var reply1 = await robotClient.SendWithCallback(ob, OBMinor.SET_HOME_WIFI_RESPONSE);
             if (reply1 == null)
             {
                 throw new LocalizedException("EstablishContact_FailedToSendNetworkKey");

@@ -6,19 +6,14 @@ using Android.Views;
 using Android.Widget;
 using TelsaRio.Common.Common;
 using TelsaRio.Common.Common.Model;
-using TelsaRio.Common.Common.Model.Cloud;
-using TelsaRio.Common.Common.Model.InternetHandling;
-using TelsaRio.Common.Common.Model.RobotCommunications;
+using static TelsaRio.Common.Common.Model.Cloud;
 using TelsaRio.Common.Functionallity;
 using TelsaRio.Common.RobotCommunications;
 using TelsaRio.Common.Services;
-using TelsaRio.Droid.OnBoarding;
 using Resource = TelsaRio.Droid.Resource;
 using System;
 using System.Threading.Tasks;
 using System.Net.NetworkInformation;
-using TelsaRio.Droid.Dashboard;
-using static TelsaRio.Common.Common.Model.Cloud.Account;
 
 namespace TelsaRio.Droid
 {

@@ -49,7 +49,7 @@ namespace TelsaRio.Droid
             }
 
             ImageView pinkTree = (ImageView)FindViewById(Resource.Id.pinkTreeBackground);
-            if (Common.Util.IsTablet(this))
+            if (Util.IsTablet(this))
             {
                 pinkTree.Visibility = ViewStates.Invisible;
             }
@@ -145,7 +145,7 @@ namespace TelsaRio.Droid
                 }
             }
 
-            View root = FindViewById<ViewGroup>(Resource.Id.mainContentView);
+            var root = FindViewById<ViewGroup>(Resource.Id.mainContentView);
             UiHelper.ConfigureGUI(this, root);
 
             //App Bar

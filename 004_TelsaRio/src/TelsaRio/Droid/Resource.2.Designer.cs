@@ -30,6 +30,10 @@ namespace TelsaRio.Droid {
 			
 			public const int AddResponse_TitleEmpty = 2131558408;
 			
+			public const int Alert_Text_AlreadySetup2 = 2131559084;
+			
+			public const int Alert_Title_AlreadySetup = 2131559085;
+			
 			public const int AlreadyHaveAccount = 2131558409;
 			
 			public const int Andoid_Information = 2131558410;
@@ -37,6 +41,8 @@ namespace TelsaRio.Droid {
 			public const int Andoid_Save = 2131558411;
 			
 			public const int Andoid_ShowPassword = 2131558412;
+			
+			public const int AppBrand = 2131559086;
 			
 			public const int AppName = 2131558413;
 			
@@ -78,6 +84,22 @@ namespace TelsaRio.Droid {
 			
 			public const int BeforeHotSpotInternet_Title = 2131558432;
 			
+			public const int Brand = 2131559087;
+			
+			public const int BrandName = 2131559088;
+			
+			public const int BrowserFailed = 2131559089;
+			
+			public const int ButtonCancel = 2131559090;
+			
+			public const int Button_No = 2131559091;
+			
+			public const int Button_Quit = 2131559092;
+			
+			public const int Button_Try_again = 2131559093;
+			
+			public const int Button_Yes = 2131559094;
+			
 			public const int Cancel = 2131558433;
 			
 			public const int CancelSetup_Message = 2131558434;
@@ -109,6 +131,18 @@ namespace TelsaRio.Droid {
 			public const int ChangeRobotName_Body = 2131558447;
 			
 			public const int ChangeRobotName_Title = 2131558448;
+			
+			public const int Change_Password_Failed_Title = 2131559095;
+			
+			public const int Change_Password_InvalidFormatt = 2131559096;
+			
+			public const int Change_Password_Success = 2131559097;
+			
+			public const int Change_Password_Success_Title = 2131559098;
+			
+			public const int Change_Password_Unequal = 2131559099;
+			
+			public const int Change_Password_WrongPassword = 2131559100;
 			
 			public const int CleaningCommand_Home = 2131558449;
 			
@@ -169,6 +203,8 @@ namespace TelsaRio.Droid {
 			public const int CleaningSession_Pitstops = 2131558477;
 			
 			public const int CleaningWillBeInterrupted_Body = 2131558478;
+			
+			public const int CompanyName = 2131559101;
 			
 			public const int Confirm = 2131558479;
 			
@@ -300,6 +336,10 @@ namespace TelsaRio.Droid {
 			
 			public const int DataPrivacyTitle = 2131558543;
 			
+			public const int Device = 2131559102;
+			
+			public const int Dialog_Please_Wait = 2131559103;
+			
 			public const int Disconnect = 2131558544;
 			
 			public const int DoYouWantToUpdateLowBattery_Body = 2131558545;
@@ -318,6 +358,10 @@ namespace TelsaRio.Droid {
 			
 			public const int Email = 2131558552;
 			
+			public const int EmailAlredyExists_OpenLogin = 2131559104;
+			
+			public const int EmailAlredyExists_Title = 2131559105;
+			
 			public const int EmailNoMatch = 2131558553;
 			
 			public const int EmailPlaceholder = 2131558554;
@@ -331,6 +375,8 @@ namespace TelsaRio.Droid {
 			public const int Error = 2131558558;
 			
 			public const int ErrorCode = 2131558559;
+			
+			public const int ErrorMessageRegister = 2131559106;
 			
 			public const int ErrorOpenURL = 2131558560;
 			
@@ -418,6 +464,10 @@ namespace TelsaRio.Droid {
 			
 			public const int Firmware = 2131558602;
 			
+			public const int FirmwareUpdateQueuedDescription = 2131559107;
+			
+			public const int FirmwareUpdateQueuedTitle = 2131559108;
+			
 			public const int FirmwareUpdateWillStart_Body = 2131558603;
 			
 			public const int FirmwareUpdateWillStart_Title = 2131558604;
@@ -490,6 +540,8 @@ namespace TelsaRio.Droid {
 			
 			public const int IncompatibleUgrade = 2131558638;
 			
+			public const int InteractiveMap_TITLE = 2131559109;
+			
 			public const int InvalidHomeWifiPassword_Body = 2131558639;
 			
 			public const int InvalidHomeWifiPassword_Title = 2131558640;
@@ -528,7 +580,23 @@ namespace TelsaRio.Droid {
 			
 			public const int LastCleaning_Yesterday = 2131558657;
 			
+			public const int LeftMenuAskLogout = 2131559110;
+			
+			public const int LeftMenuLogout = 2131559111;
+			
+			public const int LeftMenu_AppSettings = 2131559112;
+			
+			public const int LeftMenu_Contactcenter = 2131559113;
+			
+			public const int LeftMenu_FAQ = 2131559114;
+			
+			public const int LeftMenu_GetStarted = 2131559115;
+			
 			public const int LeftMenu_Learn = 2131558658;
+			
+			public const int LeftMenu_LearnRobot = 2131559116;
+			
+			public const int LeftMenu_Maintenance = 2131559117;
 			
 			public const int LeftMenu_Messages = 2131558659;
 			
@@ -541,6 +609,8 @@ namespace TelsaRio.Droid {
 			public const int LeftMenu_UserGuide = 2131558663;
 			
 			public const int LeftMenu_Webshop = 2131558664;
+			
+			public const int LeftMenu_online = 2131559118;
 			
 			public const int LoadingPleaseWait = 2131558665;
 			
@@ -558,7 +628,13 @@ namespace TelsaRio.Droid {
 			
 			public const int MapNamePlaceholder = 2131558672;
 			
+			public const int MenuSettingsSubHideadvinfo = 2131559119;
+			
+			public const int MenuSettingsSubShowadvinfo = 2131559120;
+			
 			public const int Menu_Connect_To_Robot = 2131558673;
+			
+			public const int Message_title = 2131559121;
 			
 			public const int MonthGenitive_01 = 2131558674;
 			
@@ -680,6 +756,14 @@ namespace TelsaRio.Droid {
 			
 			public const int Ok = 2131558733;
 			
+			public const int Onboarding_AreYouSure = 2131559122;
+			
+			public const int Onboarding_AreYouSureTitle = 2131559123;
+			
+			public const int Onboarding_IncorrectName_Body = 2131559124;
+			
+			public const int Onboarding_IncorrectName_Title = 2131559125;
+			
 			public const int OpenApp_Button = 2131558734;
 			
 			public const int OpenLicence1 = 2131558735;
@@ -734,6 +818,12 @@ namespace TelsaRio.Droid {
 			
 			public const int PasswordReset = 2131558760;
 			
+			public const int PasswordWifiValidation_Body = 2131559126;
+			
+			public const int PasswordWifiValidation_Title = 2131559127;
+			
+			public const int PdfViewerFailed = 2131559128;
+			
 			public const int Phone_Push_Settings = 2131558761;
 			
 			public const int PickRobotLanguage = 2131558762;
@@ -773,6 +863,10 @@ namespace TelsaRio.Droid {
 			public const int RequestCameraPermission_iOS_Message = 2131558779;
 			
 			public const int RequestCameraPermission_iOS_Title = 2131558780;
+			
+			public const int ResetPasswordPostMessage = 2131559129;
+			
+			public const int ResetPasswordPostTitle = 2131559130;
 			
 			public const int ResetPassword_Body = 2131558781;
 			
@@ -988,7 +1082,15 @@ namespace TelsaRio.Droid {
 			
 			public const int SpotClean = 2131558887;
 			
+			public const int StatementPolicyHeaderIntro = 2131559131;
+			
+			public const int StatementPolicyTCP = 2131559132;
+			
 			public const int Stop = 2131558888;
+			
+			public const int Terms_and_Conditons = 2131559133;
+			
+			public const int TextInputEmailFormatError = 2131559134;
 			
 			public const int ThoughHomeWiFi = 2131558889;
 			
@@ -1034,7 +1136,11 @@ namespace TelsaRio.Droid {
 			
 			public const int Verify_Email = 2131558910;
 			
+			public const int VideoViewerFailed = 2131559135;
+			
 			public const int Warning_Title = 2131558911;
+			
+			public const int WebShop = 2131559136;
 			
 			public const int Weekday_01_short = 2131558912;
 			
@@ -1292,6 +1398,20 @@ namespace TelsaRio.Droid {
 			
 			public const int bottom_sheet_behavior = 2131559039;
 			
+			public const int brand = 2131559137;
+			
+			public const int brand_name = 2131559138;
+			
+			public const int build_brand = 2131559139;
+			
+			public const int cannotControlCamera_header = 2131559140;
+			
+			public const int cannotControlCamera_message = 2131559141;
+			
+			public const int cannotFindRobotByID_header = 2131559142;
+			
+			public const int cannotFindRobotByID_message = 2131559143;
+			
 			public const int character_counter_content_description = 2131559040;
 			
 			public const int character_counter_pattern = 2131559041;
@@ -1332,7 +1452,17 @@ namespace TelsaRio.Droid {
 			
 			public const int common_signin_button_text_long = 2131559059;
 			
+			public const int connectionError_header = 2131559144;
+			
+			public const int connectionError_message = 2131559145;
+			
+			public const int couldNotFindRobot_header = 2131559146;
+			
+			public const int couldNotFindRobot_message = 2131559147;
+			
 			public const int default_web_client_id = 2131559060;
+			
+			public const int do_you_want_to_continue = 2131559148;
 			
 			public const int fab_transformation_scrim_behavior = 2131559061;
 			
@@ -1358,6 +1488,14 @@ namespace TelsaRio.Droid {
 			
 			public const int mtrl_chip_close_icon_content_description = 2131559072;
 			
+			public const int okButtonText = 2131559149;
+			
+			public const int onboarding_screen1_good_wifi = 2131559150;
+			
+			public const int pairingError_header = 2131559151;
+			
+			public const int pairingError_message = 2131559152;
+			
 			public const int password_toggle_content_description = 2131559073;
 			
 			public const int path_password_eye = 2131559074;
@@ -1367,6 +1505,8 @@ namespace TelsaRio.Droid {
 			public const int path_password_eye_mask_visible = 2131559076;
 			
 			public const int path_password_strike_through = 2131559077;
+			
+			public const int please_enter_correct = 2131559153;
 			
 			public const int project_id = 2131559078;
 			
@@ -1378,7 +1518,17 @@ namespace TelsaRio.Droid {
 			
 			public const int terms_2 = 2131559082;
 			
+			public const int undefined = 2131559154;
+			
 			public const int unknown = 2131559083;
+			
+			public const int wifi_setup_dialog_noftdwifi_header = 2131559155;
+			
+			public const int wifi_setup_dialog_notconnected_text = 2131559156;
+			
+			public const int wifi_setup_manual_configure_wifi_ok_cancel_cancelText = 2131559157;
+			
+			public const int wifi_setup_manual_configure_wifi_ok_cancel_okText = 2131559158;
 		}
 	}
 }

@@ -6,17 +6,11 @@ using Android.OS;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Java.Interop;
 using Bratazo.Common;
 using TelsaRio.Common.Common;
 using TelsaRio.Common.Common.Model;
-using TelsaRio.Droid.Fragments;
-using TelsaRio.Droid.Fragments.LeftMenu;
 using TelsaRio.Droid.Controllers.LeftMenu;
 using TelsaRio.Common.Functionallity;
-using TelsaRio.Common.Common.Connection;
-using Android.Support.V4.Content;
-using Android.Support.V4.Content.Res;
 using TelsaRio.Common.Services;
 using Microsoft.AppCenter.Analytics;
 

@@ -62,7 +62,7 @@ namespace TelsaRio.Droid
 
                 // When the newer app is installed, the brand's link becomes its package name and
                 // the button and image switch from download to open.
-                if (TelsaRio.Droid.Common.Util.IsAppInstalled(this, packageName))
+                if (Util.IsAppInstalled(this, packageName))
                 {
                     sunset.LinkButtonText = Common.Common.Language.Get("OpenApp_Button");
                     sunset.ImageName = "Phase1.png";

@@ -278,7 +278,7 @@ namespace TelsaRio.Droid
 
                 // With custom_power_level only the image button shows. Without it both power
                 // controls are hidden; btnPower is Gone in both cases.
-                if (CapabilitiesExtensions.IsActive(Common.Capabilities.Capability.custom_power_level))
+                if (CapabilitiesExtensions.IsActive(Common.Capabilities.Capability.PowerZones))
                 {
                     this.btnPowerimg.Visibility = ViewStates.Visible;
                     this.btnPower.Visibility = ViewStates.Gone;

@@ -63,7 +63,7 @@ namespace TelsaRio.Droid
                     // success alert is dismissed.
                     AlertMessage.Show(this, Resource.String.Change_Password_Success_Title, Resource.String.Change_Password_Success, Finish);
                 }
-				catch (Common.Common.Model.Cloud.GlobalMessageException ex) when (ex.GMessage == Common.Common.Model.GMessage.InvalidCredentials)
+				catch (Common.Common.Model.Cloud.GlobalMessageException ex) when (ex.GMessage == Common.Common.Model.GMessage.WrongPassword)
 				{
 					// A credentials rejection from the cloud reuses the wrong-password text; every
 					// other failure goes to the generic error alert.

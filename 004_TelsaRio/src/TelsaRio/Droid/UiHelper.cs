@@ -12,7 +12,6 @@ using Android.Net.Wifi;
 using Android.Runtime;
 using Android.Support.V4.App;
 using Android.Text;
-using Android.Text.Method;
 using Android.Text.Style;
 using Android.Views;
 using Android.Widget;
@@ -25,10 +24,8 @@ using Console = System.Console;
 using Exception = System.Exception;
 using String = System.String;
 using Java.Lang;
-using Android.Webkit;
 using TelsaRio.Common.Services.Delta;
 using TelsaRio.Common.Services.Delta.Messages;
-using TelsaRio.Common.Services.Delta.DTO;
 using TelsaRio.Common.InteractiveMaps;
 using Bratazo.Common.InteractiveMaps;
 using Debug = Android.Util.Log;
@@ -331,7 +328,7 @@ namespace TelsaRio.Droid
         {
 
             var uri = Android.Net.Uri.Parse(url);
-            var Intent = new Intent(Intent.ActionView);
+            var Intent = new Intent(Android.Content.Intent.ActionView);
 
             Intent.SetDataAndType(uri, "application/pdf");
 
@@ -365,7 +362,7 @@ namespace TelsaRio.Droid
         {
             var uri = Android.Net.Uri.Parse(url);
 
-            var Intent = new Intent(Intent.ActionView, uri);
+            var Intent = new Intent(Android.Content.Intent.ActionView, uri);
 
             Intent.SetFlags(ActivityFlags.NewTask);
 
@@ -385,7 +382,7 @@ namespace TelsaRio.Droid
         {
             var uri = Android.Net.Uri.Parse(url);
 
-            var Intent = new Intent(Intent.ActionView, uri);
+            var Intent = new Intent(Android.Content.Intent.ActionView, uri);
 
             Intent.SetFlags(ActivityFlags.NewTask);
 

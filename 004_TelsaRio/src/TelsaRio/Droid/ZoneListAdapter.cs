@@ -106,7 +106,7 @@ namespace TelsaRio.Droid
 
             // The group position indexes GuiZones directly, so the header list must follow the
             // same order and count as GuiZones.
-            if (mapManager.guimap.GuiZones[groupPosition].zoneRef.ZoneType == ZoneType.GoZone)
+            if (mapManager.guimap.GuiZones[groupPosition].zoneRef.ZoneType == ZoneType.Clean)
             {
                 viewHolder.radioGo.Checked = true;
             }
@@ -117,13 +117,13 @@ namespace TelsaRio.Droid
 
             viewHolder.radioGo.Click += (s, e) =>
             {
-                mapManager.guimap.GuiZones[groupPosition].zoneRef.ZoneType = ZoneType.GoZone;
+                mapManager.guimap.GuiZones[groupPosition].zoneRef.ZoneType = ZoneType.Clean;
                 IMActivity.RefreshBottomSheet();
             };
 
             viewHolder.radioNoGo.Click += (s, e) =>
             {
-                mapManager.guimap.GuiZones[groupPosition].zoneRef.ZoneType = ZoneType.NoGoZone;
+                mapManager.guimap.GuiZones[groupPosition].zoneRef.ZoneType = ZoneType.Avoid;
                 IMActivity.RefreshBottomSheet();
             };
 
@@ -175,7 +175,7 @@ namespace TelsaRio.Droid
             // GuiZones.
             if (mapManager.guimap.GuiZones.Count > 0)
             {
-                if (mapManager.guimap.GuiZones[groupPosition].zoneRef.ZoneType == ZoneType.GoZone)
+                if (mapManager.guimap.GuiZones[groupPosition].zoneRef.ZoneType == ZoneType.Clean)
                 {
                     view.FindViewById<ImageView>(Resource.Id.statusImageView).SetImageResource(Resource.Drawable.iczonegoactive);
                 }

@@ -20,5 +20,9 @@ namespace Bratazo.Common.CleaningSessions
 		///  Cleaning will either resume or end with one of the other <see cref="CleaningSessionCompletion" /> states.
 		/// </summary>
 		ErrorRemoved = 3,
+		/// <summary>
+		/// The robot's pose could not be trusted, so the session's map and figures are not shown.
+		/// </summary>
+		NotReliable = 4,
 	}
 }

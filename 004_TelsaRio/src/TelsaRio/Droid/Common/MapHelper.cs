@@ -14,7 +14,7 @@ using Exception = System.Exception;
 using Object = Java.Lang.Object;
 
 
-namespace TelsaRio.Droid.Common
+namespace TelsaRio.Droid
 {
     /// <summary>
     /// Static map-drawing helpers. magnifymap and robotInMap are shared static state and must be
@@ -79,7 +79,7 @@ namespace TelsaRio.Droid.Common
 
                     var paint = new Paint();
 
-                    if (zone.ZoneType == ZoneType.ExclusionZone)
+                    if (zone.ZoneType == ZoneType.Avoid)
                     {
                         paint.Color = Color.Green;
                         System.Console.WriteLine("Green Zone");
@@ -109,8 +109,8 @@ namespace TelsaRio.Droid.Common
 
                     switch (zone.Status)
                     {
-                        case CleaningSessionsHandler.ZoneCleaningStatus.NotStarted:
-                        case CleaningSessionsHandler.ZoneCleaningStatus.Waiting:
+                        case CleaningSessionsHandler.ZoneCleaningStatus.Idle:
+                        case CleaningSessionsHandler.ZoneCleaningStatus.Approaching:
                             // Alpha is set after Color because setting Color also replaces the
                             // alpha.
                             paint.Alpha = 50;
@@ -126,7 +126,7 @@ namespace TelsaRio.Droid.Common
                             canvas.DrawPath(path, paint);
                             break;
 
-                        case CleaningSessionsHandler.ZoneCleaningStatus.InProgress:
+                        case CleaningSessionsHandler.ZoneCleaningStatus.Started:
                             paint.Alpha = 30;
 
                             paint.SetStyle(Paint.Style.Fill);
@@ -138,7 +138,7 @@ namespace TelsaRio.Droid.Common
                             canvas.DrawPath(path, paint);
                             break;
 
-                        case CleaningSessionsHandler.ZoneCleaningStatus.Skipped:
+                        case CleaningSessionsHandler.ZoneCleaningStatus.Abandoned:
                             paint.Color = Color.Gray;
                             paint.Alpha = 40;
                             // The style is still Paint's default Fill here, so this paints the
@@ -151,7 +151,7 @@ namespace TelsaRio.Droid.Common
                             canvas.DrawPath(path, paint);
                             break;
 
-                        case CleaningSessionsHandler.ZoneCleaningStatus.Cancelled:
+                        case CleaningSessionsHandler.ZoneCleaningStatus.Terminated:
                             paint.Color = Color.Gray;
                             paint.Alpha = 40;
                             canvas.DrawPath(path, paint);

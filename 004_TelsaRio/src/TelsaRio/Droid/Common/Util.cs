@@ -11,7 +11,7 @@ using Android.Content.PM;
 using Java.Util;
 using System.Runtime.ExceptionServices;
 
-namespace TelsaRio.Droid.Common
+namespace TelsaRio.Droid
 {
     public static class Util
     {
@@ -19,7 +19,7 @@ namespace TelsaRio.Droid.Common
         /// Blank input is rejected. The pattern takes a dotted domain ending in 2 to 4 letters or 1
         /// to 3 digits, or a bracketed numeric form.
         /// </summary>
-        public static bool IsValidEmail(string email)
+        public static bool IsValidEmail(this string email)
         {
             if (string.IsNullOrWhiteSpace(email))
                 return false;
@@ -34,7 +34,7 @@ namespace TelsaRio.Droid.Common
         /// <summary>
         /// Eight or more characters pass.
         /// </summary>
-        public static bool IsValidPassword(string password)
+        public static bool IsValidPassword(this string password)
         {
             return password.Length > 7;
         }

@@ -32,7 +32,7 @@ namespace TelsaRio.Droid.Controllers.InteractiveMaps
                 p.Alpha = 100;
                 p.SetStyle(Paint.Style.FillAndStroke);
 
-                if (gzone.guiType == GuiType.Rectangle)
+                if (gzone.guiType == GuiType.Rect)
                 {
                     var tlx = gzone.ImageVertices[0].X;
                     var tly = gzone.ImageVertices[0].Y;
@@ -48,7 +48,7 @@ namespace TelsaRio.Droid.Controllers.InteractiveMaps
 
             }
 
-            if (gzone.zoneRef.ZoneType == Bratazo.Common.InteractiveMaps.ZoneType.Exclusion)
+            if (gzone.zoneRef.ZoneType == Bratazo.Common.InteractiveMaps.ZoneType.Avoid)
                 p.Color = Android.Graphics.Color.Red;
             else
                 p.Color = Android.Graphics.Color.Green;

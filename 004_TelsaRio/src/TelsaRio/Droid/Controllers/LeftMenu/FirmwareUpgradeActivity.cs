@@ -28,7 +28,7 @@ namespace TelsaRio.Droid.Controllers.LeftMenu
             var mytank = this.FindViewById<ImageView>(Resource.Id.ivCriTank);
             // On tablets the tank image is hidden but keeps its space, since Invisible does not
             // collapse the layout.
-            if(global::TelsaRio.Droid.Common.Util.IsTablet(this))
+            if(Util.IsTablet(this))
             {
                 mytank.Visibility = ViewStates.Invisible;
             }

@@ -1,0 +1,325 @@
+// The phone's side of the Android stand-in: the UI thread, the app's resources and manifest, the
+// activity stack, and what the screen shows outside the app's views (dialogs, toasts, started
+// outside intents, notifications). The example and the tests drive the app through this class.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using Android.App;
+using Android.Content;
+
+namespace StandIn
+{
+    public static class Phone
+    {
+        private static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+        private static Thread uiThread;
+        private static long executed;
+
+        public static Assembly App { get; private set; }
+        public static string DataFolder { get; private set; }
+        public static SynchronizationContext UiContext { get; private set; }
+        public static Application Application { get; private set; }
+
+        /// <summary>The activity stack, bottom first.</summary>
+        public static readonly List<Activity> Activities = new List<Activity>();
+        public static readonly List<Dialog> Dialogs = new List<Dialog>();
+        public static readonly List<string> Toasts = new List<string>();
+        public static readonly List<Intent> OutsideIntents = new List<Intent>();
+        public static readonly List<Notification> Notifications = new List<Notification>();
+        /// <summary>Exceptions that reached the UI thread's loop; on a phone each would crash the app.</summary>
+        public static readonly List<Exception> Crashes = new List<Exception>();
+        /// <summary>The Wi-Fi network the phone is on, unquoted; null when on none.</summary>
+        public static string WifiSsid { get; set; }
+        /// <summary>The code the camera sees when the app scans; null when it sees none.</summary>
+        public static string ScannedCode { get; set; }
+        /// <summary>The push token Firebase gives the app.</summary>
+        public static string PushToken { get; set; }
+        /// <summary>Whether the user lets the app notify.</summary>
+        public static bool NotificationsEnabled { get; set; } = true;
+
+        public static Activity Top => Activities.LastOrDefault(a => !a.IsFinishing) ?? Activities.LastOrDefault();
+        public static bool IsUiThread => Thread.CurrentThread == uiThread;
+
+        /// <summary>
+        /// Starts the UI thread, creates the app's [Application] class and starts its
+        /// MainLauncher activity. Preferences are kept under dataFolder.
+        /// </summary>
+        public static void Start(Assembly app, string dataFolder)
+        {
+            App = app;
+            DataFolder = dataFolder;
+            Directory.CreateDirectory(dataFolder);
+            AppResources.Load(app);
+            UiContext = new UiSynchronizationContext();
+            uiThread = new Thread(Loop) { IsBackground = true, Name = "UI" };
+            uiThread.Start();
+            Run(() =>
+            {
+                var applicationType = app.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ApplicationAttribute>() != null) ?? typeof(Application);
+                var ctor = applicationType.GetConstructor(new[] { typeof(IntPtr), typeof(Android.Runtime.JniHandleOwnership) });
+                Application = ctor != null
+                    ? (Application)ctor.Invoke(new object[] { IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer })
+                    : (Application)Activator.CreateInstance(applicationType);
+                Application.OnCreate();
+                var launcher = app.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+                Application.StartActivity(new Intent(Application, launcher));
+            });
+            WaitIdle();
+        }
+
+        public static void Post(Action action)
+        {
+            queue.Add(action);
+        }
+
+        /// <summary>Runs the function on the UI thread and waits for its result.</summary>
+        public static T Run<T>(Func<T> function)
+        {
+            if (IsUiThread)
+            {
+                return function();
+            }
+            var done = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            Post(() =>
+            {
+                try
+                {
+                    done.SetResult(function());
+                }
+                catch (Exception e)
+                {
+                    done.SetException(e);
+                }
+            });
+            return done.Task.GetAwaiter().GetResult();
+        }
+
+        public static void Run(Action action)
+        {
+            Run<object>(() => { action(); return null; });
+        }
+
+        /// <summary>Waits until the UI thread has run everything queued so far.</summary>
+        public static void WaitIdle()
+        {
+            for (int i = 0; i < 3; i++)
+            {
+                Run(() => { });
+            }
+        }
+
+        /// <summary>
+        /// Waits until the UI thread has had nothing to do for a while and no progress dialog
+        /// shows, as a user waits for the screen to settle (at most maxMilliseconds).
+        /// </summary>
+        public static void WaitQuiet(int quietMilliseconds = 400, int maxMilliseconds = 15000)
+        {
+            var until = DateTime.UtcNow.AddMilliseconds(maxMilliseconds);
+            var seen = executed;
+            var quietSince = DateTime.UtcNow;
+            while (DateTime.UtcNow < until)
+            {
+                Thread.Sleep(50);
+                var busy = Run(() => Dialogs.OfType<ProgressDialog>().Any());
+                if (executed != seen || busy)
+                {
+                    seen = executed;
+                    quietSince = DateTime.UtcNow;
+                }
+                else if ((DateTime.UtcNow - quietSince).TotalMilliseconds >= quietMilliseconds)
+                {
+                    return;
+                }
+            }
+        }
+
+        /// <summary>What the activity's window shows: the view tree SetContentView put there.</summary>
+        public static Android.Views.View Content(Activity activity) => activity.Content;
+
+        /// <summary>Waits until the condition, checked on the UI thread, holds.</summary>
+        public static bool WaitFor(Func<bool> condition, int timeoutMilliseconds = 20000)
+        {
+            var until = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
+            while (DateTime.UtcNow < until)
+            {
+                if (Run(condition))
+                {
+                    return true;
+                }
+                Thread.Sleep(50);
+            }
+            return Run(condition);
+        }
+
+        /// <summary>The Resource.Id name of a view id, or null.</summary>
+        public static string IdName(int id)
+        {
+            return AppResources.Name("Id", id);
+        }
+
+        public static int Id(string name)
+        {
+            return AppResources.Id("Id", name);
+        }
+
+        /// <summary>The back key: the top dialog is cancelled if it may be, else the top activity's OnBackPressed.</summary>
+        public static void Back()
+        {
+            Run(() =>
+            {
+                var dialog = Dialogs.LastOrDefault();
+                if (dialog != null)
+                {
+                    if (dialog.Cancelable)
+                    {
+                        dialog.Dismiss();
+                    }
+                    return;
+                }
+                Top?.OnBackPressed();
+            });
+            WaitIdle();
+        }
+
+        private static void Loop()
+        {
+            SynchronizationContext.SetSynchronizationContext(UiContext);
+            foreach (var action in queue.GetConsumingEnumerable())
+            {
+                try
+                {
+                    action();
+                    Interlocked.Increment(ref executed);
+                }
+                catch (Exception e)
+                {
+                    Crashes.Add(e);
+                    Console.Error.WriteLine("Uncaught exception on the UI thread: " + e);
+                }
+            }
+        }
+
+        private sealed class UiSynchronizationContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => Phone.Post(() => d(state));
+            public override void Send(SendOrPostCallback d, object state) => Phone.Run(() => d(state));
+            public override SynchronizationContext CreateCopy() => this;
+        }
+    }
+
+    /// <summary>
+    /// The app's resources: ids from its generated Resource class, values from
+    /// Resources/values/*.xml, layouts from Resources/layout/*.xml and the manifest, all embedded
+    /// in the app assembly.
+    /// </summary>
+    public static class AppResources
+    {
+        private static readonly Dictionary<(string Kind, int Id), string> names = new Dictionary<(string, int), string>();
+        private static readonly Dictionary<(string Kind, string Name), int> ids = new Dictionary<(string, string), int>();
+        private static readonly Dictionary<string, string> strings = new Dictionary<string, string>();
+        private static readonly Dictionary<string, string> colors = new Dictionary<string, string>();
+        private static Assembly app;
+
+        public static string PackageName { get; private set; } = "";
+        public static string VersionName { get; private set; } = "";
+        public static int VersionCode { get; private set; }
+
+        public static void Load(Assembly assembly)
+        {
+            app = assembly;
+            var resource = assembly.GetTypes().First(t => t.Name == "Resource" && t.GetNestedType("String") != null);
+            foreach (var kind in resource.GetNestedTypes())
+            {
+                foreach (var field in kind.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.FieldType == typeof(int)))
+                {
+                    var id = (int)field.GetValue(null);
+                    names[(kind.Name, id)] = field.Name;
+                    ids[(kind.Name, field.Name)] = id;
+                }
+            }
+            foreach (var name in assembly.GetManifestResourceNames().Where(n => n.Replace('\\', '/').Contains("values/")))
+            {
+                var xml = XDocument.Load(assembly.GetManifestResourceStream(name));
+                foreach (var element in xml.Root.Elements("string"))
+                {
+                    strings[(string)element.Attribute("name")] = Unescape(element.Value);
+                }
+                foreach (var element in xml.Root.Elements("color"))
+                {
+                    colors[(string)element.Attribute("name")] = element.Value.Trim();
+                }
+            }
+            var manifest = Xml("AndroidManifest.xml");
+            if (manifest != null)
+            {
+                XNamespace android = "http://schemas.android.com/apk/res/android";
+                PackageName = (string)manifest.Root.Attribute("package") ?? "";
+                VersionName = (string)manifest.Root.Attribute(android + "versionName") ?? "";
+                VersionCode = int.TryParse((string)manifest.Root.Attribute(android + "versionCode"), out var code) ? code : 0;
+            }
+        }
+
+        public static string Name(string kind, int id)
+        {
+            return names.TryGetValue((kind, id), out var name) ? name : null;
+        }
+
+        public static int Id(string kind, string name)
+        {
+            return ids.TryGetValue((kind, name), out var id) ? id : 0;
+        }
+
+        public static string String(int id)
+        {
+            var name = Name("String", id);
+            if (name == null || !strings.TryGetValue(name, out var value))
+            {
+                throw new Android.Content.Res.Resources.NotFoundException("String resource ID #0x" + id.ToString("x"));
+            }
+            return value;
+        }
+
+        public static Android.Graphics.Color Color(int id)
+        {
+            var name = Name("Color", id);
+            if (name == null || !colors.TryGetValue(name, out var value))
+            {
+                throw new Android.Content.Res.Resources.NotFoundException("Color resource ID #0x" + id.ToString("x"));
+            }
+            return Android.Graphics.Color.ParseColor(value);
+        }
+
+        /// <summary>A "@string/x" or "@color/x" reference or a plain value.</summary>
+        public static string Text(string value)
+        {
+            if (value != null && value.StartsWith("@string/"))
+            {
+                return String(Id("String", value.Substring(8)));
+            }
+            return value;
+        }
+
+        public static XDocument Layout(int id)
+        {
+            var name = Name("Layout", id) ?? throw new Android.Content.Res.Resources.NotFoundException("Layout resource ID #0x" + id.ToString("x"));
+            return Xml("layout/" + name + ".xml") ?? throw new Android.Content.Res.Resources.NotFoundException("Layout resource ID #0x" + id.ToString("x") + " (" + name + ")");
+        }
+
+        public static XDocument Xml(string path)
+        {
+            var name = app.GetManifestResourceNames().FirstOrDefault(n => n.Replace('\\', '/').EndsWith(path));
+            return name == null ? null : XDocument.Load(app.GetManifestResourceStream(name));
+        }
+
+        private static string Unescape(string value)
+        {
+            return value.Replace("\\n", "\n").Replace("\\'", "'").Replace("\\\"", "\"");
+        }
+    }
+}
