@@ -103,6 +103,9 @@ public static class Program
                     adapterView.PerformItemClick(item, position, position);
                 }
                 return;
+            case ViewGroup group:
+                Touch(group.GetChildAt(position));
+                return;
         }
         throw new InvalidOperationException(Phone.IdName(list.Id) + " is not a list");
     }
@@ -154,6 +157,14 @@ public static class Program
         {
             text.AppendLine(indent + Phone.IdName(view.Id) + "  " + State(view));
         }
+        else if (view is TextView unnamed && unnamed.IsShown && unnamed.Text != "" && view.Parent != null)
+        {
+            text.AppendLine(indent + "(" + Phone.IdName(view.Parent.Id) + " item " + IndexIn(view.Parent, view) + ")  " + State(view));
+        }
+        if (view.Visibility != ViewStates.Visible)
+        {
+            return;
+        }
         if (view is AdapterView list && !(view is ExpandableListView))
         {
             var items = list.ItemViews();
@@ -178,6 +189,11 @@ public static class Program
                 Describe(group.GetChildAt(i), text, indent);
             }
         }
+    }
+
+    private static int IndexIn(ViewGroup parent, View child)
+    {
+        return Enumerable.Range(0, parent.ChildCount).First(i => parent.GetChildAt(i) == child);
     }
 
     private static string State(View view)

@@ -73,6 +73,19 @@ namespace StandIn
             WaitIdle();
         }
 
+        /// <summary>The app's icon tapped again: every activity closes and the launcher activity starts.</summary>
+        public static void Launch()
+        {
+            Run(() =>
+            {
+                var launcher = App.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+                var intent = new Intent(Application, launcher);
+                intent.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTask);
+                Application.StartActivity(intent);
+            });
+            WaitIdle();
+        }
+
         public static void Post(Action action)
         {
             queue.Add(action);
@@ -160,12 +173,14 @@ namespace StandIn
         /// <summary>The Resource.Id name of a view id, or null.</summary>
         public static string IdName(int id)
         {
-            return AppResources.Name("Id", id);
+            return AppResources.Name("Id", id) ?? AppResources.AnyName(id);
         }
 
+        /// <summary>The id of a Resource.Id name, or of another resource's name that the app gave a view as id.</summary>
         public static int Id(string name)
         {
-            return AppResources.Id("Id", name);
+            var id = AppResources.Id("Id", name);
+            return id != 0 ? id : AppResources.AnyId(name);
         }
 
         /// <summary>The back key: the top dialog is cancelled if it may be, else the top activity's OnBackPressed.</summary>
@@ -274,6 +289,10 @@ namespace StandIn
         {
             return ids.TryGetValue((kind, name), out var id) ? id : 0;
         }
+
+        public static string AnyName(int id) => names.Where(n => n.Key.Id == id).Select(n => n.Value).FirstOrDefault();
+
+        public static int AnyId(string name) => ids.Where(i => i.Key.Name == name).Select(i => i.Value).FirstOrDefault();
 
         public static string String(int id)
         {

@@ -421,6 +421,24 @@ namespace TelsaRio.Common.Common
             }
         }
 
+        /// <summary>
+        /// Where robot discovery sends its broadcast; unset, the whole local network.
+        /// </summary>
+        public string BroadcastAddress
+        {
+            get { return Strings.Contains("broadcastaddress") ? Strings["broadcastaddress"] : "255.255.255.255"; }
+            set { Strings["broadcastaddress"] = value; }
+        }
+
+        /// <summary>
+        /// The address of a robot's own access point while it is being set up.
+        /// </summary>
+        public string RobotAccessPointAddress
+        {
+            get { return Strings.Contains("robotapaddress") ? Strings["robotapaddress"] : "192.168.6.1"; }
+            set { Strings["robotapaddress"] = value; }
+        }
+
         string _baseUrlHost
         {
             get { return Strings["baseurlhost"]; }

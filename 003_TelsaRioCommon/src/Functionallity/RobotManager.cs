@@ -401,6 +401,12 @@ namespace TelsaRio.Common.Functionallity
 				catch (Exception e)
 				{
 					ConsoleEx.WriteLine(e, "cloudClient restart");
+					// A refused websocket names the HTTP status; 401 means the cloud no longer
+					// takes this account's credentials.
+					if (e is System.Net.WebSockets.WebSocketException && e.Message.Contains("'401'"))
+					{
+						InvokeUnauthorized();
+					}
 				}
 				finally
 				{

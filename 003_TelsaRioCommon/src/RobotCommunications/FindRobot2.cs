@@ -108,7 +108,7 @@ namespace TelsaRio.Common.RobotCommunications
 		{
 			var d = SharedDataManager.Instance.Data;
 			List<FindRobot2Address> addressList = new List<FindRobot2Address>();
-			addressList.Add("255.255.255.255");
+			addressList.Add(SharedDataManager.Instance.Data.BroadcastAddress);
 			if (IPAddress.TryParse(d.GetLastKnownIPAddress(finder.TargetRobotID), out IPAddress previousIP))
 			{
 				addressList.Add(new FindRobot2Address(previousIP, false));
@@ -132,10 +132,10 @@ namespace TelsaRio.Common.RobotCommunications
 
 		static async Task Phase1Search(FindRobot2 finder)
 		{
-			FindRobot2Address broadcast = new FindRobot2Address("255.255.255.255");
-			// Sent straight to a fixed address during the first setup phase as well as by
+			FindRobot2Address broadcast = new FindRobot2Address(SharedDataManager.Instance.Data.BroadcastAddress);
+			// Sent straight to the robot's access point during the first setup phase as well as by
 			// broadcast.
-			FindRobot2Address direct = new FindRobot2Address("192.168.6.1");
+			FindRobot2Address direct = new FindRobot2Address(SharedDataManager.Instance.Data.RobotAccessPointAddress);
 
 			for (int i = 0; i < 100; i++)
 			{
@@ -148,7 +148,7 @@ namespace TelsaRio.Common.RobotCommunications
 		static async Task Phase2Search(FindRobot2 finder)
 		{
 
-			FindRobot2Address broadcast = new FindRobot2Address("255.255.255.255");
+			FindRobot2Address broadcast = new FindRobot2Address(SharedDataManager.Instance.Data.BroadcastAddress);
 
 			for (int i = 0; i < 30; i++)
 			{
@@ -248,7 +248,7 @@ namespace TelsaRio.Common.RobotCommunications
 
 		static IEnumerable<FindRobot2Address> PossibleRemotes()
 		{
-			yield return (FindRobot2Address)"255.255.255.255";
+			yield return (FindRobot2Address)SharedDataManager.Instance.Data.BroadcastAddress;
 
 			IPAddress me, mask;
 			if (!GetMyIPAddress(out me, out mask))

@@ -1,0 +1,194 @@
+// Stand-in of the maker's cloud (a server that commands other machines), serving the REST calls and
+// the websocket the app uses on 127.0.0.1:443, over in-memory accounts and the robots named on the
+// command line:
+//   Cloud --cert CERT.pem --key KEY.pem [--robot ID:NAME:OWNER_EMAIL | --robot ID:NAME:new] ...
+// A robot with an owner belongs to that account once NewAccount has made it.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Features;
+using Microsoft.AspNetCore.Server.Kestrel.Core;
+using Microsoft.Extensions.Logging;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using StandIn.Robot;
+using TelsaRio.Common.Common.Model;
+
+namespace StandIn.Cloud
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            string Arg(string name) => args.SkipWhile(a => a != name).Skip(1).FirstOrDefault();
+            var robots = args.Select((a, i) => a == "--robot" ? args[i + 1].Split(':') : null).Where(r => r != null)
+                .Select(r => new RobotState(r[0], r[1], r[2] == "new" ? null : r[2]) { Registered = r[2] != "new" });
+            var accounts = new Accounts(robots);
+            var certificate = X509Certificate2.CreateFromPemFile(Arg("--cert"), Arg("--key"));
+
+            var builder = WebApplication.CreateBuilder();
+            builder.Logging.ClearProviders();
+            builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, 443, o =>
+            {
+                o.Protocols = HttpProtocols.Http1;
+                o.UseHttps(certificate);
+            }));
+            var app = builder.Build();
+            app.UseWebSockets();
+            Map(app, accounts);
+            Console.WriteLine("cloud stand-in listening on 127.0.0.1:443 with " + accounts.Robots.Count + " robot(s)");
+            app.Run();
+        }
+
+        private static void Map(WebApplication app, Accounts accounts)
+        {
+            app.MapGet("/admin", () => "cloud stand-in");
+
+            app.MapPost("/api/v2/accounts/NewAccount", async context =>
+            {
+                var body = await Body(context);
+                var account = new Account
+                {
+                    Email = S(body, "email"),
+                    Password = S(body, "password"),
+                    AcceptMail = B(body, "acceptMarketEmail") ?? false,
+                    Language = S(body, "language"),
+                    Locale = S(body, "locale"),
+                    AcceptPrivacy2 = B(body, "acceptDataPrivacyV2") ?? false,
+                };
+                if (string.IsNullOrEmpty(account.Email) || string.IsNullOrEmpty(account.Password))
+                {
+                    Fail(context, 400, "None");
+                }
+                else if (!accounts.Add(account))
+                {
+                    Fail(context, 409, "Conflict");
+                }
+            });
+
+            app.MapPost("/api/v1/accounts/ConnectToAccount", async context =>
+            {
+                var body = await Body(context);
+                var account = accounts.SignIn(S(body, "email"), S(body, "password"));
+                if (account == null)
+                {
+                    Fail(context, 401, "WrongEmailOrPassword");
+                    return;
+                }
+                await Json(context, new BratazoDataAccountCommObject
+                {
+                    Email = account.Email,
+                    AccountPassword = account.Password,
+                    AccountData = Data(account),
+                    RobotList = accounts.RobotsOf(account).Select(WithId).ToList(),
+                });
+            });
+
+            app.MapPost("/api/v1/accounts/AccountData", async context =>
+            {
+                var body = await Body(context);
+                var account = accounts.SignIn(S(body, "email"), S(body, "password"));
+                if (account == null)
+                {
+                    Fail(context, 401, "WrongEmailOrPassword");
+                    return;
+                }
+                account.AcceptPrivacy2 = B(body, "acceptDataPrivacyV2") ?? account.AcceptPrivacy2;
+                account.AcceptMail = B(body, "acceptMarketEmail") ?? account.AcceptMail;
+                await Json(context, Data(account));
+            });
+
+            app.MapPost("/api/v1/accounts/IsDeveloper", async context =>
+            {
+                var body = await Body(context);
+                if (accounts.SignIn(S(body, "email"), S(body, "password")) == null)
+                {
+                    Fail(context, 401, "WrongEmailOrPassword");
+                    return;
+                }
+                await Json(context, false);
+            });
+
+            app.MapPost("/api/v1/accounts/ChangePassword", async context =>
+            {
+                var body = await Body(context);
+                var account = accounts.SignIn(S(body, "email"), S(body, "password"));
+                if (account == null)
+                {
+                    Fail(context, 401, "WrongPassword");
+                    return;
+                }
+                account.Password = S(body, "newPassword");
+            });
+
+            app.MapPost("/api/v1/accounts/ResetPassword", async context =>
+            {
+                var body = await Body(context);
+                if (accounts.Find(S(body, "email")) == null)
+                {
+                    Fail(context, 403, "NoCloudAccountByThatEmail");
+                }
+            });
+
+            app.Map("/api/v1/websocket/AppUser", async context =>
+            {
+                var account = accounts.SignIn(context.Request.Headers["Email"], context.Request.Headers["AccountPassword"]);
+                var robot = account == null ? null : accounts.RobotsOf(account).FirstOrDefault(r => r.Id == context.Request.Headers["RobotId"]);
+                if (robot == null || !context.WebSockets.IsWebSocketRequest)
+                {
+                    context.Response.StatusCode = robot == null ? 401 : 400;
+                    return;
+                }
+                await new AppSocket(await context.WebSockets.AcceptWebSocketAsync(), robot).Run();
+            });
+        }
+
+        public static AppUpdateResponseWithID WithId(RobotState robot)
+        {
+            var state = JObject.FromObject(robot.Snapshot()).ToObject<AppUpdateResponseWithID>();
+            state.RobotID = robot.Id;
+            return state;
+        }
+
+        private static AccountDataResponse Data(Account account)
+        {
+            return new AccountDataResponse
+            {
+                Language = account.Language,
+                Locale = account.Locale,
+                AcceptPrivacyNoticeV1 = true,
+                AcceptPrivacyNoticeV2 = account.AcceptPrivacy2,
+                AcceptAdvertisingMail = account.AcceptMail,
+            };
+        }
+
+        public static async Task<JObject> Body(HttpContext context)
+        {
+            var text = await new StreamReader(context.Request.Body).ReadToEndAsync();
+            return string.IsNullOrWhiteSpace(text) ? new JObject() : JObject.Parse(text);
+        }
+
+        public static string S(JObject body, string name) => (string)body.GetValue(name, StringComparison.OrdinalIgnoreCase);
+
+        public static bool? B(JObject body, string name) => (bool?)body.GetValue(name, StringComparison.OrdinalIgnoreCase);
+
+        public static async Task Json(HttpContext context, object value)
+        {
+            context.Response.ContentType = "application/json";
+            await context.Response.WriteAsync(JsonConvert.SerializeObject(value));
+        }
+
+        /// <summary>The app reads a refusal's reason phrase as a GMessage name.</summary>
+        public static void Fail(HttpContext context, int status, string reason)
+        {
+            context.Response.StatusCode = status;
+            context.Features.Get<IHttpResponseFeature>().ReasonPhrase = reason;
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System.Threading.Tasks;
+using Bratazo.WebSocketClient.Client;
+using BratazoCloud.Common.Models.Robot;
+using TelsaRio.Common.Common;
+using TelsaRio.Common.Common.Model;
+using TelsaRio.Common.Functionallity;
+using TelsaRio.Common.Services;
+using Xunit;
+
+namespace TelsaRio.Tests
+{
+    [Collection("phone")]
+    public class CloudSocketTests
+    {
+        /// <summary>Robot T3 belongs to cloud@example.com in the test script.</summary>
+        [Fact]
+        public async Task AppUpdateCommandComesBackAsTheRobotsStateAndItsEvent()
+        {
+            await Cloud.NewAccount("cloud@example.com", "secret123", false, "en", "en-GB", true);
+            var url = "wss://" + CloudConnection.BaseUrlHost + "/api/v1/websocket/AppUser";
+            using (var client = new RobotCloudClient(url, Cloud.Account.Email, Cloud.Account.Password, "T3"))
+            {
+                var pushed = new TaskCompletionSource<AppUpdateResponse>();
+                client.OnAppUpdateEvent += (sender, update) => pushed.TrySetResult(update);
+                var running = client.Run();
+
+                var state = await client.AppUpdateAsync(new AppUpdateRequest { CleaningCommand = (int)CleaningCommand.Play });
+
+                Assert.Equal("Attic", state.RobotName);
+                Assert.Equal((int)RobotStatus.Cleaning, state.RobotStatus);
+                Assert.Same(pushed.Task, await Task.WhenAny(pushed.Task, Task.Delay(5000)));
+                Assert.Equal((int)RobotStatus.Cleaning, pushed.Task.Result.RobotStatus);
+            }
+        }
+    }
+}
