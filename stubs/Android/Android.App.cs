@@ -200,29 +200,27 @@ namespace Android.App
             Phone.Post(() => Launch(intent, from, requestCode ?? -1));
         }
 
+        /// <summary>
+        /// As on a phone, the new activity is resumed before the ones it covers or clears are
+        /// stopped, and the cleared ones are destroyed last.
+        /// </summary>
         private static void Launch(Intent intent, Activity from, int requestCode)
         {
             var flags = intent.Flags;
+            var cleared = new List<Activity>();
             if (flags.HasFlag(ActivityFlags.ClearTask) && flags.HasFlag(ActivityFlags.NewTask))
             {
-                foreach (var activity in Phone.Activities.ToList())
-                {
-                    activity.IsFinishing = true;
-                    activity.Destroy();
-                }
+                cleared.AddRange(Phone.Activities);
             }
             else if (flags.HasFlag(ActivityFlags.ClearTop))
             {
                 var existing = Phone.Activities.FindIndex(a => a.GetType() == intent.Component && !a.IsFinishing);
                 if (existing >= 0)
                 {
-                    foreach (var activity in Phone.Activities.Skip(existing).Reverse().ToList())
-                    {
-                        activity.IsFinishing = true;
-                        activity.Destroy();
-                    }
+                    cleared.AddRange(Phone.Activities.Skip(existing));
                 }
             }
+            cleared.ForEach(a => a.IsFinishing = true);
 
             var below = Phone.Activities.LastOrDefault();
             var started = (Activity)Activator.CreateInstance(intent.Component);
@@ -248,6 +246,10 @@ namespace Android.App
                 {
                     below.Finish();
                 }
+            }
+            foreach (var activity in Enumerable.Reverse(cleared))
+            {
+                activity.Destroy();
             }
         }
 

@@ -140,15 +140,16 @@ namespace StandIn
             {
                 Thread.Sleep(50);
                 var busy = Run(() => Dialogs.OfType<ProgressDialog>().Any());
-                if (executed != seen || busy)
+                // The look at the dialogs is itself one piece of UI work.
+                if (executed != seen + 1 || busy)
                 {
-                    seen = executed;
                     quietSince = DateTime.UtcNow;
                 }
                 else if ((DateTime.UtcNow - quietSince).TotalMilliseconds >= quietMilliseconds)
                 {
                     return;
                 }
+                seen = executed;
             }
         }
 

@@ -1,12 +1,13 @@
 // Stand-in of the maker's cloud (a server that commands other machines), serving the REST calls and
 // the websocket the app uses on 127.0.0.1:443, over in-memory accounts and the robots named on the
-// command line:
+// command line, whose stand-ins it starts in the same process (stubs/Robot):
 //   Cloud --cert CERT.pem --key KEY.pem [--robot ID:NAME:OWNER_EMAIL | --robot ID:NAME:new] ...
 // A robot with an owner belongs to that account once NewAccount has made it.
 using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
@@ -17,8 +18,12 @@ using Microsoft.AspNetCore.Server.Kestrel.Core;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Bratazo.Common.Api;
+using Bratazo.Common.Api.CleanedArea;
 using StandIn.Robot;
+using TelsaRio.Common.Common;
 using TelsaRio.Common.Common.Model;
+using TelsaRio.Common.Services;
 
 namespace StandIn.Cloud
 {
@@ -30,6 +35,14 @@ namespace StandIn.Cloud
             var robots = args.Select((a, i) => a == "--robot" ? args[i + 1].Split(':') : null).Where(r => r != null)
                 .Select(r => new RobotState(r[0], r[1], r[2] == "new" ? null : r[2]) { Registered = r[2] != "new" });
             var accounts = new Accounts(robots);
+            var setUpFor = CloudConnection.Hosts.Single(h => h.Description == CloudConnection.DefaultCloud).Code;
+            foreach (var robot in accounts.Robots.Where(r => r.Registered))
+            {
+                robot.CloudHost = setUpFor;
+                robot.LocalRobotPassword = RandomNumberGenerator.GetInt32(100000000).ToString("D8");
+                robot.LocalRobotPasswordTimestamp = DateTime.UtcNow;
+            }
+            RobotNetwork.Start(accounts.Robots);
             var certificate = X509Certificate2.CreateFromPemFile(Arg("--cert"), Arg("--key"));
 
             var builder = WebApplication.CreateBuilder();
@@ -136,10 +149,54 @@ namespace StandIn.Cloud
                 }
             });
 
+            app.MapPost("/api/v1/security/GetCertificate", async context =>
+            {
+                var robot = accounts.Robot(S(await Body(context), "robotId"));
+                if (robot == null)
+                {
+                    Fail(context, 404, "None");
+                    return;
+                }
+                await Json(context, new CertificateData { RobotID = robot.Id, SHA1Thumbprint = robot.Thumbprint });
+            });
+
+            app.MapPost("/api/v2/robots/IsFirmwareUpdateAvailable", async context =>
+            {
+                var body = await Body(context);
+                if (Owned(accounts, S(body, "Email"), S(body, "AccountPassword"), S(body, "RobotID")) == null)
+                {
+                    Fail(context, 401, "WrongEmailOrPassword");
+                    return;
+                }
+                // The stand-in's robots run the newest firmware there is.
+                await Json(context, new IsFirmwareUpdateAvailable2Response());
+            });
+
+            app.MapPost("/api/v1/robots/CleanedAreas", async context =>
+            {
+                var body = await Body(context);
+                if (Owned(accounts, S(body, "Email"), S(body, "AccountPassword"), S(body, "RobotID")) == null)
+                {
+                    Fail(context, 401, "WrongEmailOrPassword");
+                    return;
+                }
+                await Json(context, new CleanedAreaResponse { Items = new System.Collections.Generic.List<CleanedAreaResponse.Item>() });
+            });
+
+            app.MapGet("/api/v1/robots/{id}/interactivemaps", async (HttpContext context, string id) =>
+            {
+                var credentials = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(context.Request.Headers.Authorization.ToString().Substring(6))).Split(':', 2);
+                if (Owned(accounts, credentials[0], credentials[1], id) == null)
+                {
+                    Fail(context, 401, "WrongEmailOrPassword");
+                    return;
+                }
+                await Json(context, new object[0]);
+            });
+
             app.Map("/api/v1/websocket/AppUser", async context =>
             {
-                var account = accounts.SignIn(context.Request.Headers["Email"], context.Request.Headers["AccountPassword"]);
-                var robot = account == null ? null : accounts.RobotsOf(account).FirstOrDefault(r => r.Id == context.Request.Headers["RobotId"]);
+                var robot = Owned(accounts, context.Request.Headers["Email"], context.Request.Headers["AccountPassword"], context.Request.Headers["RobotId"]);
                 if (robot == null || !context.WebSockets.IsWebSocketRequest)
                 {
                     context.Response.StatusCode = robot == null ? 401 : 400;
@@ -147,6 +204,13 @@ namespace StandIn.Cloud
                 }
                 await new AppSocket(await context.WebSockets.AcceptWebSocketAsync(), robot).Run();
             });
+        }
+
+        /// <summary>The robot when the account signs in and owns it, else null.</summary>
+        private static RobotState Owned(Accounts accounts, string email, string password, string robotId)
+        {
+            var account = accounts.SignIn(email, password);
+            return account == null ? null : accounts.RobotsOf(account).FirstOrDefault(r => r.Id == robotId);
         }
 
         public static AppUpdateResponseWithID WithId(RobotState robot)

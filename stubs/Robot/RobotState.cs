@@ -32,6 +32,12 @@ namespace StandIn.Robot
         public string Language { get; private set; } = "ENG";
         public string FirmwareVersion { get; } = "1.0.0";
         public RobotScheduleObject Schedule { get; private set; } = new RobotScheduleObject();
+        public PowerLevel PowerLevel { get; private set; } = PowerLevel.Medium;
+        /// <summary>The code of the cloud host it was set up for.</summary>
+        public uint CloudHost { get; set; }
+        /// <summary>The SHA-1 thumbprint of its TLS certificate, which the cloud hands out.</summary>
+        public string Thumbprint { get; set; }
+        /// <summary>The password an app must give on its local link; the cloud hands it to the owner.</summary>
         public string LocalRobotPassword { get; set; }
         public DateTime? LocalRobotPasswordTimestamp { get; set; }
 
@@ -54,6 +60,7 @@ namespace StandIn.Robot
                     Mute = Mute,
                     Language = Language,
                     Schedule = Schedule,
+                    PowerMode = (int)PowerLevel,
                     LocalRobotPassword = LocalRobotPassword,
                     LocalRobotPasswordTimestamp = LocalRobotPasswordTimestamp,
                 };
@@ -154,6 +161,15 @@ namespace StandIn.Robot
                 Language = language ?? Language;
             }
             Changed?.Invoke(this, new AppUpdateResponse { EcoMode = EcoMode, Mute = Mute, Language = Language });
+        }
+
+        public void SetPowerLevel(PowerLevel level)
+        {
+            lock (gate)
+            {
+                PowerLevel = level;
+            }
+            Changed?.Invoke(this, new AppUpdateResponse { PowerMode = (int)level });
         }
 
         public void SetSchedule(RobotScheduleObject schedule)

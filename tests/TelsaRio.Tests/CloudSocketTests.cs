@@ -29,7 +29,7 @@ namespace TelsaRio.Tests
                 Assert.Equal("Attic", state.RobotName);
                 Assert.Equal((int)RobotStatus.Cleaning, state.RobotStatus);
                 Assert.Same(pushed.Task, await Task.WhenAny(pushed.Task, Task.Delay(5000)));
-                Assert.Equal((int)RobotStatus.Cleaning, pushed.Task.Result.RobotStatus);
+                Assert.Equal((int)RobotStatus.Cleaning, (await pushed.Task).RobotStatus);
             }
         }
     }

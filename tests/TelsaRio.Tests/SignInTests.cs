@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using StandIn;
 using TelsaRio.Common.Common;
 using TelsaRio.Common.Common.Model;
@@ -12,10 +13,10 @@ namespace TelsaRio.Tests
     public class SignInTests
     {
         [Fact]
-        public void NewAccountAndItsSignInOpenTheDashboard()
+        public async Task NewAccountAndItsSignInOpenTheDashboard()
         {
             var email = NewEmail();
-            SharedDataManager.LogoutAsync().Wait();
+            await SharedDataManager.LogoutAsync();
             Phone.Launch();
             Type(Resource.Id.textViewEmailAddressReg, email);
             Type(Resource.Id.textViewConfirmEmailAddressReg, email);
@@ -34,10 +35,10 @@ namespace TelsaRio.Tests
         }
 
         [Fact]
-        public void WrongPasswordShowsTheErrorAndStays()
+        public async Task WrongPasswordShowsTheErrorAndStays()
         {
             var email = NewEmail();
-            Cloud.NewAccount(email, "secret123", false, "en", "en-GB", true).Wait();
+            await Cloud.NewAccount(email, "secret123", false, "en", "en-GB", true);
             OpenSignIn();
             Type(Resource.Id.textViewEmailAddressSign, email);
             Type(Resource.Id.textViewPasswordSign, "not-the-password");
