@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using Bratazo.WebSocketClient.Client;
 using BratazoCloud.Common.Models.Robot;
@@ -5,6 +6,8 @@ using TelsaRio.Common.Common;
 using TelsaRio.Common.Common.Model;
 using TelsaRio.Common.Functionallity;
 using TelsaRio.Common.Services;
+using StandIn;
+using TelsaRio.Droid;
 using Xunit;
 
 namespace TelsaRio.Tests
@@ -16,7 +19,7 @@ namespace TelsaRio.Tests
         [Fact]
         public async Task AppUpdateCommandComesBackAsTheRobotsStateAndItsEvent()
         {
-            await Cloud.NewAccount("cloud@example.com", "secret123", false, "en", "en-GB", true);
+            await Phone.Run(() => Cloud.NewAccount("cloud@example.com", "secret123", false, "en", "en-GB", true));
             var url = "wss://" + CloudConnection.BaseUrlHost + "/api/v1/websocket/AppUser";
             using (var client = new RobotCloudClient(url, Cloud.Account.Email, Cloud.Account.Password, "T3"))
             {
@@ -31,6 +34,28 @@ namespace TelsaRio.Tests
                 Assert.Same(pushed.Task, await Task.WhenAny(pushed.Task, Task.Delay(5000)));
                 Assert.Equal((int)RobotStatus.Cleaning, (await pushed.Task).RobotStatus);
             }
+        }
+
+        /// <summary>Robot T5 belongs to gone@example.com in the test script.</summary>
+        [Fact]
+        public async Task RefusedCloudLinkSendsTheDashboardBackToSignIn()
+        {
+            await Phone.Run(SharedDataManager.LogoutAsync);
+            await Phone.Run(() => Cloud.NewAccount("gone@example.com", "secret123", false, "en", "en-GB", true));
+            var robot = (await Phone.Run(Cloud.Account.GetRobots)).Single();
+            // Another phone changes the password, so this one's credentials no longer hold.
+            var changed = await Cloud.Client.PostAsync("/api/v1/accounts/ChangePassword", Cloud.ToJSON(new
+            {
+                email = "gone@example.com",
+                password = "secret123".SimpleHashPassword(),
+                newPassword = "another1".SimpleHashPassword(),
+            }));
+            Assert.True(changed.IsSuccessStatusCode);
+
+            Phone.Run(() => RobotManager.Instance.ConnectToRobot(robot.RobotID, robot));
+            Phone.Launch();
+
+            Assert.True(Phone.WaitFor(() => Phone.Top is CreateSignInActivity));
         }
     }
 }

@@ -56,7 +56,7 @@ namespace TelsaRio.Tests
         /// <summary>Logs out and opens the app again, which shows the sign-in form.</summary>
         public static void OpenSignIn()
         {
-            SharedDataManager.LogoutAsync().Wait();
+            Phone.Run(SharedDataManager.LogoutAsync).Wait();
             Phone.Launch();
             Assert.True(Phone.WaitFor(() => Phone.Top is CreateSignInActivity && Phone.Activities.Count == 1));
             Tap(Resource.Id.textViewRegisterToSingIn);

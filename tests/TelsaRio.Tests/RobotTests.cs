@@ -19,14 +19,14 @@ namespace TelsaRio.Tests
         /// </summary>
         private static void PickRobot(string name)
         {
-            SharedDataManager.LogoutAsync().Wait();
+            Phone.Run(SharedDataManager.LogoutAsync).Wait();
             try
             {
-                Cloud.NewAccount("owner@example.com", "secret123", false, "en", "en-GB", true).Wait();
+                Phone.Run(() => Cloud.NewAccount("owner@example.com", "secret123", false, "en", "en-GB", true)).Wait();
             }
             catch (System.AggregateException e) when (e.InnerException is Cloud.ResponseException)
             {
-                Cloud.Login("owner@example.com", "secret123").Wait();
+                Phone.Run(() => Cloud.Login("owner@example.com", "secret123")).Wait();
             }
             Phone.Launch();
             Assert.True(Phone.WaitFor(() => Robots().Any(b => b.Text == name)));

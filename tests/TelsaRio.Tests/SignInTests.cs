@@ -16,7 +16,7 @@ namespace TelsaRio.Tests
         public async Task NewAccountAndItsSignInOpenTheDashboard()
         {
             var email = NewEmail();
-            await SharedDataManager.LogoutAsync();
+            await Phone.Run(SharedDataManager.LogoutAsync);
             Phone.Launch();
             Type(Resource.Id.textViewEmailAddressReg, email);
             Type(Resource.Id.textViewConfirmEmailAddressReg, email);
@@ -38,7 +38,7 @@ namespace TelsaRio.Tests
         public async Task WrongPasswordShowsTheErrorAndStays()
         {
             var email = NewEmail();
-            await Cloud.NewAccount(email, "secret123", false, "en", "en-GB", true);
+            await Phone.Run(() => Cloud.NewAccount(email, "secret123", false, "en", "en-GB", true));
             OpenSignIn();
             Type(Resource.Id.textViewEmailAddressSign, email);
             Type(Resource.Id.textViewPasswordSign, "not-the-password");
