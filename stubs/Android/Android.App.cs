@@ -343,7 +343,6 @@ namespace Android.App
 
         internal Activity Owner { get; }
         public bool Cancelable { get; private set; } = true;
-        public bool IsShowing => Phone.Dialogs.Contains(this);
 
         public void SetCancelable(bool flag) { Cancelable = flag; }
 

@@ -446,8 +446,6 @@ namespace Android.Widget
 
     public class ExpandableListView : ListView
     {
-        private readonly HashSet<int> expanded = new HashSet<int>();
-
         public ExpandableListView(Context context) : base(context) { }
         public ExpandableListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
@@ -459,38 +457,8 @@ namespace Android.Widget
 
         public void SetAdapter(IExpandableListAdapter adapter) => ExpandableListAdapter = adapter;
 
-        public bool IsGroupExpanded(int groupPosition) => expanded.Contains(groupPosition);
-
-        public bool ExpandGroup(int groupPosition)
-        {
-            if (!expanded.Add(groupPosition))
-            {
-                return false;
-            }
-            GroupExpand?.Invoke(this, new GroupExpandEventArgs(groupPosition));
-            return true;
-        }
-
-        public bool CollapseGroup(int groupPosition)
-        {
-            if (!expanded.Remove(groupPosition))
-            {
-                return false;
-            }
-            GroupCollapse?.Invoke(this, new GroupCollapseEventArgs(groupPosition));
-            return true;
-        }
-
-        public bool PerformChildClick(int groupPosition, int childPosition)
-        {
-            if (ChildClick == null)
-            {
-                return false;
-            }
-            var view = ExpandableListAdapter.GetChildView(groupPosition, childPosition, false, null, this);
-            ChildClick(this, new ChildClickEventArgs(this, view, groupPosition, childPosition, childPosition));
-            return true;
-        }
+        /// <summary>Nothing expands a group here (no job needs it), so there is none to collapse.</summary>
+        public bool CollapseGroup(int groupPosition) => false;
 
         public class GroupExpandEventArgs : EventArgs
         {

@@ -62,7 +62,7 @@ namespace StandIn.Cloud
         {
             lock (Robots)
             {
-                return Robots.Where(r => r.Registered && string.Equals(r.OwnerEmail, account.Email, StringComparison.OrdinalIgnoreCase)).ToList();
+                return Robots.Where(r => string.Equals(r.OwnerEmail, account.Email, StringComparison.OrdinalIgnoreCase)).ToList();
             }
         }
 

@@ -33,7 +33,7 @@ namespace StandIn.Cloud
         {
             string Arg(string name) => args.SkipWhile(a => a != name).Skip(1).FirstOrDefault();
             var robots = args.Select((a, i) => a == "--robot" ? args[i + 1].Split(':') : null).Where(r => r != null)
-                .Select(r => new RobotState(r[0], r[1], r[2] == "new" ? null : r[2]) { Registered = r[2] != "new" });
+                .Select(r => new RobotState(r[0], r[1], r[2] == "new" ? null : r[2]));
             var accounts = new Accounts(robots);
             var setUpFor = CloudConnection.Hosts.Single(h => h.Description == CloudConnection.DefaultCloud).Code;
             foreach (var robot in accounts.Robots.Where(r => r.Registered))
