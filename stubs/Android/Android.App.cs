@@ -289,6 +289,10 @@ namespace Android.App
             Phone.Application?.Dispatch(c => c.OnActivityStopped(this));
         }
 
+        /// <summary>
+        /// As on a phone: the finishing activity pauses, its result goes to its caller, the one
+        /// below starts and resumes, and only then is the finishing one stopped and destroyed.
+        /// </summary>
         private void Destroy()
         {
             if (!Phone.Activities.Contains(this))
@@ -299,6 +303,19 @@ namespace Android.App
             if (IsResumed)
             {
                 Pause();
+            }
+            if (caller != null && requestCode >= 0)
+            {
+                caller.pendingResults.Add((requestCode, resultCode, resultData));
+            }
+            var below = Phone.Activities.Where(a => a != this).LastOrDefault();
+            if (wasTop && below != null && !below.IsFinishing)
+            {
+                if (!below.started)
+                {
+                    below.OnRestart();
+                }
+                below.Resume();
             }
             if (started)
             {
@@ -313,19 +330,6 @@ namespace Android.App
             foreach (var dialog in Phone.Dialogs.Where(d => d.Owner == this).ToList())
             {
                 Phone.Dialogs.Remove(dialog);
-            }
-            if (caller != null && requestCode >= 0)
-            {
-                caller.pendingResults.Add((requestCode, resultCode, resultData));
-            }
-            var top = Phone.Activities.LastOrDefault();
-            if (wasTop && top != null && !top.IsFinishing)
-            {
-                if (!top.started)
-                {
-                    top.OnRestart();
-                }
-                top.Resume();
             }
         }
 
