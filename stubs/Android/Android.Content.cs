@@ -293,17 +293,28 @@ namespace Android.Content.Res
         }
     }
 
-    /// <summary>The app ships no assets here: every open fails as it would for a missing file.</summary>
+    /// <summary>The app's assets: the files of 004_TelsaRio/Assets, embedded in the app assembly.</summary>
     public class AssetManager : Java.Lang.Object
     {
-        public Stream Open(string fileName) => throw new FileNotFoundException(fileName);
-        public AssetFileDescriptor OpenFd(string fileName) => throw new FileNotFoundException(fileName);
+        /// <summary>A missing file throws as it would on a phone.</summary>
+        public Stream Open(string fileName)
+        {
+            return Phone.App.GetManifestResourceStream("Assets/" + fileName) ?? throw new FileNotFoundException(fileName);
+        }
+
+        public AssetFileDescriptor OpenFd(string fileName)
+        {
+            using (var stream = Open(fileName))
+            {
+                return new AssetFileDescriptor { Length = stream.Length };
+            }
+        }
     }
 
     public class AssetFileDescriptor : Java.Lang.Object
     {
         public Java.IO.FileDescriptor FileDescriptor { get; }
-        public long Length { get; }
+        public long Length { get; internal set; }
         public long StartOffset { get; }
     }
 }
