@@ -11,7 +11,7 @@ using StandIn;
 
 public static class Program
 {
-    private const string Help = "screen | click ID | type ID TEXT | check ID | item ID N | back | dialog N | quit";
+    private const string Help = "screen | click ID | type ID TEXT | check ID | item ID N | menu ID|home | back | dialog N | quit";
 
     public static void Main(string[] args)
     {
@@ -68,11 +68,22 @@ public static class Program
             case "item":
                 Phone.Run(() => Item(Find(words[1]), int.Parse(words[2])));
                 return;
+            case "menu":
+                Phone.Run(() => Menu(words[1]));
+                return;
             case "dialog":
                 Phone.Run(() => ((AlertDialog)Phone.Dialogs.Last()).Press(int.Parse(words[1])));
                 return;
         }
         throw new ArgumentException("unknown command " + words[0]);
+    }
+
+    /// <summary>An item of the action bar's options menu, or its up arrow ("home").</summary>
+    private static void Menu(string name)
+    {
+        var item = name == "home" ? new MenuItem(Android.Resource.Id.Home, "")
+            : Phone.Top.OptionsMenu?.Items.FirstOrDefault(i => i.ItemId == Phone.Id(name)) ?? throw new ArgumentException("no menu item " + name);
+        Phone.Top.OnOptionsItemSelected(item);
     }
 
     /// <summary>A finger on the view: only what is shown and enabled can be touched.</summary>
@@ -127,6 +138,10 @@ public static class Program
         if (top != null)
         {
             Describe(Phone.Content(top), text, "  ");
+            if (top.OptionsMenu?.Items.Count > 0)
+            {
+                text.AppendLine("  menu: " + string.Join("  ", top.OptionsMenu.Items.Select(i => Phone.IdName(i.ItemId) + " \"" + i.Title + "\"")));
+            }
         }
         foreach (var dialog in Phone.Dialogs.OfType<AlertDialog>())
         {

@@ -113,6 +113,8 @@ namespace Android.App
         public MenuInflater MenuInflater => new MenuInflater();
         public IWindowManager WindowManager { get; } = new WindowManagerImpl();
         public string Title { get; set; }
+        /// <summary>The options menu the action bar shows, made once the activity first resumed.</summary>
+        public Menu OptionsMenu { get; private set; }
 
         public virtual void SetContentView(int layoutResID)
         {
@@ -238,6 +240,8 @@ namespace Android.App
             if (!started.IsFinishing)
             {
                 started.Resume();
+                started.OptionsMenu = new Menu();
+                started.OnCreateOptionsMenu(started.OptionsMenu);
             }
             if (below != null && below.started)
             {

@@ -274,9 +274,20 @@ namespace Android.Views
         }
     }
 
+    /// <summary>Fills a menu with the items of Resources/menu/NAME.xml.</summary>
     public class MenuInflater : Java.Lang.Object
     {
-        public void Inflate(int menuRes, IMenu menu) { }
+        public void Inflate(int menuRes, IMenu menu)
+        {
+            var name = StandIn.AppResources.Name("Menu", menuRes);
+            var xml = StandIn.AppResources.Xml("menu/" + name + ".xml") ?? throw new Android.Content.Res.Resources.NotFoundException("Menu resource ID #0x" + menuRes.ToString("x"));
+            XNamespace android = "http://schemas.android.com/apk/res/android";
+            foreach (var item in xml.Root.Elements("item"))
+            {
+                var id = ((string)item.Attribute(android + "id") ?? "").Replace("@+id/", "").Replace("@id/", "");
+                ((Menu)menu).Items.Add(new MenuItem(StandIn.AppResources.Id("Id", id), StandIn.AppResources.Text((string)item.Attribute(android + "title"))));
+            }
+        }
     }
 
     public interface IMenu
@@ -286,6 +297,24 @@ namespace Android.Views
     public interface IMenuItem
     {
         int ItemId { get; }
+    }
+
+    /// <summary>An activity's options menu, as the action bar shows it.</summary>
+    public class Menu : Java.Lang.Object, IMenu
+    {
+        public List<MenuItem> Items { get; } = new List<MenuItem>();
+    }
+
+    public class MenuItem : Java.Lang.Object, IMenuItem
+    {
+        public MenuItem(int itemId, string title)
+        {
+            ItemId = itemId;
+            Title = title;
+        }
+
+        public int ItemId { get; }
+        public string Title { get; }
     }
 
     public interface IWindowManager

@@ -124,12 +124,15 @@ namespace Android.Widget
                 {
                     isChecked = value;
                     CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
+                    OnCheckedChanged(value);
                 }
             }
         }
 
         /// <summary>A tap flips the state before the click handlers run.</summary>
-        public void Toggle() => Checked = !Checked;
+        public virtual void Toggle() => Checked = !Checked;
+
+        internal virtual void OnCheckedChanged(bool isChecked) { }
 
         internal override void ApplyXml(XElement element)
         {
@@ -154,6 +157,27 @@ namespace Android.Widget
     {
         public RadioButton(Context context) : base(context) { }
         public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+        /// <summary>A tap checks it; touching a checked one leaves it checked.</summary>
+        public override void Toggle()
+        {
+            Checked = true;
+        }
+
+        /// <summary>In a RadioGroup, checking one unchecks the others.</summary>
+        internal override void OnCheckedChanged(bool isChecked)
+        {
+            if (isChecked && Parent is RadioGroup group)
+            {
+                for (int i = 0; i < group.ChildCount; i++)
+                {
+                    if (group.GetChildAt(i) is RadioButton other && other != this)
+                    {
+                        other.Checked = false;
+                    }
+                }
+            }
+        }
     }
 
     public class Switch : CompoundButton

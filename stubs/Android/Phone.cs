@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics.Tracing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -54,6 +55,7 @@ namespace StandIn
         {
             App = app;
             DataFolder = dataFolder;
+            NetworkWatch.Start();
             Directory.CreateDirectory(dataFolder);
             AppResources.Load(app);
             UiContext = new UiSynchronizationContext();
@@ -128,8 +130,9 @@ namespace StandIn
         }
 
         /// <summary>
-        /// Waits until the UI thread has had nothing to do for a while and no progress dialog
-        /// shows, as a user waits for the screen to settle (at most maxMilliseconds).
+        /// Waits until the UI thread has had nothing to do for a while, no progress dialog shows
+        /// and the app has no network call going, as a user waits for the screen to settle (at
+        /// most maxMilliseconds).
         /// </summary>
         public static void WaitQuiet(int quietMilliseconds = 400, int maxMilliseconds = 15000)
         {
@@ -139,7 +142,7 @@ namespace StandIn
             while (DateTime.UtcNow < until)
             {
                 Thread.Sleep(50);
-                var busy = Run(() => Dialogs.OfType<ProgressDialog>().Any());
+                var busy = Run(() => Dialogs.OfType<ProgressDialog>().Any()) || NetworkWatch.Pending > 0;
                 // The look at the dialogs is itself one piece of UI work.
                 if (executed != seen + 1 || busy)
                 {
@@ -217,6 +220,46 @@ namespace StandIn
                 {
                     Crashes.Add(e);
                     Console.Error.WriteLine("Uncaught exception on the UI thread: " + e);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Counts the app's network calls under way (HTTP requests, connects, TLS handshakes) from
+        /// the runtime's own network events.
+        /// </summary>
+        private sealed class NetworkWatch : EventListener
+        {
+            private static NetworkWatch instance;
+            private static int pending;
+
+            public static int Pending => Volatile.Read(ref pending);
+
+            public static void Start() => instance = instance ?? new NetworkWatch();
+
+            protected override void OnEventSourceCreated(EventSource source)
+            {
+                if (source.Name == "System.Net.Http" || source.Name == "System.Net.Sockets" || source.Name == "System.Net.Security")
+                {
+                    EnableEvents(source, EventLevel.Informational);
+                }
+            }
+
+            protected override void OnEventWritten(EventWrittenEventArgs e)
+            {
+                switch (e.EventName)
+                {
+                    case "RequestStart":
+                    case "ConnectStart":
+                    case "HandshakeStart":
+                        Interlocked.Increment(ref pending);
+                        break;
+                    case "RequestStop":
+                    case "ConnectStop":
+                    case "HandshakeStop":
+                    case "HandshakeFailed":
+                        Interlocked.Decrement(ref pending);
+                        break;
                 }
             }
         }
