@@ -273,6 +273,7 @@ namespace Android.App
             }
             IsResumed = true;
             OnResume();
+            SurfaceView.Show(Content, true);
             DispatchLifecycle("resume");
             Phone.Application?.Dispatch(c => c.OnActivityResumed(this));
         }
@@ -288,6 +289,7 @@ namespace Android.App
         private void Stop()
         {
             started = false;
+            SurfaceView.Show(Content, false);
             DispatchLifecycle("stop");
             OnStop();
             Phone.Application?.Dispatch(c => c.OnActivityStopped(this));

@@ -401,18 +401,59 @@ namespace Android.Views
         void SurfaceDestroyed(ISurfaceHolder holder);
     }
 
-    /// <summary>A surface that is never drawn: callbacks are kept but never called.</summary>
+    /// <summary>
+    /// A surface that is never drawn: its callbacks hear when it is made (its activity shows it)
+    /// and when it goes (its activity stops).
+    /// </summary>
     public class SurfaceView : View
     {
+        private readonly SurfaceHolder holder = new SurfaceHolder();
+
         public SurfaceView(Context context) : base(context) { }
         public SurfaceView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public ISurfaceHolder Holder { get; } = new SurfaceHolder();
+        public ISurfaceHolder Holder => holder;
+
+        /// <summary>Makes the surfaces of the shown surface views in the tree, or lets all go.</summary>
+        internal static void Show(View view, bool shown)
+        {
+            if (view is SurfaceView surface)
+            {
+                surface.holder.Set(shown && surface.IsShown);
+            }
+            for (int i = 0; view is ViewGroup group && i < group.ChildCount; i++)
+            {
+                Show(group.GetChildAt(i), shown);
+            }
+        }
 
         private sealed class SurfaceHolder : Java.Lang.Object, ISurfaceHolder
         {
-            public void AddCallback(ISurfaceHolderCallback callback) { }
+            private readonly List<ISurfaceHolderCallback> callbacks = new List<ISurfaceHolderCallback>();
+            private bool created;
+
+            public void AddCallback(ISurfaceHolderCallback callback) => callbacks.Add(callback);
             public void SetType(SurfaceType type) { }
+
+            internal void Set(bool shown)
+            {
+                if (shown == created)
+                {
+                    return;
+                }
+                created = shown;
+                foreach (var callback in callbacks.ToList())
+                {
+                    if (shown)
+                    {
+                        callback.SurfaceCreated(this);
+                    }
+                    else
+                    {
+                        callback.SurfaceDestroyed(this);
+                    }
+                }
+            }
         }
     }
 }

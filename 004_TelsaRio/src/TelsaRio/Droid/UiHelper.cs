@@ -393,9 +393,7 @@ namespace TelsaRio.Droid
             catch (Exception ex)
             {
 
-                // The resource id is concatenated as a number, so the toast shows the id followed
-                // by the url, not the localized text.
-                Toast.MakeText(Android.App.Application.Context, Resource.String.BrowserFailed + " " + url, ToastLength.Short).Show();
+                Toast.MakeText(Android.App.Application.Context, Android.App.Application.Context.GetString(Resource.String.BrowserFailed) + " " + url, ToastLength.Short).Show();
 
             }
 

@@ -1,0 +1,57 @@
+using System.Linq;
+using Android.Widget;
+using StandIn;
+using TelsaRio.Common.Common.Model;
+using TelsaRio.Common.Functionallity;
+using TelsaRio.Droid;
+using TelsaRio.Droid.Controllers.LeftMenu;
+using Xunit;
+using static TelsaRio.Tests.Finger;
+
+namespace TelsaRio.Tests
+{
+    [Collection("phone")]
+    public class LeftMenuTests
+    {
+        /// <summary>A new account's robot list with the left menu open.</summary>
+        private static void OpenLeftMenu()
+        {
+            Phone.Run(SharedDataManager.LogoutAsync).Wait();
+            Phone.Run(() => Cloud.NewAccount(NewEmail(), "secret123", false, "en", "en-GB", true)).Wait();
+            Phone.Launch();
+            Assert.True(Phone.WaitFor(() => Find<Android.Views.View>(Resource.Id.robotmenu) != null));
+            Tap(Resource.Id.robotmenu);
+        }
+
+        [Fact]
+        public void ContactNumberTapLeavesTheAppToDialIt()
+        {
+            OpenLeftMenu();
+            Tap(Resource.String.LeftMenu_online);
+            Tap(Resource.String.LeftMenu_Contactcenter);
+            Assert.True(Phone.WaitFor(() => Phone.Top is ContactcenterActivity));
+
+            var dialled = Phone.Run(() =>
+            {
+                var list = Phone.Top.FindViewById<LinearLayout>(Resource.Id.ccIncludeLayout);
+                Enumerable.Range(0, list.ChildCount).Select(list.GetChildAt).OfType<TextView>().First(t => t.Text == "+49 555 0104").PerformClick();
+                return Phone.OutsideIntents.Last().ToString();
+            });
+            Assert.Equal("android.intent.action.DIAL tel:+49 555 0104", dialled);
+        }
+
+        [Fact]
+        public void MaintenanceVideoOpensAndCloses()
+        {
+            OpenLeftMenu();
+            Tap(Resource.String.LeftMenu_LearnRobot);
+            Tap(Resource.String.LeftMenu_Maintenance);
+            Assert.True(Phone.WaitFor(() => Phone.Top is VideoviewerActivity));
+            var crashes = Phone.Crashes.Count;
+
+            Phone.Back();
+            Assert.True(Phone.WaitFor(() => Phone.Top is DashboardMainActivity && Phone.Activities.Count == 1));
+            Assert.Equal(crashes, Phone.Crashes.Count);
+        }
+    }
+}
