@@ -5,5 +5,5 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build TelsaRio.sln
-export STANDINS="--robot T1:Kitchen:owner@example.com --robot T2:Hall:new --robot T3:Attic:cloud@example.com --robot T4:Garage:owner@example.com --robot T5:Cellar:gone@example.com"
+export STANDINS="--robot T1:Kitchen:owner@example.com --robot T2:Hall:new --robot T3:Attic:cloud@example.com --robot T4:Garage:owner@example.com --robot T5:Cellar:gone@example.com --push-category 'offers:Offers:News and offers' --push-category 'robot:Robot:When the robot needs you'"
 unshare --net --mount stubs/loopback.sh dotnet test --no-build TelsaRio.sln

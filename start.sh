@@ -10,5 +10,5 @@ data=${1:-$(mktemp -d)}
 mkdir -p "$data/shared_prefs"
 [ -f "$data/shared_prefs/threedvision.json" ] ||
     echo '{"broadcastaddress":"127.0.0.1","robotapaddress":"127.0.0.1"}' > "$data/shared_prefs/threedvision.json"
-export STANDINS="--robot 1001:Kitchen:me@example.com --robot 2002:Hall:new"
+export STANDINS="--robot 1001:Kitchen:me@example.com --robot 2002:Hall:new --push-category 'offers:Offers:News and offers' --push-category 'robot:Robot:When the robot needs you'"
 unshare --net --mount stubs/loopback.sh dotnet run --no-build --project example -- "$data"

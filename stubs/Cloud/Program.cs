@@ -2,8 +2,10 @@
 // the websocket the app uses on 127.0.0.1:443, over in-memory accounts and the robots named on the
 // command line, whose stand-ins it starts in the same process (stubs/Robot):
 //   Cloud --cert CERT.pem --key KEY.pem [--robot ID:NAME:OWNER_EMAIL | --robot ID:NAME:new] ...
+//         [--push-category ID:NAME:DESCRIPTION] ...
 // A robot with an owner belongs to that account once NewAccount has made it.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -54,12 +56,18 @@ namespace StandIn.Cloud
             }));
             var app = builder.Build();
             app.UseWebSockets();
-            Map(app, accounts);
+            Map(app, accounts, args);
             Console.WriteLine("cloud stand-in listening on 127.0.0.1:443 with " + accounts.Robots.Count + " robot(s)");
             app.Run();
         }
 
-        private static void Map(WebApplication app, Accounts accounts)
+        /// <summary>The values of each "--name A:B:C" on the command line, split at the colons.</summary>
+        private static IList<string[]> Args(string[] args, string name)
+        {
+            return args.Select((a, i) => a == name ? args[i + 1].Split(':') : null).Where(v => v != null).ToList();
+        }
+
+        private static void Map(WebApplication app, Accounts accounts, string[] args)
         {
             app.MapGet("/admin", () => "cloud stand-in");
 
@@ -193,6 +201,8 @@ namespace StandIn.Cloud
                 }
                 await Json(context, new object[0]);
             });
+
+            Push.Map(app, accounts, Args(args, "--push-category"));
 
             app.Map("/api/v1/websocket/AppUser", async context =>
             {
