@@ -34,7 +34,8 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class IntentFilterAttribute : Attribute
     {
-        public IntentFilterAttribute(string[] actions) { }
+        public IntentFilterAttribute(string[] actions) { Actions = actions; }
+        public string[] Actions { get; }
         public string[] Categories { get; set; }
     }
 
@@ -449,9 +450,26 @@ namespace Android.App
             AddButton((int)DialogButtonType.Negative, "Cancel", null);
         }
 
-        /// <summary>The time on the dial, set as a finger would turn it.</summary>
-        public int Hour { get; set; }
-        public int Minute { get; set; }
+        /// <summary>The time on the dial.</summary>
+        public int Hour { get; private set; }
+        public int Minute { get; private set; }
+
+        public void UpdateTime(int hourOfDay, int minuteOfHour)
+        {
+            Hour = hourOfDay;
+            Minute = minuteOfHour;
+        }
+
+        /// <summary>A finger turns the dial to the time (24-hour) and presses OK.</summary>
+        public void Pick(int hourOfDay, int minute)
+        {
+            if (hourOfDay < 0 || hourOfDay > 23 || minute < 0 || minute > 59)
+            {
+                throw new ArgumentOutOfRangeException(nameof(hourOfDay), "the dial has no " + hourOfDay + ":" + minute.ToString("00"));
+            }
+            UpdateTime(hourOfDay, minute);
+            Press(Buttons.FindIndex(b => b.Which == (int)DialogButtonType.Positive));
+        }
 
         public class TimeSetEventArgs : EventArgs
         {
@@ -466,6 +484,8 @@ namespace Android.App
         public string Title { get; internal set; }
         public string Text { get; internal set; }
         public PendingIntent ContentIntent { get; internal set; }
+        public bool AutoCancel { get; internal set; }
+        internal int Id { get; set; }
     }
 
     public enum NotificationImportance { Default = 3, High = 4 }
@@ -483,9 +503,18 @@ namespace Android.App
     {
         public void CreateNotificationChannel(NotificationChannel channel) { }
 
+        /// <summary>As on a phone, a notification replaces the app's one of the same id; none shows while the user forbids them.</summary>
         public void Notify(int id, Notification notification)
         {
-            Phone.Notifications.Add(notification);
+            notification.Id = id;
+            Phone.Run(() =>
+            {
+                if (Phone.NotificationsEnabled)
+                {
+                    Phone.Notifications.RemoveAll(n => n.Id == id);
+                    Phone.Notifications.Add(notification);
+                }
+            });
         }
     }
 
@@ -499,6 +528,12 @@ namespace Android.App
         public static PendingIntent GetActivity(Android.Content.Context context, int requestCode, Intent intent, PendingIntentFlags flags)
         {
             return new PendingIntent { Intent = intent };
+        }
+
+        /// <summary>Starts the activity from outside the app's activities, as a tapped notification does.</summary>
+        public void Send()
+        {
+            Phone.Application.StartActivity(Intent);
         }
     }
 }

@@ -190,7 +190,7 @@ namespace Android.Support.V4.App
             public Builder SetContentTitle(string title) { notification.Title = title; return this; }
             public Builder SetContentText(string text) { notification.Text = text; return this; }
             public Builder SetContentIntent(PendingIntent intent) { notification.ContentIntent = intent; return this; }
-            public Builder SetAutoCancel(bool autoCancel) => this;
+            public Builder SetAutoCancel(bool autoCancel) { notification.AutoCancel = autoCancel; return this; }
             public Builder SetLargeIcon(Android.Graphics.Bitmap icon) => this;
             public Builder SetSmallIcon(int icon) => this;
             public Builder SetPriority(int pri) => this;
@@ -225,6 +225,8 @@ namespace Android.Support.V4.View
     /// <summary>Shows the current page's fragment; a swipe is a change of CurrentItem.</summary>
     public class ViewPager : ViewGroup
     {
+        public const int ScrollStateIdle = 0, ScrollStateDragging = 1, ScrollStateSettling = 2;
+
         private readonly List<IOnPageChangeListener> listeners = new List<IOnPageChangeListener>();
         private PagerAdapter adapter;
         private Android.Support.V4.App.Fragment page;
@@ -261,6 +263,23 @@ namespace Android.Support.V4.View
         }
 
         public void AddOnPageChangeListener(IOnPageChangeListener listener) => listeners.Add(listener);
+
+        /// <summary>
+        /// A finger swipes to the page: the listeners see the drag, the page selected and the
+        /// pager settle on it.
+        /// </summary>
+        public void Swipe(int item)
+        {
+            if (adapter == null || item < 0 || item >= adapter.Count)
+            {
+                throw new ArgumentOutOfRangeException(nameof(item), "the pager has no page " + item);
+            }
+            listeners.ToList().ForEach(l => l.OnPageScrollStateChanged(ScrollStateDragging));
+            listeners.ToList().ForEach(l => l.OnPageScrollStateChanged(ScrollStateSettling));
+            CurrentItem = item;
+            listeners.ToList().ForEach(l => l.OnPageScrolled(item, 0, 0));
+            listeners.ToList().ForEach(l => l.OnPageScrollStateChanged(ScrollStateIdle));
+        }
 
         private void ShowPage()
         {
@@ -395,15 +414,48 @@ namespace Android.Support.V7.Widget.Helper
     {
         public const int Up = 1, Down = 2, Left = 4, Right = 8, Start = 16, End = 32;
 
+        private static readonly Dictionary<RecyclerView, ItemTouchHelper> attached = new Dictionary<RecyclerView, ItemTouchHelper>();
         private readonly Callback callback;
-        private RecyclerView recyclerView;
 
         public ItemTouchHelper(Callback callback) { this.callback = callback; }
 
-        public void AttachToRecyclerView(RecyclerView recyclerView) { this.recyclerView = recyclerView; }
+        public void AttachToRecyclerView(RecyclerView recyclerView) { attached[recyclerView] = this; }
 
-        /// <summary>A drag does nothing until the finger moves, which MoveItem stands for.</summary>
+        /// <summary>A drag does nothing until the finger moves, which Drag stands for.</summary>
         public void StartDrag(RecyclerView.ViewHolder viewHolder) { }
+
+        /// <summary>
+        /// A finger holds row from and drags it to row to, where it lets go: if the callback's
+        /// movement flags let the row go that way, each row passed on the way is the target of the
+        /// callback's OnMove, and the drag stops where OnMove refuses.
+        /// </summary>
+        public static void Drag(RecyclerView recyclerView, int from, int to)
+        {
+            if (!attached.TryGetValue(recyclerView, out var helper))
+            {
+                throw new InvalidOperationException("nothing drags the rows of this list");
+            }
+            var holders = recyclerView.Holders;
+            if (from < 0 || from >= holders.Count || to < 0 || to >= holders.Count)
+            {
+                throw new ArgumentOutOfRangeException(nameof(to), "the list has " + holders.Count + " rows");
+            }
+            var dragFlags = helper.callback.GetMovementFlags(recyclerView, holders[from]) >> 16;
+            if ((dragFlags & (to < from ? Up : Down)) == 0)
+            {
+                return;
+            }
+            while (from != to)
+            {
+                var next = from + Math.Sign(to - from);
+                // An accepted move rebinds the rows, so the dragged one is then at next.
+                if (!helper.callback.OnMove(recyclerView, recyclerView.Holders[from], recyclerView.Holders[next]))
+                {
+                    return;
+                }
+                from = next;
+            }
+        }
 
         public abstract class Callback : Java.Lang.Object
         {

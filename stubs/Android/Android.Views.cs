@@ -89,6 +89,16 @@ namespace Android.Views
         protected virtual void OnDraw(Android.Graphics.Canvas canvas) { }
         public virtual bool OnTouchEvent(MotionEvent e) => false;
 
+        /// <summary>A touch on the view: its touch listener sees it first, OnTouchEvent unless the listener took it.</summary>
+        public virtual bool DispatchTouchEvent(MotionEvent e)
+        {
+            if (touchListener != null && Enabled && touchListener.OnTouch(this, e))
+            {
+                return true;
+            }
+            return OnTouchEvent(e);
+        }
+
         /// <summary>Reads the layout XML attributes that the stand-in keeps.</summary>
         internal virtual void ApplyXml(XElement element)
         {

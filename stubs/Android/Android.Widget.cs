@@ -214,6 +214,17 @@ namespace Android.Widget
             get => progress;
             set => progress = value;
         }
+
+        public int Max { get; set; } = 100;
+
+        internal override void ApplyXml(XElement element)
+        {
+            base.ApplyXml(element);
+            if (int.TryParse(XmlAttribute(element, "max"), out var max))
+            {
+                Max = max;
+            }
+        }
     }
 
     public class SeekBar : ProgressBar
@@ -229,9 +240,10 @@ namespace Android.Widget
             set => Move(value, false);
         }
 
-        /// <summary>Moves the thumb; fromUser tells a finger from the app's own setting.</summary>
+        /// <summary>Moves the thumb, within 0 to Max; fromUser tells a finger from the app's own setting.</summary>
         public void Move(int value, bool fromUser)
         {
+            value = Math.Max(0, Math.Min(Max, value));
             var changed = base.Progress != value;
             base.Progress = value;
             if (changed)

@@ -1,6 +1,8 @@
 // The phone's side of the Android stand-in: the UI thread, the app's resources and manifest, the
-// activity stack, and what the screen shows outside the app's views (dialogs, toasts, started
-// outside intents, notifications). The example and the tests drive the app through this class.
+// activity stack, what the screen shows outside the app's views (dialogs, toasts, started outside
+// intents, notifications) and what reaches the phone from outside (its Wi-Fi, the camera's code, a
+// push token or message, a tap on a notification). The example and the tests drive the app through
+// this class.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -84,6 +86,49 @@ namespace StandIn
                 Application.StartActivity(intent);
             });
             WaitIdle();
+        }
+
+        /// <summary>
+        /// Firebase gives the app a new push token: the app's instance id service (found by its
+        /// intent filter) hears of it in OnTokenRefresh, on the caller's thread as on Firebase's.
+        /// </summary>
+        public static void RefreshPushToken(string token)
+        {
+            PushToken = token;
+            ((Firebase.Iid.FirebaseInstanceIdService)Service("com.google.firebase.INSTANCE_ID_EVENT")).OnTokenRefresh();
+        }
+
+        /// <summary>
+        /// A push message arrives with these data keys: the app's messaging service (found by its
+        /// intent filter) gets it in OnMessageReceived, on the caller's thread as on Firebase's.
+        /// There is no sender here, so From is null.
+        /// </summary>
+        public static void ReceivePush(IDictionary<string, string> data)
+        {
+            ((Firebase.Messaging.FirebaseMessagingService)Service("com.google.firebase.MESSAGING_EVENT")).OnMessageReceived(new Firebase.Messaging.RemoteMessage(null, data));
+        }
+
+        /// <summary>The user taps the posted notification: it goes if it cancels itself, and its content intent starts.</summary>
+        public static void TapNotification(int index)
+        {
+            Run(() =>
+            {
+                var notification = Notifications[index];
+                if (notification.AutoCancel)
+                {
+                    Notifications.Remove(notification);
+                }
+                notification.ContentIntent?.Send();
+            });
+            WaitIdle();
+        }
+
+        /// <summary>A new instance of the app's [Service] whose intent filter names the action.</summary>
+        private static Service Service(string action)
+        {
+            var type = App.GetTypes().Single(t => t.GetCustomAttribute<ServiceAttribute>() != null
+                && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(action)));
+            return (Service)Activator.CreateInstance(type);
         }
 
         public static void Post(Action action)
