@@ -1,17 +1,24 @@
 // The phone: starts the app's launcher activity through the Android stand-in and turns typed lines
 // into touches. After each line it prints what the screen shows.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Android.App;
+using Android.Support.Design.Widget;
+using Android.Support.V4.View;
 using Android.Support.V7.Widget;
+using Android.Support.V7.Widget.Helper;
 using Android.Views;
 using Android.Widget;
 using StandIn;
 
 public static class Program
 {
-    private const string Help = "screen | click ID | type ID TEXT | check ID | item ID N | back | dialog N | quit";
+    private const string Help = "screen | click ID | type ID TEXT | check ID | item ID N | back | dialog N | quit\n"
+        + "wifi SSID|none | scan TEXT | token TEXT | push TITLE|BODY | notification N\n"
+        + "tab ID N | page ID N | seek ID N | time HH:MM | drag ID FROM TO | touch ID down|move|up X Y";
 
     public static void Main(string[] args)
     {
@@ -71,6 +78,52 @@ public static class Program
             case "dialog":
                 Phone.Run(() => ((AlertDialog)Phone.Dialogs.Last()).Press(int.Parse(words[1])));
                 return;
+            case "wifi":
+                Phone.WifiSsid = words[1] == "none" ? null : string.Join(" ", words.Skip(1));
+                return;
+            case "scan":
+                Phone.ScannedCode = string.Join(" ", words.Skip(1));
+                return;
+            case "token":
+                Phone.RefreshPushToken(string.Join(" ", words.Skip(1)));
+                return;
+            case "push":
+                var push = string.Join(" ", words.Skip(1)).Split('|', 2);
+                var data = new Dictionary<string, string> { ["title"] = push[0] };
+                if (push.Length > 1)
+                {
+                    data["body"] = push[1];
+                }
+                Phone.ReceivePush(data);
+                return;
+            case "notification":
+                Phone.TapNotification(int.Parse(words[1]));
+                return;
+            case "tab":
+                Phone.Run(() => (((TabLayout)Reachable(Find(words[1]))).GetTabAt(int.Parse(words[2]))
+                    ?? throw new ArgumentException("no tab " + words[2])).Select());
+                return;
+            case "page":
+                Phone.Run(() => ((ViewPager)Reachable(Find(words[1]))).Swipe(int.Parse(words[2])));
+                return;
+            case "seek":
+                Phone.Run(() => ((SeekBar)Reachable(Find(words[1]))).Move(int.Parse(words[2]), true));
+                return;
+            case "time":
+                var time = words[1].Split(':');
+                Phone.Run(() => (Phone.Dialogs.OfType<TimePickerDialog>().LastOrDefault()
+                    ?? throw new InvalidOperationException("no time picker is open")).Pick(int.Parse(time[0]), int.Parse(time[1])));
+                return;
+            case "drag":
+                var rows = words[2].Split(' ');
+                Phone.Run(() => ItemTouchHelper.Drag((RecyclerView)Reachable(Find(words[1])), int.Parse(rows[0]), int.Parse(rows[1])));
+                return;
+            case "touch":
+                var motion = words[2].Split(' ');
+                var touch = new MotionEvent(Enum.Parse<MotionEventActions>(motion[0], true),
+                    float.Parse(motion[1], CultureInfo.InvariantCulture), float.Parse(motion[2], CultureInfo.InvariantCulture));
+                Phone.Run(() => Reachable(FindNamed(words[1])).DispatchTouchEvent(touch));
+                return;
         }
         throw new ArgumentException("unknown command " + words[0]);
     }
@@ -87,6 +140,16 @@ public static class Program
             button.Toggle();
         }
         view.PerformClick();
+    }
+
+    /// <summary>The view if a finger can reach it: shown and enabled.</summary>
+    private static View Reachable(View view)
+    {
+        if (!view.IsShown || !view.Enabled)
+        {
+            throw new InvalidOperationException(Phone.IdName(view.Id) + " is not shown or not enabled");
+        }
+        return view;
     }
 
     private static void Item(View list, int position)
@@ -119,6 +182,18 @@ public static class Program
         return view ?? throw new ArgumentException("no view " + name + " on the screen");
     }
 
+    /// <summary>A view by its Resource.Id name, or one with no id by its parent's and its child number: PARENT/N.</summary>
+    private static View FindNamed(string name)
+    {
+        var slash = name.IndexOf('/');
+        if (slash < 0)
+        {
+            return Find(name);
+        }
+        var parent = Find(name.Substring(0, slash)) as ViewGroup;
+        return parent?.GetChildAt(int.Parse(name.Substring(slash + 1))) ?? throw new ArgumentException("no view " + name + " on the screen");
+    }
+
     private static string Screen()
     {
         var text = new System.Text.StringBuilder();
@@ -131,6 +206,10 @@ public static class Program
         foreach (var dialog in Phone.Dialogs.OfType<AlertDialog>())
         {
             text.AppendLine("-- dialog: " + dialog.Title + (string.IsNullOrEmpty(dialog.Message) ? "" : " / " + dialog.Message));
+            if (dialog is TimePickerDialog picker)
+            {
+                text.AppendLine("  time " + picker.Hour.ToString("00") + ":" + picker.Minute.ToString("00"));
+            }
             Describe(dialog.View, text, "  ");
             text.AppendLine("  buttons: " + string.Join("  ", dialog.Buttons.Select((b, i) => "[" + i + "] " + b.Text + (b.View.Enabled ? "" : " (disabled)"))));
         }
@@ -142,6 +221,11 @@ public static class Program
         {
             text.AppendLine("-- left the app: " + intent);
         }
+        for (int i = 0; i < Phone.Notifications.Count; i++)
+        {
+            text.AppendLine("-- notification [" + i + "]: " + Phone.Notifications[i].Title + (string.IsNullOrEmpty(Phone.Notifications[i].Text) ? "" : " / " + Phone.Notifications[i].Text));
+        }
+        text.AppendLine("-- wifi: " + (Phone.WifiSsid ?? "none"));
         Phone.Toasts.Clear();
         Phone.OutsideIntents.Clear();
         return text.ToString().TrimEnd();
@@ -160,6 +244,11 @@ public static class Program
         else if (view is TextView unnamed && unnamed.IsShown && unnamed.Text != "" && view.Parent != null)
         {
             text.AppendLine(indent + "(" + Phone.IdName(view.Parent.Id) + " item " + IndexIn(view.Parent, view) + ")  " + State(view));
+        }
+        else if (view.GetType().Assembly == Phone.App && view.Parent != null && Phone.IdName(view.Parent.Id) != null)
+        {
+            // The app's own views take touches: touch names them PARENT/N.
+            text.AppendLine(indent + Phone.IdName(view.Parent.Id) + "/" + IndexIn(view.Parent, view) + "  " + State(view));
         }
         if (view.Visibility != ViewStates.Visible)
         {
@@ -206,6 +295,10 @@ public static class Program
         if (view is ImageView image && image.ImageResource != 0)
         {
             state += " image=" + StandIn.AppResources.Name("Drawable", image.ImageResource);
+        }
+        if (view is ImageView bitmapView && bitmapView.ImageBitmap != null)
+        {
+            state += " bitmap=" + bitmapView.ImageBitmap.Width + "x" + bitmapView.ImageBitmap.Height;
         }
         if (view is CompoundButton button)
         {
