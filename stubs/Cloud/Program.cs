@@ -1,8 +1,10 @@
 // Stand-in of the maker's cloud (a server that commands other machines), serving the REST calls and
 // the websocket the app uses on 127.0.0.1:443, over in-memory accounts and the robots named on the
 // command line, whose stand-ins it starts in the same process (stubs/Robot):
-//   Cloud --cert CERT.pem --key KEY.pem [--robot ID:NAME:OWNER_EMAIL | --robot ID:NAME:new] ...
-// A robot with an owner belongs to that account once NewAccount has made it.
+//   Cloud --cert CERT.pem --key KEY.pem [--data DIR] [--robot ID:NAME:OWNER_EMAIL | --robot ID:NAME:new] ...
+// A robot with an owner belongs to that account once NewAccount has made it. With --data, the
+// accounts and the robots' owners, names and local passwords are kept in DIR/cloud.json across
+// restarts.
 using System;
 using System.IO;
 using System.Linq;
@@ -34,14 +36,18 @@ namespace StandIn.Cloud
             string Arg(string name) => args.SkipWhile(a => a != name).Skip(1).FirstOrDefault();
             var robots = args.Select((a, i) => a == "--robot" ? args[i + 1].Split(':') : null).Where(r => r != null)
                 .Select(r => new RobotState(r[0], r[1], r[2] == "new" ? null : r[2]));
-            var accounts = new Accounts(robots);
+            var accounts = new Accounts(robots, Arg("--data"));
             var setUpFor = CloudConnection.Hosts.Single(h => h.Description == CloudConnection.DefaultCloud).Code;
             foreach (var robot in accounts.Robots.Where(r => r.Registered))
             {
                 robot.CloudHost = setUpFor;
-                robot.LocalRobotPassword = RandomNumberGenerator.GetInt32(100000000).ToString("D8");
-                robot.LocalRobotPasswordTimestamp = DateTime.UtcNow;
+                if (robot.LocalRobotPassword == null)
+                {
+                    robot.LocalRobotPassword = RandomNumberGenerator.GetInt32(100000000).ToString("D8");
+                    robot.LocalRobotPasswordTimestamp = DateTime.UtcNow;
+                }
             }
+            accounts.Save();
             RobotNetwork.Start(accounts.Robots);
             var certificate = X509Certificate2.CreateFromPemFile(Arg("--cert"), Arg("--key"));
 
@@ -114,6 +120,7 @@ namespace StandIn.Cloud
                 }
                 account.AcceptPrivacy2 = B(body, "acceptDataPrivacyV2") ?? account.AcceptPrivacy2;
                 account.AcceptMail = B(body, "acceptMarketEmail") ?? account.AcceptMail;
+                accounts.Save();
                 await Json(context, Data(account));
             });
 
@@ -138,6 +145,7 @@ namespace StandIn.Cloud
                     return;
                 }
                 account.Password = S(body, "newPassword");
+                accounts.Save();
             });
 
             app.MapPost("/api/v1/accounts/ResetPassword", async context =>
