@@ -1,9 +1,10 @@
 #!/usr/bin/env bash
 # Builds everything, then runs the tests on loopback with the cloud and robot stand-ins
-# (stubs/loopback.sh). Robots T1 and T4 belong to owner@example.com, T3 to cloud@example.com and T5
-# to gone@example.com once those accounts are made; T2 is factory-new.
+# (stubs/loopback.sh). Robots T1 and T4 belong to owner@example.com, T3 to cloud@example.com, T5
+# to gone@example.com, T6 to settings@example.com and T7 to firmware@example.com once those accounts
+# are made; T2 is factory-new. T7 runs firmware 0.9.0, and the cloud offers 1.0.0, which the others run.
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build TelsaRio.sln
-export STANDINS="--robot T1:Kitchen:owner@example.com --robot T2:Hall:new --robot T3:Attic:cloud@example.com --robot T4:Garage:owner@example.com --robot T5:Cellar:gone@example.com"
+export STANDINS="--robot T1:Kitchen:owner@example.com --robot T2:Hall:new --robot T3:Attic:cloud@example.com --robot T4:Garage:owner@example.com --robot T5:Cellar:gone@example.com --robot T6:Study:settings@example.com --robot T7:Porch:firmware@example.com::0.9.0 --firmware 1.0.0 --firmware-note 'Docks faster'"
 unshare --net --mount stubs/loopback.sh dotnet test --no-build TelsaRio.sln

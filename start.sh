@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Builds everything and starts the app on the stand-in phone, on loopback with the cloud and robot
 # stand-ins (stubs/loopback.sh): robot Kitchen belongs to me@example.com once that account is made.
-# Type commands at its prompt.
+# With FIRMWARE=VERSION set, the cloud offers that firmware version. Type commands at its prompt.
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build TelsaRio.sln > /dev/null
@@ -10,5 +10,7 @@ data=${1:-$(mktemp -d)}
 mkdir -p "$data/shared_prefs"
 [ -f "$data/shared_prefs/threedvision.json" ] ||
     echo '{"broadcastaddress":"127.0.0.1","robotapaddress":"127.0.0.1"}' > "$data/shared_prefs/threedvision.json"
-export STANDINS="--robot 1001:Kitchen:me@example.com --robot 2002:Hall:new"
+export STANDINS="--robot 1001:Kitchen:me@example.com:InteractiveMap,CustomPlay,PowerLevels --robot 2002:Hall:new"
+[ -z "${FIRMWARE:-}" ] ||
+    STANDINS+=" --firmware $FIRMWARE --firmware-note 'Cleans closer to walls' --firmware-note 'Finds its charger faster'"
 unshare --net --mount stubs/loopback.sh dotnet run --no-build --project example -- "$data"

@@ -15,8 +15,9 @@ san=$(for h in $hosts; do printf 'DNS:%s,' "$h"; done)
 openssl req -x509 -newkey rsa:2048 -nodes -days 2 -subj "/CN=cloud stand-in" -addext "subjectAltName=${san%,}" \
     -keyout "$work/key.pem" -out "$work/cert.pem" 2> /dev/null
 export SSL_CERT_FILE="$work/cert.pem"
-# shellcheck disable=SC2086
-dotnet stubs/Cloud/bin/Debug/net10.0/Cloud.dll --cert "$work/cert.pem" --key "$work/key.pem" $STANDINS > "$work/standins.log" 2>&1 &
+# $STANDINS is split as the shell splits words, so a quoted argument in it stays one.
+eval "standin_args=($STANDINS)"
+dotnet stubs/Cloud/bin/Debug/net10.0/Cloud.dll --cert "$work/cert.pem" --key "$work/key.pem" "${standin_args[@]}" > "$work/standins.log" 2>&1 &
 standins=$!
 trap 'kill $standins 2> /dev/null; rm -rf "$work"' EXIT
 for _ in $(seq 100); do

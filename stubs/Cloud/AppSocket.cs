@@ -14,6 +14,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using StandIn.Robot;
 using TelsaRio.Common.Common;
+using TelsaRio.Common.Common.Model;
 
 namespace StandIn.Cloud
 {
@@ -108,6 +109,10 @@ namespace StandIn.Cloud
             if (request.Schedule != null)
             {
                 robot.SetSchedule(request.Schedule);
+            }
+            if (request.PowerMode != null)
+            {
+                robot.SetPowerLevel((PowerLevel)request.PowerMode.Value);
             }
         }
 

@@ -1,8 +1,11 @@
 // Stand-in of the maker's cloud (a server that commands other machines), serving the REST calls and
 // the websocket the app uses on 127.0.0.1:443, over in-memory accounts and the robots named on the
 // command line, whose stand-ins it starts in the same process (stubs/Robot):
-//   Cloud --cert CERT.pem --key KEY.pem [--robot ID:NAME:OWNER_EMAIL | --robot ID:NAME:new] ...
-// A robot with an owner belongs to that account once NewAccount has made it.
+//   Cloud --cert CERT.pem --key KEY.pem [--robot ID:NAME:OWNER_EMAIL[:CAPABILITIES[:FIRMWARE]] | --robot ID:NAME:new] ...
+//         [--firmware VERSION [--firmware-note TEXT] ...]
+// A robot with an owner belongs to that account once NewAccount has made it. CAPABILITIES names
+// members of RobotCapabilities, comma-separated; FIRMWARE is the version it runs. --firmware offers
+// that version, with its change notes, to every robot that runs an older one.
 using System;
 using System.IO;
 using System.Linq;
@@ -33,8 +36,10 @@ namespace StandIn.Cloud
         {
             string Arg(string name) => args.SkipWhile(a => a != name).Skip(1).FirstOrDefault();
             var robots = args.Select((a, i) => a == "--robot" ? args[i + 1].Split(':') : null).Where(r => r != null)
-                .Select(r => new RobotState(r[0], r[1], r[2] == "new" ? null : r[2]));
+                .Select(r => new RobotState(r[0], r[1], r[2] == "new" ? null : r[2], r.ElementAtOrDefault(3), r.ElementAtOrDefault(4)));
             var accounts = new Accounts(robots);
+            var notes = args.Select((a, i) => a == "--firmware-note" ? new ReleaseNote { Version = Arg("--firmware"), CategoryId = i, Description = args[i + 1] } : null).Where(n => n != null);
+            RobotSettingsRoutes.Offer = Arg("--firmware") == null ? null : new Firmware { Version = Arg("--firmware"), ReleaseNotes = notes.ToList() };
             var setUpFor = CloudConnection.Hosts.Single(h => h.Description == CloudConnection.DefaultCloud).Code;
             foreach (var robot in accounts.Robots.Where(r => r.Registered))
             {
@@ -160,18 +165,6 @@ namespace StandIn.Cloud
                 await Json(context, new CertificateData { RobotID = robot.Id, SHA1Thumbprint = robot.Thumbprint });
             });
 
-            app.MapPost("/api/v2/robots/IsFirmwareUpdateAvailable", async context =>
-            {
-                var body = await Body(context);
-                if (Owned(accounts, S(body, "Email"), S(body, "AccountPassword"), S(body, "RobotID")) == null)
-                {
-                    Fail(context, 401, "WrongEmailOrPassword");
-                    return;
-                }
-                // The stand-in's robots run the newest firmware there is.
-                await Json(context, new IsFirmwareUpdateAvailable2Response());
-            });
-
             app.MapPost("/api/v1/robots/CleanedAreas", async context =>
             {
                 var body = await Body(context);
@@ -204,10 +197,11 @@ namespace StandIn.Cloud
                 }
                 await new AppSocket(await context.WebSockets.AcceptWebSocketAsync(), robot).Run();
             });
+            RobotSettingsRoutes.Map(app, accounts);
         }
 
         /// <summary>The robot when the account signs in and owns it, else null.</summary>
-        private static RobotState Owned(Accounts accounts, string email, string password, string robotId)
+        public static RobotState Owned(Accounts accounts, string email, string password, string robotId)
         {
             var account = accounts.SignIn(email, password);
             return account == null ? null : accounts.RobotsOf(account).FirstOrDefault(r => r.Id == robotId);

@@ -76,6 +76,8 @@ namespace StandIn.Robot
                     foreach (var network in networks)
                     {
                         var state = network.robot.Registered ? OB.GAR.NORMAl : OB.GAR.SETUP;
+                        // While it updates its firmware it is busy.
+                        state = network.robot.Status == RobotStatus.FWUpgrade ? OB.GAR.BUSY : state;
                         var reply = OB.GetAdressResponse(network.robot.Id, network.robot.Name, state).GetBytesToSend(Version);
                         using (var sender = new UdpClient(new IPEndPoint(network.address, 0)))
                         {
@@ -288,7 +290,7 @@ namespace StandIn.Robot
                         await Send(OB.JsonMessage(new Header { minor = OBMinor.MESSAGE_LIST_EVENT }, new MessageList { Messages = new List<MessageList.Message>() }));
                         break;
                     case OBMinor.GET_CAPABILITIES_REQUEST:
-                        await Send(OB.JsonMessage(new Header { minor = OBMinor.GET_CAPABILITIES_RESPONSE }, new RobotCapabilitiesEx { Capabilities = new RobotCapabilities() }));
+                        await Send(OB.JsonMessage(new Header { minor = OBMinor.GET_CAPABILITIES_RESPONSE }, new RobotCapabilitiesEx { Capabilities = Robot.Capabilities }));
                         break;
                     case OBMinor.GET_POWER_MODE_REQUEST:
                         await Send(OB.HeaderOnlyMessage(new Header { minor = OBMinor.POWER_MODE_EVENT, user1 = (uint)Robot.PowerLevel }));
@@ -301,7 +303,7 @@ namespace StandIn.Robot
                         await Send(Answer(OBMinor.CLEANING_COMMAND_RESPONSE, Robot.Command(command)));
                         break;
                     case OBMinor.SET_ROBOT_SETTINGS_REQUEST:
-                        var settings = OB.RobotSettings(frame);
+                        var settings = OB.JsonMessage<SettingsMessage>(frame);
                         Robot.SetSettings(settings.EcoMode, settings.Mute, settings.Language);
                         await Send(Answer(OBMinor.SET_ROBOT_SETTINGS_RESPONSE, true));
                         break;
@@ -325,7 +327,7 @@ namespace StandIn.Robot
 
             private BratazoBinary Settings()
             {
-                return OB.JsonMessage(new Header { minor = OBMinor.ROBOT_SETTINGS_EVENT }, new RobotSettings { EcoMode = Robot.EcoMode, Mute = Robot.Mute, Language = Robot.Language });
+                return OB.JsonMessage(new Header { minor = OBMinor.ROBOT_SETTINGS_EVENT }, Robot.Settings());
             }
 
             /// <summary>The robot tells a signed-in app each change as it happens.</summary>

@@ -2,13 +2,14 @@
 // stand-in in the same process, as the real robot reports to the real cloud. Commands change its
 // status; every change is raised as the partial update the cloud pushes to the app.
 using System;
+using Bratazo.Common.Api;
 using BratazoCloud.Common.Models.Robot;
 using TelsaRio.Common.Common;
 using TelsaRio.Common.Common.Model;
 
 namespace StandIn.Robot
 {
-    public class RobotState
+    public partial class RobotState
     {
         private readonly object gate = new object();
 
@@ -30,7 +31,7 @@ namespace StandIn.Robot
         public bool EcoMode { get; private set; }
         public bool Mute { get; private set; }
         public string Language { get; private set; } = "ENG";
-        public string FirmwareVersion { get; } = "1.0.0";
+        public string FirmwareVersion { get; private set; } = "1.0.0";
         public RobotScheduleObject Schedule { get; private set; } = new RobotScheduleObject();
         public PowerLevel PowerLevel { get; private set; } = PowerLevel.Medium;
         /// <summary>The code of the cloud host it was set up for.</summary>
@@ -61,6 +62,7 @@ namespace StandIn.Robot
                     Language = Language,
                     Schedule = Schedule,
                     PowerMode = (int)PowerLevel,
+                    RobotCapabilities = new RobotCapabilitiesEx { Capabilities = Capabilities },
                     LocalRobotPassword = LocalRobotPassword,
                     LocalRobotPasswordTimestamp = LocalRobotPasswordTimestamp,
                 };
