@@ -207,6 +207,10 @@ public static class Program
         {
             state += " image=" + StandIn.AppResources.Name("Drawable", image.ImageResource);
         }
+        if (view is Android.Support.Design.Widget.CollapsingToolbarLayout toolbar)
+        {
+            state += " \"" + toolbar.Title + "\"";
+        }
         if (view is CompoundButton button)
         {
             state += button.Checked ? " checked" : " unchecked";

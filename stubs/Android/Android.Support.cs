@@ -429,7 +429,10 @@ namespace Android.Support.Design.Widget
         public CollapsingToolbarLayout(Context context) : base(context) { }
         public CollapsingToolbarLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public void SetTitle(string title) { }
+        /// <summary>The title the app gives it, which the screen shows.</summary>
+        public string Title { get; private set; }
+
+        public void SetTitle(string title) { Title = title; }
         public void SetExpandedTitleTextAppearance(int resId) { }
     }
 
