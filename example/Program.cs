@@ -315,6 +315,10 @@ public static class Program
         {
             state += " bitmap=" + bitmapView.ImageBitmap.Width + "x" + bitmapView.ImageBitmap.Height;
         }
+        if (view is Android.Support.Design.Widget.CollapsingToolbarLayout toolbar)
+        {
+            state += " \"" + toolbar.Title + "\"";
+        }
         if (view is CompoundButton button)
         {
             state += button.Checked ? " checked" : " unchecked";
