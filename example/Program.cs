@@ -165,12 +165,12 @@ public static class Program
         {
             return;
         }
-        if (view is AdapterView list && !(view is ExpandableListView))
+        if (view is AdapterView list)
         {
             var items = list.ItemViews();
             for (int i = 0; i < items.Count; i++)
             {
-                text.AppendLine(indent + "  [" + i + "] " + Texts(items[i]));
+                text.AppendLine(indent + "  [" + i + "] " + Texts(items[i]).Replace("\n", "\\n"));
             }
             return;
         }
@@ -225,6 +225,10 @@ public static class Program
         if (view is TextView textView)
         {
             return textView.Text;
+        }
+        if (view is ImageView image && image.ImageBitmap != null)
+        {
+            return "bitmap " + image.ImageBitmap.Width + "x" + image.ImageBitmap.Height;
         }
         if (view is ViewGroup group)
         {

@@ -248,6 +248,7 @@ namespace Android.Views
                 ? (View)ctor.Invoke(new object[] { context, new AttributeSet(element) })
                 : (View)Activator.CreateInstance(type, context);
             view.ApplyXml(element);
+            view.LayoutParameters = new ViewGroup.LayoutParams(Size(element, "layout_width"), Size(element, "layout_height"));
             if (view is ViewGroup group)
             {
                 foreach (var child in element.Elements())
@@ -256,6 +257,17 @@ namespace Android.Views
                 }
             }
             return view;
+        }
+
+        /// <summary>A layout_width or layout_height: match_parent, wrap_content (also when left out) or a number of dp.</summary>
+        private static int Size(XElement element, string name)
+        {
+            var value = View.XmlAttribute(element, name);
+            if (value == "match_parent" || value == "fill_parent")
+            {
+                return ViewGroup.LayoutParams.MatchParent;
+            }
+            return int.TryParse(new string((value ?? "").TakeWhile(char.IsDigit).ToArray()), out var size) ? size : ViewGroup.LayoutParams.WrapContent;
         }
 
         private static Type ViewType(string name)

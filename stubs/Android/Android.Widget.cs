@@ -376,7 +376,7 @@ namespace Android.Widget
             return Enumerable.Range(0, Count).Select(i => RawAdapter.GetView(i, null, this)).ToList();
         }
 
-        public bool PerformItemClick(View view, int position, long id)
+        public virtual bool PerformItemClick(View view, int position, long id)
         {
             if (ItemClick == null)
             {
@@ -444,8 +444,14 @@ namespace Android.Widget
         public abstract bool IsChildSelectable(int groupPosition, int childPosition);
     }
 
+    /// <summary>
+    /// Shows its adapter's groups and the children of the expanded groups as one flat list (its
+    /// Adapter, as Android's connector gives it); a tap on a group expands or collapses it.
+    /// </summary>
     public class ExpandableListView : ListView
     {
+        private readonly HashSet<int> expanded = new HashSet<int>();
+
         public ExpandableListView(Context context) : base(context) { }
         public ExpandableListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
@@ -455,10 +461,75 @@ namespace Android.Widget
 
         public IExpandableListAdapter ExpandableListAdapter { get; private set; }
 
-        public void SetAdapter(IExpandableListAdapter adapter) => ExpandableListAdapter = adapter;
+        public void SetAdapter(IExpandableListAdapter adapter)
+        {
+            ExpandableListAdapter = adapter;
+            expanded.Clear();
+            Adapter = adapter == null ? null : new Connector(this);
+        }
 
-        /// <summary>Nothing expands a group here (no job needs it), so there is none to collapse.</summary>
-        public bool CollapseGroup(int groupPosition) => false;
+        /// <summary>As on Android, the listener hears of it even when the group was not expanded.</summary>
+        public bool CollapseGroup(int groupPosition)
+        {
+            var collapsed = expanded.Remove(groupPosition);
+            GroupCollapse?.Invoke(this, new GroupCollapseEventArgs(groupPosition));
+            return collapsed;
+        }
+
+        /// <summary>A tap on a row: a group expands or collapses, a child raises ChildClick.</summary>
+        public override bool PerformItemClick(View view, int position, long id)
+        {
+            var (group, child) = Flat(position);
+            if (child < 0)
+            {
+                if (expanded.Remove(group))
+                {
+                    GroupCollapse?.Invoke(this, new GroupCollapseEventArgs(group));
+                }
+                else
+                {
+                    expanded.Add(group);
+                    GroupExpand?.Invoke(this, new GroupExpandEventArgs(group));
+                }
+                return true;
+            }
+            ChildClick?.Invoke(this, new ChildClickEventArgs(this, view, group, child, id));
+            return ChildClick != null;
+        }
+
+        /// <summary>The group and child (-1 for the group's own row) shown at a row of the list.</summary>
+        private (int Group, int Child) Flat(int position)
+        {
+            for (int group = 0; group < ExpandableListAdapter.GroupCount; group++, position--)
+            {
+                var children = expanded.Contains(group) ? ExpandableListAdapter.GetChildrenCount(group) : 0;
+                if (position <= children)
+                {
+                    return (group, position - 1);
+                }
+                position -= children;
+            }
+            throw new ArgumentOutOfRangeException(nameof(position));
+        }
+
+        private sealed class Connector : Java.Lang.Object, IListAdapter
+        {
+            private readonly ExpandableListView list;
+
+            public Connector(ExpandableListView list) { this.list = list; }
+
+            private IExpandableListAdapter Groups => list.ExpandableListAdapter;
+
+            public int Count => Enumerable.Range(0, Groups.GroupCount).Sum(g => 1 + (list.expanded.Contains(g) ? Groups.GetChildrenCount(g) : 0));
+
+            public View GetView(int position, View convertView, ViewGroup parent)
+            {
+                var (group, child) = list.Flat(position);
+                return child < 0
+                    ? Groups.GetGroupView(group, list.expanded.Contains(group), convertView, parent)
+                    : Groups.GetChildView(group, child, child == Groups.GetChildrenCount(group) - 1, convertView, parent);
+            }
+        }
 
         public class GroupExpandEventArgs : EventArgs
         {
