@@ -17,7 +17,7 @@ using TelsaRio.Common.Common;
 
 namespace StandIn.Cloud
 {
-    public class AppSocket
+    public partial class AppSocket
     {
         private readonly WebSocket socket;
         private readonly RobotState robot;
@@ -32,6 +32,7 @@ namespace StandIn.Cloud
         public async Task Run()
         {
             robot.Changed += OnRobotChanged;
+            robot.CleaningChanged += OnCleaningChanged;
             try
             {
                 var buffer = new byte[4096];
@@ -58,11 +59,16 @@ namespace StandIn.Cloud
             finally
             {
                 robot.Changed -= OnRobotChanged;
+                robot.CleaningChanged -= OnCleaningChanged;
             }
         }
 
         private async Task Handle(Message message)
         {
+            if (message.Type == MessageType.Event && message.Command == "Maps_StopSubscription")
+            {
+                subscribed = false;
+            }
             if (message.Type != MessageType.Request)
             {
                 return;
@@ -75,7 +81,7 @@ namespace StandIn.Cloud
                     body = robot.Snapshot();
                     break;
                 case "Maps_StartSubscription":
-                    body = new MapStartSubscriptionReturnModel { MaxActivityCount = 0, Sessions = new List<CleaningSession>(), Timestamp = DateTime.UtcNow };
+                    body = StartSubscription(Body<MapStartSubscriptionRequestModel>(message));
                     break;
                 case "ServerID":
                     body = "stand-in";

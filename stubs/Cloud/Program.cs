@@ -43,6 +43,7 @@ namespace StandIn.Cloud
                 robot.LocalRobotPasswordTimestamp = DateTime.UtcNow;
             }
             RobotNetwork.Start(accounts.Robots);
+            Cleaning.Start(accounts.Robots);
             var certificate = X509Certificate2.CreateFromPemFile(Arg("--cert"), Arg("--key"));
 
             var builder = WebApplication.CreateBuilder();
@@ -172,17 +173,6 @@ namespace StandIn.Cloud
                 await Json(context, new IsFirmwareUpdateAvailable2Response());
             });
 
-            app.MapPost("/api/v1/robots/CleanedAreas", async context =>
-            {
-                var body = await Body(context);
-                if (Owned(accounts, S(body, "Email"), S(body, "AccountPassword"), S(body, "RobotID")) == null)
-                {
-                    Fail(context, 401, "WrongEmailOrPassword");
-                    return;
-                }
-                await Json(context, new CleanedAreaResponse { Items = new System.Collections.Generic.List<CleanedAreaResponse.Item>() });
-            });
-
             app.MapGet("/api/v1/robots/{id}/interactivemaps", async (HttpContext context, string id) =>
             {
                 var credentials = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(context.Request.Headers.Authorization.ToString().Substring(6))).Split(':', 2);
@@ -193,6 +183,8 @@ namespace StandIn.Cloud
                 }
                 await Json(context, new object[0]);
             });
+
+            Sessions.Map(app, accounts);
 
             app.Map("/api/v1/websocket/AppUser", async context =>
             {
@@ -207,7 +199,7 @@ namespace StandIn.Cloud
         }
 
         /// <summary>The robot when the account signs in and owns it, else null.</summary>
-        private static RobotState Owned(Accounts accounts, string email, string password, string robotId)
+        public static RobotState Owned(Accounts accounts, string email, string password, string robotId)
         {
             var account = accounts.SignIn(email, password);
             return account == null ? null : accounts.RobotsOf(account).FirstOrDefault(r => r.Id == robotId);

@@ -8,7 +8,7 @@ using TelsaRio.Common.Common.Model;
 
 namespace StandIn.Robot
 {
-    public class RobotState
+    public partial class RobotState
     {
         private readonly object gate = new object();
 
