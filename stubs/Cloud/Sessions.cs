@@ -138,7 +138,7 @@ namespace StandIn.Cloud
         private static byte[] Png(HashSet<(int X, int Y)> covered, int width, bool white)
         {
             var height = (int)Math.Round(width * MapDepth / MapWidth);
-            var bgra = new byte[width * height * 4];
+            var pixels = new byte[width * height * 4];
             for (var py = 0; py < height; py++)
             {
                 for (var px = 0; px < width; px++)
@@ -148,15 +148,16 @@ namespace StandIn.Cloud
                     var i = (py * width + px) * 4;
                     if (covered.Contains((x, y)))
                     {
-                        (bgra[i], bgra[i + 1], bgra[i + 2], bgra[i + 3]) = ((byte)0xE0, (byte)0xA3, (byte)0x4F, (byte)0xFF);
+                        // FromBgra32Pixels writes the bytes in the order given, as red, green, blue, alpha.
+                        (pixels[i], pixels[i + 1], pixels[i + 2], pixels[i + 3]) = ((byte)0x4F, (byte)0xA3, (byte)0xE0, (byte)0xFF);
                     }
                     else if (white)
                     {
-                        (bgra[i], bgra[i + 1], bgra[i + 2], bgra[i + 3]) = ((byte)0xFF, (byte)0xFF, (byte)0xFF, (byte)0xFF);
+                        (pixels[i], pixels[i + 1], pixels[i + 2], pixels[i + 3]) = ((byte)0xFF, (byte)0xFF, (byte)0xFF, (byte)0xFF);
                     }
                 }
             }
-            return PngBuilder.FromBgra32Pixels(bgra, width, height, true).Save();
+            return PngBuilder.FromBgra32Pixels(pixels, width, height, true).Save();
         }
     }
 

@@ -1,0 +1,65 @@
+using System.Linq;
+using Android.Views;
+using Android.Widget;
+using StandIn;
+using TelsaRio.Common.CleanedAreas;
+using TelsaRio.Common.Common.Model;
+using TelsaRio.Common.Functionallity;
+using TelsaRio.Droid;
+using Xunit;
+using static TelsaRio.Tests.Finger;
+
+namespace TelsaRio.Tests
+{
+    [Collection("phone")]
+    public class SessionsTests
+    {
+        private static string Shown(int id) => Find<TextView>(id)?.Text;
+
+        /// <summary>
+        /// Robot Study (T12) belongs to history@example.com in the test script and cleans only
+        /// here. Before its first clean the history taps are ignored; a clean shows live on the
+        /// dashboard with its map, and once it ended it is the last cleaning, counts in the
+        /// month's total and is in the history with its date, area and map.
+        /// </summary>
+        [Fact]
+        public void EndedCleanIsLastCleaningMonthTotalAndHistory()
+        {
+            Phone.Run(SharedDataManager.LogoutAsync).Wait();
+            Phone.Run(() => Cloud.NewAccount("history@example.com", "secret123", false, "en", "en-GB", true)).Wait();
+            Phone.Launch();
+            Assert.True(Phone.WaitFor(() => Find<LinearLayout>(Resource.Id.robotsLayout)?.IsShown == true && Find<LinearLayout>(Resource.Id.robotsLayout).ChildCount == 1));
+            Phone.Run(() => Find<LinearLayout>(Resource.Id.robotsLayout).GetChildAt(0).PerformClick());
+            Assert.True(Phone.WaitFor(() => RobotManager.Instance.Scope.Data.WifiConnected && Find<View>(Resource.Id.fabPlay)?.IsShown == true));
+
+            Tap(Resource.Id.ic_mapsactivity);
+            Tap(Resource.Id.showMonthTootalCleaning);
+            Phone.WaitIdle();
+            Assert.IsType<DashboardMainActivity>(Phone.Top);
+
+            Tap(Resource.Id.fabPlay);
+            Assert.True(Phone.WaitFor(() => Shown(Resource.Id.textCleaningArea).StartsWith("Cleaning started ")
+                && !Shown(Resource.Id.textCleaningArea).Contains(" 0.0 ") && Find<ImageView>(Resource.Id.image_map).ImageBitmap?.Width > 0));
+            Tap(Resource.Id.fabHome);
+            Assert.True(Phone.WaitFor(() => Shown(Resource.Id.textCleaningArea).StartsWith("Last cleaning today, ") && CleanedAreasHandler.Instance.CleanedAreas.Count == 1));
+            var area = Phone.Run(() => CleanedAreasHandler.Instance.CleanedAreas[0].LocalizedAreaAndUnitText());
+            Assert.True(Phone.Run(() => CleanedAreasHandler.Instance.CleanedAreas[0].CleanedArea) > 0);
+            Assert.EndsWith(area, Shown(Resource.Id.textCleaningArea));
+            Assert.True(Phone.WaitFor(() => Shown(Resource.Id.textTotalCleaningArea).Contains(": " + area + " ")));
+
+            Tap(Resource.Id.ic_mapsactivity);
+            Assert.True(Phone.WaitFor(() => Phone.Top is HistorySelectionActivity));
+            Assert.Equal(area, Shown(Resource.Id.textSubHeader));
+            Tap(Resource.Id.linearlayout);
+            Assert.True(Phone.WaitFor(() => Phone.Top is HistoryActivity));
+            var list = Find<ExpandableListView>(Resource.Id.main_container);
+            var when = Phone.Run(() => CleanedAreasHandler.Instance.CleanedAreas[0].LocalizedDateAndTimeText());
+            Phone.Run(() => Assert.Equal(new[] { when, area }, new[] { Resource.Id.datetimeview, Resource.Id.areaview3 }.Select(id => list.ItemViews().Single().FindViewById<TextView>(id).Text)));
+
+            Phone.Run(() => list.PerformItemClick(list.ItemViews()[0], 0, 0));
+            Assert.True(Phone.WaitFor(() => list.Count == 2 && list.ItemViews()[1].FindViewById<ImageView>(Resource.Id.imageMap).ImageBitmap?.Width > 0));
+            Phone.Run(() => list.PerformItemClick(list.ItemViews()[0], 0, 0));
+            Assert.Equal(1, Phone.Run(() => list.Count));
+        }
+    }
+}
