@@ -56,6 +56,7 @@ namespace StandIn.Cloud
             }
             accounts.Save();
             RobotNetwork.Start(accounts.Robots);
+            Cleaning.Start(accounts.Robots);
             var certificate = X509Certificate2.CreateFromPemFile(Arg("--cert"), Arg("--key"));
 
             var builder = WebApplication.CreateBuilder();
@@ -181,17 +182,6 @@ namespace StandIn.Cloud
                 await Json(context, new CertificateData { RobotID = robot.Id, SHA1Thumbprint = robot.Thumbprint });
             });
 
-            app.MapPost("/api/v1/robots/CleanedAreas", async context =>
-            {
-                var body = await Body(context);
-                if (Owned(accounts, S(body, "Email"), S(body, "AccountPassword"), S(body, "RobotID")) == null)
-                {
-                    Fail(context, 401, "WrongEmailOrPassword");
-                    return;
-                }
-                await Json(context, new CleanedAreaResponse { Items = new System.Collections.Generic.List<CleanedAreaResponse.Item>() });
-            });
-
             app.MapGet("/api/v1/robots/{id}/interactivemaps", async (HttpContext context, string id) =>
             {
                 var credentials = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(context.Request.Headers.Authorization.ToString().Substring(6))).Split(':', 2);
@@ -204,6 +194,7 @@ namespace StandIn.Cloud
             });
 
             Push.Map(app, accounts, Args(args, "--push-category"));
+            Sessions.Map(app, accounts);
 
             app.Map("/api/v1/websocket/AppUser", async context =>
             {
