@@ -9,6 +9,8 @@ cd "$(dirname "$0")/.."
 work=$(mktemp -d)
 ip link set lo up
 hosts=$(sed -n 's/^ *("\([^"]*\)", "[^"]*", 0x[0-9A-Fa-f]*),*$/\1/p' 003_TelsaRioCommon/src/Services/CloudConnection.cs)
+# The app's network test (TaiwanTest) also asks the web's front page.
+hosts="$hosts www.google.com"
 { echo "127.0.0.1 localhost"; for h in $hosts; do echo "127.0.0.1 $h"; done; } > "$work/hosts"
 mount --bind "$work/hosts" /etc/hosts
 san=$(for h in $hosts; do printf 'DNS:%s,' "$h"; done)

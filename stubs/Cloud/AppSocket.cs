@@ -71,7 +71,7 @@ namespace StandIn.Cloud
             switch (message.Command)
             {
                 case "AppUpdate":
-                    Apply(Body<AppUpdateRequest>(message) ?? new AppUpdateRequest());
+                    Apply(robot, Body<AppUpdateRequest>(message) ?? new AppUpdateRequest());
                     body = robot.Snapshot();
                     break;
                 case "Maps_StartSubscription":
@@ -91,7 +91,7 @@ namespace StandIn.Cloud
         }
 
         /// <summary>The commands of an AppUpdate, each applied to the robot.</summary>
-        private void Apply(AppUpdateRequest request)
+        public static void Apply(RobotState robot, AppUpdateRequest request)
         {
             if (request.CleaningCommand != null)
             {

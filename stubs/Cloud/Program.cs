@@ -1,8 +1,9 @@
 // Stand-in of the maker's cloud (a server that commands other machines), serving the REST calls and
 // the websocket the app uses on 127.0.0.1:443, over in-memory accounts and the robots named on the
 // command line, whose stand-ins it starts in the same process (stubs/Robot):
-//   Cloud --cert CERT.pem --key KEY.pem [--robot ID:NAME:OWNER_EMAIL | --robot ID:NAME:new] ...
-// A robot with an owner belongs to that account once NewAccount has made it.
+//   Cloud --cert CERT.pem --key KEY.pem [--robot ID:NAME:OWNER_EMAIL | --robot ID:NAME:new] ... [--developer EMAIL] ...
+// A robot with an owner belongs to that account once NewAccount has made it; a developer's account
+// is told so by IsDeveloper.
 using System;
 using System.IO;
 using System.Linq;
@@ -35,6 +36,7 @@ namespace StandIn.Cloud
             var robots = args.Select((a, i) => a == "--robot" ? args[i + 1].Split(':') : null).Where(r => r != null)
                 .Select(r => new RobotState(r[0], r[1], r[2] == "new" ? null : r[2]));
             var accounts = new Accounts(robots);
+            Developers.Emails.UnionWith(args.Select((a, i) => a == "--developer" ? args[i + 1] : null).Where(d => d != null));
             var setUpFor = CloudConnection.Hosts.Single(h => h.Description == CloudConnection.DefaultCloud).Code;
             foreach (var robot in accounts.Robots.Where(r => r.Registered))
             {
@@ -62,6 +64,7 @@ namespace StandIn.Cloud
         private static void Map(WebApplication app, Accounts accounts)
         {
             app.MapGet("/admin", () => "cloud stand-in");
+            Developers.Map(app, accounts);
 
             app.MapPost("/api/v2/accounts/NewAccount", async context =>
             {
@@ -125,7 +128,7 @@ namespace StandIn.Cloud
                     Fail(context, 401, "WrongEmailOrPassword");
                     return;
                 }
-                await Json(context, false);
+                await Json(context, Developers.Emails.Contains(S(body, "email")));
             });
 
             app.MapPost("/api/v1/accounts/ChangePassword", async context =>
@@ -207,7 +210,7 @@ namespace StandIn.Cloud
         }
 
         /// <summary>The robot when the account signs in and owns it, else null.</summary>
-        private static RobotState Owned(Accounts accounts, string email, string password, string robotId)
+        public static RobotState Owned(Accounts accounts, string email, string password, string robotId)
         {
             var account = accounts.SignIn(email, password);
             return account == null ? null : accounts.RobotsOf(account).FirstOrDefault(r => r.Id == robotId);
