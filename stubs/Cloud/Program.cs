@@ -4,11 +4,12 @@
 //   Cloud --cert CERT.pem --key KEY.pem [--data DIR]
 //         [--robot ID:NAME:OWNER_EMAIL[:CAPABILITIES[:FIRMWARE]] | --robot ID:NAME:new] ...
 //         [--firmware VERSION [--firmware-note TEXT] ...] [--push-category ID:NAME:DESCRIPTION] ...
+//         [--developer EMAIL] ...
 // A robot with an owner belongs to that account once NewAccount has made it. CAPABILITIES names
 // members of RobotCapabilities, comma-separated; FIRMWARE is the version it runs. --firmware offers
 // that version, with its change notes, to every robot that runs an older one. With --data, the
 // accounts and the robots' owners, names and local passwords are kept in DIR/cloud.json across
-// restarts.
+// restarts. A developer's account is told so by IsDeveloper.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,6 +45,7 @@ namespace StandIn.Cloud
             var accounts = new Accounts(robots, Arg("--data"));
             var notes = args.Select((a, i) => a == "--firmware-note" ? new ReleaseNote { Version = Arg("--firmware"), CategoryId = i, Description = args[i + 1] } : null).Where(n => n != null);
             RobotSettingsRoutes.Offer = Arg("--firmware") == null ? null : new Firmware { Version = Arg("--firmware"), ReleaseNotes = notes.ToList() };
+            Developers.Emails.UnionWith(args.Select((a, i) => a == "--developer" ? args[i + 1] : null).Where(d => d != null));
             var setUpFor = CloudConnection.Hosts.Single(h => h.Description == CloudConnection.DefaultCloud).Code;
             foreach (var robot in accounts.Robots.Where(r => r.Registered))
             {
@@ -82,6 +84,7 @@ namespace StandIn.Cloud
         private static void Map(WebApplication app, Accounts accounts, string[] args)
         {
             app.MapGet("/admin", () => "cloud stand-in");
+            Developers.Map(app, accounts);
 
             app.MapPost("/api/v2/accounts/NewAccount", async context =>
             {
@@ -146,7 +149,7 @@ namespace StandIn.Cloud
                     Fail(context, 401, "WrongEmailOrPassword");
                     return;
                 }
-                await Json(context, false);
+                await Json(context, Developers.Emails.Contains(S(body, "email")));
             });
 
             app.MapPost("/api/v1/accounts/ChangePassword", async context =>
