@@ -734,6 +734,10 @@ namespace TelsaRio.Droid {
 			
 			public const int NoMaps_Title = 2131558722;
 			
+			public const int NoNetworks_Body = 2131559911;
+			
+			public const int NoNetworks_Title = 2131559912;
+			
 			public const int NoRecordedActivities = 2131558723;
 			
 			public const int NoRobotConnected = 2131558724;
