@@ -66,6 +66,15 @@ namespace StandIn.Cloud
             }
         }
 
+        /// <summary>Makes the robot the account's, as onboarding registers it.</summary>
+        public void Register(RobotState robot, Account account)
+        {
+            lock (Robots)
+            {
+                robot.OwnerEmail = account.Email;
+            }
+        }
+
         public RobotState Robot(string id)
         {
             lock (Robots)

@@ -1,8 +1,9 @@
 // Stand-in of the maker's cloud (a server that commands other machines), serving the REST calls and
 // the websocket the app uses on 127.0.0.1:443, over in-memory accounts and the robots named on the
 // command line, whose stand-ins it starts in the same process (stubs/Robot):
-//   Cloud --cert CERT.pem --key KEY.pem [--robot ID:NAME:OWNER_EMAIL | --robot ID:NAME:new] ...
-// A robot with an owner belongs to that account once NewAccount has made it.
+//   Cloud --cert CERT.pem --key KEY.pem [--robot ID:NAME:OWNER_EMAIL | --robot ID:NAME:new] ... [--wifi SSID] ...
+// A robot with an owner belongs to that account once NewAccount has made it; a factory-new one
+// belongs to the account that onboards it. --wifi names a Wi-Fi network around the robots.
 using System;
 using System.IO;
 using System.Linq;
@@ -42,6 +43,7 @@ namespace StandIn.Cloud
                 robot.LocalRobotPassword = RandomNumberGenerator.GetInt32(100000000).ToString("D8");
                 robot.LocalRobotPasswordTimestamp = DateTime.UtcNow;
             }
+            RobotNetwork.Networks = args.Select((a, i) => a == "--wifi" ? args[i + 1] : null).Where(n => n != null).ToList();
             RobotNetwork.Start(accounts.Robots);
             var certificate = X509Certificate2.CreateFromPemFile(Arg("--cert"), Arg("--key"));
 
@@ -204,6 +206,8 @@ namespace StandIn.Cloud
                 }
                 await new AppSocket(await context.WebSockets.AcceptWebSocketAsync(), robot).Run();
             });
+
+            Onboarding.Map(app, accounts);
         }
 
         /// <summary>The robot when the account signs in and owns it, else null.</summary>

@@ -22,7 +22,7 @@ using TelsaRio.Common.Services;
 
 namespace StandIn.Robot
 {
-    public class RobotNetwork
+    public partial class RobotNetwork
     {
         private const uint Version = OB.ProtocolVersion_2019041001;
         private readonly RobotState robot;
@@ -75,7 +75,7 @@ namespace StandIn.Robot
                     OB.GetAdressRequest(request, out uint replyPort);
                     foreach (var network in networks)
                     {
-                        var state = network.robot.Registered ? OB.GAR.NORMAl : OB.GAR.SETUP;
+                        var state = network.robot.SetupState;
                         var reply = OB.GetAdressResponse(network.robot.Id, network.robot.Name, state).GetBytesToSend(Version);
                         using (var sender = new UdpClient(new IPEndPoint(network.address, 0)))
                         {
@@ -151,7 +151,7 @@ namespace StandIn.Robot
         }
 
         /// <summary>One app connected over TLS.</summary>
-        private class Session
+        private partial class Session
         {
             private readonly RobotNetwork network;
             private readonly TcpClient client;
@@ -258,6 +258,10 @@ namespace StandIn.Robot
                     case OBMinor.PING:
                         await Send(OB.Pong());
                         return;
+                }
+                if (await HandleSetup(frame))
+                {
+                    return;
                 }
                 if (!signedIn)
                 {

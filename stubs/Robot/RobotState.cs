@@ -8,7 +8,7 @@ using TelsaRio.Common.Common.Model;
 
 namespace StandIn.Robot
 {
-    public class RobotState
+    public partial class RobotState
     {
         private readonly object gate = new object();
 
@@ -22,7 +22,7 @@ namespace StandIn.Robot
         public string Id { get; }
         public string Name { get; private set; }
         /// <summary>The email of the account it belongs to once registered; null while factory-new.</summary>
-        public string OwnerEmail { get; }
+        public string OwnerEmail { get; set; }
         /// <summary>Whether it belongs to an account, which may not exist yet.</summary>
         public bool Registered => OwnerEmail != null;
         public RobotStatus Status { get; private set; } = RobotStatus.Charging;
