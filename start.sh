@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds everything and starts the app on the stand-in phone, on loopback with the cloud and robot
-# stand-ins (stubs/loopback.sh): robot Kitchen belongs to me@example.com once that account is made.
+# stand-ins (stubs/loopback.sh): robot Kitchen belongs to me@example.com once that account is made;
+# Hall is factory-new, with the home Wi-Fi HomeWiFi around it.
 # Type commands at its prompt.
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -10,5 +11,5 @@ data=${1:-$(mktemp -d)}
 mkdir -p "$data/shared_prefs"
 [ -f "$data/shared_prefs/threedvision.json" ] ||
     echo '{"broadcastaddress":"127.0.0.1","robotapaddress":"127.0.0.1"}' > "$data/shared_prefs/threedvision.json"
-export STANDINS="--robot 1001:Kitchen:me@example.com --robot 2002:Hall:new"
+export STANDINS="--robot 1001:Kitchen:me@example.com --robot 2002:Hall:new --wifi HomeWiFi"
 unshare --net --mount stubs/loopback.sh dotnet run --no-build --project example -- "$data"
