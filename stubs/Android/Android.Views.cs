@@ -274,9 +274,20 @@ namespace Android.Views
         }
     }
 
+    /// <summary>Fills a menu with the items of Resources/menu/NAME.xml.</summary>
     public class MenuInflater : Java.Lang.Object
     {
-        public void Inflate(int menuRes, IMenu menu) { }
+        public void Inflate(int menuRes, IMenu menu)
+        {
+            var name = StandIn.AppResources.Name("Menu", menuRes);
+            var xml = StandIn.AppResources.Xml("menu/" + name + ".xml") ?? throw new Android.Content.Res.Resources.NotFoundException("Menu resource ID #0x" + menuRes.ToString("x"));
+            XNamespace android = "http://schemas.android.com/apk/res/android";
+            foreach (var item in xml.Root.Elements("item"))
+            {
+                var id = ((string)item.Attribute(android + "id") ?? "").Replace("@+id/", "").Replace("@id/", "");
+                ((Menu)menu).Items.Add(new MenuItem(StandIn.AppResources.Id("Id", id), StandIn.AppResources.Text((string)item.Attribute(android + "title"))));
+            }
+        }
     }
 
     public interface IMenu
@@ -286,6 +297,24 @@ namespace Android.Views
     public interface IMenuItem
     {
         int ItemId { get; }
+    }
+
+    /// <summary>An activity's options menu, as the action bar shows it.</summary>
+    public class Menu : Java.Lang.Object, IMenu
+    {
+        public List<MenuItem> Items { get; } = new List<MenuItem>();
+    }
+
+    public class MenuItem : Java.Lang.Object, IMenuItem
+    {
+        public MenuItem(int itemId, string title)
+        {
+            ItemId = itemId;
+            Title = title;
+        }
+
+        public int ItemId { get; }
+        public string Title { get; }
     }
 
     public interface IWindowManager
@@ -372,18 +401,59 @@ namespace Android.Views
         void SurfaceDestroyed(ISurfaceHolder holder);
     }
 
-    /// <summary>A surface that is never drawn: callbacks are kept but never called.</summary>
+    /// <summary>
+    /// A surface that is never drawn: its callbacks hear when it is made (its activity shows it)
+    /// and when it goes (its activity stops).
+    /// </summary>
     public class SurfaceView : View
     {
+        private readonly SurfaceHolder holder = new SurfaceHolder();
+
         public SurfaceView(Context context) : base(context) { }
         public SurfaceView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public ISurfaceHolder Holder { get; } = new SurfaceHolder();
+        public ISurfaceHolder Holder => holder;
+
+        /// <summary>Makes the surfaces of the shown surface views in the tree, or lets all go.</summary>
+        internal static void Show(View view, bool shown)
+        {
+            if (view is SurfaceView surface)
+            {
+                surface.holder.Set(shown && surface.IsShown);
+            }
+            for (int i = 0; view is ViewGroup group && i < group.ChildCount; i++)
+            {
+                Show(group.GetChildAt(i), shown);
+            }
+        }
 
         private sealed class SurfaceHolder : Java.Lang.Object, ISurfaceHolder
         {
-            public void AddCallback(ISurfaceHolderCallback callback) { }
+            private readonly List<ISurfaceHolderCallback> callbacks = new List<ISurfaceHolderCallback>();
+            private bool created;
+
+            public void AddCallback(ISurfaceHolderCallback callback) => callbacks.Add(callback);
             public void SetType(SurfaceType type) { }
+
+            internal void Set(bool shown)
+            {
+                if (shown == created)
+                {
+                    return;
+                }
+                created = shown;
+                foreach (var callback in callbacks.ToList())
+                {
+                    if (shown)
+                    {
+                        callback.SurfaceCreated(this);
+                    }
+                    else
+                    {
+                        callback.SurfaceDestroyed(this);
+                    }
+                }
+            }
         }
     }
 }
