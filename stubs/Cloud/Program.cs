@@ -1,10 +1,18 @@
 // Stand-in of the maker's cloud (a server that commands other machines), serving the REST calls and
 // the websocket the app uses on 127.0.0.1:443, over in-memory accounts and the robots named on the
 // command line, whose stand-ins it starts in the same process (stubs/Robot):
-//   Cloud --cert CERT.pem --key KEY.pem [--robot ID:NAME:OWNER_EMAIL | --robot ID:NAME:new] ... [--wifi SSID] ...
-// A robot with an owner belongs to that account once NewAccount has made it; a factory-new one
-// belongs to the account that onboards it. --wifi names a Wi-Fi network around the robots.
+//   Cloud --cert CERT.pem --key KEY.pem [--data DIR]
+//         [--robot ID:NAME:OWNER_EMAIL[:CAPABILITIES[:FIRMWARE]] | --robot ID:NAME:new] ...
+//         [--firmware VERSION [--firmware-note TEXT] ...] [--push-category ID:NAME:DESCRIPTION] ...
+//         [--wifi SSID] ...
+// A robot with an owner belongs to that account once NewAccount has made it. CAPABILITIES names
+// members of RobotCapabilities, comma-separated; FIRMWARE is the version it runs. --firmware offers
+// that version, with its change notes, to every robot that runs an older one. A factory-new robot
+// belongs to the account that onboards it; --wifi names a Wi-Fi network around the robots. With
+// --data, the accounts and the robots' owners, names and local passwords are kept in
+// DIR/cloud.json across restarts.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -34,16 +42,22 @@ namespace StandIn.Cloud
         {
             string Arg(string name) => args.SkipWhile(a => a != name).Skip(1).FirstOrDefault();
             var robots = args.Select((a, i) => a == "--robot" ? args[i + 1].Split(':') : null).Where(r => r != null)
-                .Select(r => new RobotState(r[0], r[1], r[2] == "new" ? null : r[2]));
-            var accounts = new Accounts(robots);
+                .Select(r => new RobotState(r[0], r[1], r[2] == "new" ? null : r[2], r.ElementAtOrDefault(3), r.ElementAtOrDefault(4)));
+            var accounts = new Accounts(robots, Arg("--data"));
+            var notes = args.Select((a, i) => a == "--firmware-note" ? new ReleaseNote { Version = Arg("--firmware"), CategoryId = i, Description = args[i + 1] } : null).Where(n => n != null);
+            RobotSettingsRoutes.Offer = Arg("--firmware") == null ? null : new Firmware { Version = Arg("--firmware"), ReleaseNotes = notes.ToList() };
             var setUpFor = CloudConnection.Hosts.Single(h => h.Description == CloudConnection.DefaultCloud).Code;
             foreach (var robot in accounts.Robots.Where(r => r.Registered))
             {
                 robot.CloudHost = setUpFor;
-                robot.LocalRobotPassword = RandomNumberGenerator.GetInt32(100000000).ToString("D8");
-                robot.LocalRobotPasswordTimestamp = DateTime.UtcNow;
+                if (robot.LocalRobotPassword == null)
+                {
+                    robot.LocalRobotPassword = RandomNumberGenerator.GetInt32(100000000).ToString("D8");
+                    robot.LocalRobotPasswordTimestamp = DateTime.UtcNow;
+                }
             }
             RobotNetwork.Networks = args.Select((a, i) => a == "--wifi" ? args[i + 1] : null).Where(n => n != null).ToList();
+            accounts.Save();
             RobotNetwork.Start(accounts.Robots);
             var certificate = X509Certificate2.CreateFromPemFile(Arg("--cert"), Arg("--key"));
 
@@ -56,12 +70,18 @@ namespace StandIn.Cloud
             }));
             var app = builder.Build();
             app.UseWebSockets();
-            Map(app, accounts);
+            Map(app, accounts, args);
             Console.WriteLine("cloud stand-in listening on 127.0.0.1:443 with " + accounts.Robots.Count + " robot(s)");
             app.Run();
         }
 
-        private static void Map(WebApplication app, Accounts accounts)
+        /// <summary>The values of each "--name A:B:C" on the command line, split at the colons.</summary>
+        private static IList<string[]> Args(string[] args, string name)
+        {
+            return args.Select((a, i) => a == name ? args[i + 1].Split(':') : null).Where(v => v != null).ToList();
+        }
+
+        private static void Map(WebApplication app, Accounts accounts, string[] args)
         {
             app.MapGet("/admin", () => "cloud stand-in");
 
@@ -116,6 +136,7 @@ namespace StandIn.Cloud
                 }
                 account.AcceptPrivacy2 = B(body, "acceptDataPrivacyV2") ?? account.AcceptPrivacy2;
                 account.AcceptMail = B(body, "acceptMarketEmail") ?? account.AcceptMail;
+                accounts.Save();
                 await Json(context, Data(account));
             });
 
@@ -140,6 +161,7 @@ namespace StandIn.Cloud
                     return;
                 }
                 account.Password = S(body, "newPassword");
+                accounts.Save();
             });
 
             app.MapPost("/api/v1/accounts/ResetPassword", async context =>
@@ -160,18 +182,6 @@ namespace StandIn.Cloud
                     return;
                 }
                 await Json(context, new CertificateData { RobotID = robot.Id, SHA1Thumbprint = robot.Thumbprint });
-            });
-
-            app.MapPost("/api/v2/robots/IsFirmwareUpdateAvailable", async context =>
-            {
-                var body = await Body(context);
-                if (Owned(accounts, S(body, "Email"), S(body, "AccountPassword"), S(body, "RobotID")) == null)
-                {
-                    Fail(context, 401, "WrongEmailOrPassword");
-                    return;
-                }
-                // The stand-in's robots run the newest firmware there is.
-                await Json(context, new IsFirmwareUpdateAvailable2Response());
             });
 
             app.MapPost("/api/v1/robots/CleanedAreas", async context =>
@@ -196,6 +206,8 @@ namespace StandIn.Cloud
                 await Json(context, new object[0]);
             });
 
+            Push.Map(app, accounts, Args(args, "--push-category"));
+
             app.Map("/api/v1/websocket/AppUser", async context =>
             {
                 var robot = Owned(accounts, context.Request.Headers["Email"], context.Request.Headers["AccountPassword"], context.Request.Headers["RobotId"]);
@@ -208,10 +220,11 @@ namespace StandIn.Cloud
             });
 
             Onboarding.Map(app, accounts);
+            RobotSettingsRoutes.Map(app, accounts);
         }
 
         /// <summary>The robot when the account signs in and owns it, else null.</summary>
-        private static RobotState Owned(Accounts accounts, string email, string password, string robotId)
+        public static RobotState Owned(Accounts accounts, string email, string password, string robotId)
         {
             var account = accounts.SignIn(email, password);
             return account == null ? null : accounts.RobotsOf(account).FirstOrDefault(r => r.Id == robotId);
