@@ -4,12 +4,13 @@
 //   Cloud --cert CERT.pem --key KEY.pem [--data DIR]
 //         [--robot ID:NAME:OWNER_EMAIL[:CAPABILITIES[:FIRMWARE]] | --robot ID:NAME:new] ...
 //         [--firmware VERSION [--firmware-note TEXT] ...] [--push-category ID:NAME:DESCRIPTION] ...
-//         [--developer EMAIL] ...
+//         [--developer EMAIL] ... [--wifi SSID] ...
 // A robot with an owner belongs to that account once NewAccount has made it. CAPABILITIES names
 // members of RobotCapabilities, comma-separated; FIRMWARE is the version it runs. --firmware offers
-// that version, with its change notes, to every robot that runs an older one. With --data, the
-// accounts and the robots' owners, names and local passwords are kept in DIR/cloud.json across
-// restarts. A developer's account is told so by IsDeveloper.
+// that version, with its change notes, to every robot that runs an older one. A factory-new robot
+// belongs to the account that onboards it; --wifi names a Wi-Fi network around the robots. With
+// --data, the accounts and the robots' owners, names and local passwords are kept in
+// DIR/cloud.json across restarts. A developer's account is told so by IsDeveloper.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,6 +57,7 @@ namespace StandIn.Cloud
                     robot.LocalRobotPasswordTimestamp = DateTime.UtcNow;
                 }
             }
+            RobotNetwork.Networks = args.Select((a, i) => a == "--wifi" ? args[i + 1] : null).Where(n => n != null).ToList();
             accounts.Save();
             RobotNetwork.Start(accounts.Robots);
             Cleaning.Start(accounts.Robots);
@@ -209,6 +211,8 @@ namespace StandIn.Cloud
                 }
                 await new AppSocket(await context.WebSockets.AcceptWebSocketAsync(), robot).Run();
             });
+
+            Onboarding.Map(app, accounts);
             RobotSettingsRoutes.Map(app, accounts);
         }
 
