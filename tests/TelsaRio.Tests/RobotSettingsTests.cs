@@ -101,6 +101,11 @@ namespace TelsaRio.Tests
             });
 
             Assert.True(Phone.WaitFor(() => Phone.Top is RobotSettingsActivity && Shown(Resource.Id.robot_language_name) == "German"));
+            // The screen shows the choice at once; the robot takes it a moment later.
+            for (var tries = 0; tries < 50 && Phone.Run(Cloud.Account.GetRobots).Result.Single().Language != "DEU"; tries++)
+            {
+                System.Threading.Thread.Sleep(200);
+            }
             Assert.Equal("DEU", Phone.Run(Cloud.Account.GetRobots).Result.Single().Language);
         }
 
