@@ -16,7 +16,7 @@ using StandIn;
 
 public static class Program
 {
-    private const string Help = "screen | click ID | type ID TEXT | check ID | item ID N | menu ID|home | back | dialog N | quit\n"
+    private const string Help = "screen | click ID [N] | type ID TEXT | check ID [N] | item ID N | menu ID|home | back | dialog N | quit\n"
         + "wifi SSID|none | scan TEXT | token TEXT | push TITLE|BODY | notification N\n"
         + "tab ID N | page ID N | seek ID N | time HH:MM | drag ID FROM TO | touch ID down|move|up X Y";
 
@@ -67,7 +67,7 @@ public static class Program
                 return;
             case "click":
             case "check":
-                Phone.Run(() => Touch(Find(words[1])));
+                Phone.Run(() => Touch(words.Length > 2 ? FindNth(words[1], int.Parse(words[2])) : Find(words[1])));
                 return;
             case "type":
                 Phone.Run(() => ((TextView)Find(words[1])).Text = words.Length > 2 ? words[2] : "");
@@ -193,6 +193,34 @@ public static class Program
         return view ?? throw new ArgumentException("no view " + name + " on the screen");
     }
 
+    /// <summary>The view with that Resource.Id name that comes Nth (from 0) on the screen, as rows of a list repeat their ids.</summary>
+    private static View FindNth(string name, int n)
+    {
+        var id = Phone.Id(name);
+        var roots = new[] { (Phone.Dialogs.LastOrDefault() as AlertDialog)?.View, Phone.Top == null ? null : Phone.Content(Phone.Top) };
+        var views = roots.Select(root => Tree(root).Where(v => v.Id == id).ToList()).FirstOrDefault(found => found.Count > 0);
+        return views?.ElementAtOrDefault(n) ?? throw new ArgumentException("no view " + name + " " + n + " on the screen");
+    }
+
+    private static IEnumerable<View> Tree(View view)
+    {
+        if (view == null)
+        {
+            yield break;
+        }
+        yield return view;
+        if (view is ViewGroup group)
+        {
+            for (int i = 0; i < group.ChildCount; i++)
+            {
+                foreach (var child in Tree(group.GetChildAt(i)))
+                {
+                    yield return child;
+                }
+            }
+        }
+    }
+
     /// <summary>A view by its Resource.Id name, or one with no id by its parent's and its child number: PARENT/N.</summary>
     private static View FindNamed(string name)
     {
@@ -282,7 +310,7 @@ public static class Program
         {
             for (int i = 0; i < recycler.Holders.Count; i++)
             {
-                text.AppendLine(indent + "  [" + i + "] " + Texts(recycler.Holders[i].ItemView));
+                text.AppendLine(indent + "  [" + i + "] " + Texts(recycler.Holders[i].ItemView) + Marks(recycler.Holders[i].ItemView));
             }
             return;
         }
@@ -330,6 +358,15 @@ public static class Program
         state += view.IsShown ? "" : " hidden";
         state += view.Enabled ? "" : " disabled";
         return state;
+    }
+
+    /// <summary>The ticks and images of a row's shown views, after its texts.</summary>
+    private static string Marks(View row)
+    {
+        return string.Concat(Tree(row).Where(v => v.IsShown && v.Id != 0).Select(v =>
+            v is CompoundButton button ? " | " + Phone.IdName(v.Id) + (button.Checked ? " checked" : " unchecked")
+            : v is ImageView image && image.ImageResource != 0 ? " | " + Phone.IdName(v.Id) + " image=" + StandIn.AppResources.Name("Drawable", image.ImageResource)
+            : ""));
     }
 
     private static string Texts(View view)

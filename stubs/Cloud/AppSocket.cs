@@ -120,6 +120,10 @@ namespace StandIn.Cloud
             {
                 robot.SetPowerLevel((PowerLevel)request.PowerMode.Value);
             }
+            if (request.ScheduleV2 != null)
+            {
+                robot.SetScheduleV2(request.ScheduleV2);
+            }
         }
 
         private void OnRobotChanged(RobotState changed, AppUpdateResponse update)

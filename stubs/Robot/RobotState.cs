@@ -61,6 +61,7 @@ namespace StandIn.Robot
                     Mute = Mute,
                     Language = Language,
                     Schedule = Schedule,
+                    ScheduleV2 = ScheduleV2,
                     PowerMode = (int)PowerLevel,
                     RobotCapabilities = new RobotCapabilitiesEx { Capabilities = Capabilities },
                     LocalRobotPassword = LocalRobotPassword,

@@ -430,26 +430,27 @@ namespace TelsaRio.Droid
             var boostpower = FindViewById<RadioButton>(Resource.Id.boostModeRadioButton);
             var ecoswitch = FindViewById<Switch>(Resource.Id.ecoModeSwitch);
 
-            // Mode codes: 1 = normal, 2 = eco, 3 = boost. Any checked power radio button overrides
-            // the value taken from the switch.
+            // Mode codes are PowerLevel values, as renderPage shows a saved entry: 1 = eco (Low),
+            // 2 = normal (Medium), 3 = boost (High); a checked eco switch is shown from 2. Any
+            // checked power radio button overrides the value taken from the switch.
             int force = 0;
             if (CapabilitiesExtensions.IsActive(Capability.CustomPlay))
             {
                 if (RobotManager.Instance.Scope.Data.Capabilities?.PowerLevels == null)
                 {
                     if (ecoswitch.Checked)
-                        force = 1;
-                    else
                         force = 2;
+                    else
+                        force = 1;
                 }
             }
             if (normalpower.Checked)
             {
-                force = 1;
+                force = 2;
             }
             if (ecopower.Checked)
             {
-                force = 2;
+                force = 1;
             }
             if (boostpower.Checked)
             {

@@ -180,7 +180,7 @@ namespace TelsaRio.Droid
                 // Both this binding and the WhatTime binding below write the time label, so the
                 // one that fires last sets the text.
                 bindings.Add(RobotManager.Instance.Scope.CleaningSchedule.Subscribe()
-                             .ToProperty(e => $"{e.Schedule.Entries[i1].Hour:00}:{e.RobotSchedule2.Entries[i1].Minute:00}")
+                             .ToProperty(e => $"{e.Schedule.Entries[i1].Hour:00}:{e.Schedule.Entries[i1].Minute:00}")
                              .OnUpdate((v) =>
                              {
                                  time.Text = v;

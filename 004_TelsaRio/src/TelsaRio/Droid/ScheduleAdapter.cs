@@ -193,14 +193,16 @@ namespace TelsaRio.Droid
         }
 
 		/// <summary>
-		/// Removes the element of a specific position from both the <see cref="mSelectedItems"/> and the <see cref="mItems"/> collection.
+		/// Removes the element of a specific position from the <see cref="mSelectedItems"/>, <see cref="mPowerModes"/> and <see cref="mItems"/> collections.
 		/// </summary>
-		/// <param name="position">Delimits the range to remove in <see cref="mSelectedItems"/> and <see cref="mItems"/>.</param>
+		/// <param name="position">Delimits the range to remove in <see cref="mSelectedItems"/>, <see cref="mPowerModes"/> and <see cref="mItems"/>.</param>
 		public void OnItemDismiss(int position)
         {
-			// Both lists shrink at the same position so each tick stays beside its zone.
+			// The three lists shrink at the same position so each tick and power mode stays beside
+			// its zone.
 			mItems.Remove(this.mItems.ElementAt(position));
 			mSelectedItems.RemoveAt(position);
+			mPowerModes.RemoveAt(position);
 			this.NotifyItemRemoved(position);
         }
 
@@ -212,10 +214,11 @@ namespace TelsaRio.Droid
 		/// <returns>Returns <c>true</c>.</returns>
 		public bool OnItemMove(int fromPosition, int toPosition)
         {
-			// Both lists move the same way so the tick follows its zone. The entries in between
-			// shift by one.
+			// The three lists move the same way so the tick and power mode follow their zone. The
+			// entries in between shift by one.
 			this.mItems.Move(fromPosition, toPosition);
 			this.mSelectedItems.Move(fromPosition, toPosition);
+			this.mPowerModes.Move(fromPosition, toPosition);
 
 			// Returning true tells the touch helper the move was accepted.
 			this.NotifyItemMoved(fromPosition, toPosition);
