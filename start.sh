@@ -14,7 +14,7 @@ data=${1:-$(mktemp -d)}
 mkdir -p "$data/shared_prefs"
 [ -f "$data/shared_prefs/threedvision.json" ] ||
     echo '{"broadcastaddress":"127.0.0.1","robotapaddress":"127.0.0.1"}' > "$data/shared_prefs/threedvision.json"
-export STANDINS="--data '$data' --robot 1001:Kitchen:me@example.com:InteractiveMap,CustomPlay,PowerLevels --robot 2002:Hall:new --robot 3003:Study:dev@example.com --developer dev@example.com --push-category 'offers:Offers:News and offers' --push-category 'robot:Robot:When the robot needs you' --wifi HomeWiFi"
+export STANDINS="--data '$data' --robot 1001:Kitchen:me@example.com:InteractiveMap,CustomPlay,PowerLevels,PowerZones --robot 2002:Hall:new --robot 3003:Study:dev@example.com --developer dev@example.com --push-category 'offers:Offers:News and offers' --push-category 'robot:Robot:When the robot needs you' --wifi HomeWiFi"
 [ -z "${FIRMWARE:-}" ] ||
     STANDINS+=" --firmware $FIRMWARE --firmware-note 'Cleans closer to walls' --firmware-note 'Finds its charger faster'"
 unshare --net --mount stubs/loopback.sh dotnet run --no-build --project example -- "$data"
