@@ -4,6 +4,7 @@ using System.Linq;
 using Android.Views;
 using Android.Widget;
 using StandIn;
+using TelsaRio.Common.Common.Model;
 using TelsaRio.Common.Functionallity;
 using TelsaRio.Droid;
 using Xunit;
@@ -61,6 +62,33 @@ namespace TelsaRio.Tests
             Assert.True(Phone.WaitFor(() => Phone.Top is CreateSignInActivity && Phone.Activities.Count == 1));
             Tap(Resource.Id.textViewRegisterToSingIn);
             Assert.NotNull(Find<Button>(Resource.Id.btnSignin));
+        }
+
+        /// <summary>
+        /// Signs in as the robot's owner (making the account the first time), opens the app and
+        /// picks the robot on the robot list: the one of that name, or the account's only one.
+        /// </summary>
+        public static void PickRobot(string email, string name = null)
+        {
+            Phone.Run(SharedDataManager.LogoutAsync).Wait();
+            try
+            {
+                Phone.Run(() => Cloud.NewAccount(email, "secret123", false, "en", "en-GB", true)).Wait();
+            }
+            catch (AggregateException e) when (e.InnerException is Cloud.ResponseException)
+            {
+                Phone.Run(() => Cloud.Login(email, "secret123")).Wait();
+            }
+            Phone.Launch();
+            Assert.True(Phone.WaitFor(() => name == null ? Robots().Length == 1 : Robots().Any(b => b.Text == name)));
+            Phone.Run(() => Robots().Single(b => name == null || b.Text == name).PerformClick());
+        }
+
+        /// <summary>The robot list's buttons, while it shows.</summary>
+        public static Button[] Robots()
+        {
+            var list = Phone.Top?.FindViewById<LinearLayout>(Resource.Id.robotsLayout);
+            return list == null || !list.IsShown ? new Button[0] : Enumerable.Range(0, list.ChildCount).Select(i => list.GetChildAt(i)).OfType<Button>().ToArray();
         }
 
         public static string NewEmail()

@@ -15,33 +15,8 @@ namespace TelsaRio.Tests
     [Collection("phone")]
     public class RobotSettingsTests
     {
-        /// <summary>
-        /// In the test script settings@example.com owns Study (T6), and firmware@example.com owns
-        /// Porch (T7), which runs firmware 0.9.0 while the cloud offers 1.0.0. Signs in as the
-        /// owner, opens the app and picks the account's one robot on the robot list.
-        /// </summary>
-        private static void PickRobot(string email)
-        {
-            Phone.Run(SharedDataManager.LogoutAsync).Wait();
-            try
-            {
-                Phone.Run(() => Cloud.NewAccount(email, "secret123", false, "en", "en-GB", true)).Wait();
-            }
-            catch (System.AggregateException e) when (e.InnerException is Cloud.ResponseException)
-            {
-                Phone.Run(() => Cloud.Login(email, "secret123")).Wait();
-            }
-            Phone.Launch();
-            Assert.True(Phone.WaitFor(() => Robots().Length == 1));
-            Phone.Run(() => Robots().Single().PerformClick());
-        }
-
-        private static Button[] Robots()
-        {
-            var list = Phone.Top?.FindViewById<LinearLayout>(Resource.Id.robotsLayout);
-            return list == null || !list.IsShown ? new Button[0] : Enumerable.Range(0, list.ChildCount).Select(i => list.GetChildAt(i)).OfType<Button>().ToArray();
-        }
-
+        // In the test script settings@example.com owns Study (T6), and firmware@example.com owns
+        // Porch (T7), which runs firmware 0.9.0 while the cloud offers 1.0.0.
         /// <summary>Opens robot settings from the dashboard's left menu once the robot's settings are known.</summary>
         private static void OpenSettings()
         {

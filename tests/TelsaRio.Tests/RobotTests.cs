@@ -13,32 +13,7 @@ namespace TelsaRio.Tests
     [Collection("phone")]
     public class RobotTests
     {
-        /// <summary>
-        /// owner@example.com owns Kitchen (T1) and Garage (T4) in the test script. Signs in as the
-        /// owner, opens the app and picks the robot on the robot list.
-        /// </summary>
-        private static void PickRobot(string name)
-        {
-            Phone.Run(SharedDataManager.LogoutAsync).Wait();
-            try
-            {
-                Phone.Run(() => Cloud.NewAccount("owner@example.com", "secret123", false, "en", "en-GB", true)).Wait();
-            }
-            catch (System.AggregateException e) when (e.InnerException is Cloud.ResponseException)
-            {
-                Phone.Run(() => Cloud.Login("owner@example.com", "secret123")).Wait();
-            }
-            Phone.Launch();
-            Assert.True(Phone.WaitFor(() => Robots().Any(b => b.Text == name)));
-            Phone.Run(() => Robots().Single(b => b.Text == name).PerformClick());
-        }
-
-        private static Button[] Robots()
-        {
-            var list = Phone.Top?.FindViewById<LinearLayout>(Resource.Id.robotsLayout);
-            return list == null || !list.IsShown ? new Button[0] : Enumerable.Range(0, list.ChildCount).Select(i => list.GetChildAt(i)).OfType<Button>().ToArray();
-        }
-
+        // owner@example.com owns Kitchen (T1) and Garage (T4) in the test script.
         private static string Shown(int id) => Find<TextView>(id)?.Text;
 
         private static bool StatusShown(RobotStatus status) => Shown(Resource.Id.textCommandStatus) == Language.Get("RobotStatus_" + status);
@@ -46,7 +21,7 @@ namespace TelsaRio.Tests
         [Fact]
         public void PickedRobotIsConnectedAndItsStatusShown()
         {
-            PickRobot("Kitchen");
+            PickRobot("owner@example.com", "Kitchen");
 
             Assert.True(Phone.WaitFor(() => RobotManager.Instance.Scope.Data.WifiConnected));
             Assert.True(Phone.WaitFor(() => Shown(Resource.Id.textRobotName) == "Kitchen" && StatusShown(RobotManager.Instance.Scope.Data.RobotStatus.Value)));
@@ -56,7 +31,7 @@ namespace TelsaRio.Tests
         [Fact]
         public void StartPauseAndHomeReachTheRobotAndShow()
         {
-            PickRobot("Kitchen");
+            PickRobot("owner@example.com", "Kitchen");
             Assert.True(Phone.WaitFor(() => RobotManager.Instance.Scope.Data.WifiConnected && Find<Android.Views.View>(Resource.Id.fabPlay)?.IsShown == true));
 
             Tap(Resource.Id.fabPlay);
@@ -71,7 +46,7 @@ namespace TelsaRio.Tests
         public void WrongLocalRobotPasswordIsRefusedAndLogged()
         {
             SharedDataManager.Instance.SetLocalRobotPassword("T4", "00000000", System.DateTime.UtcNow.AddYears(10));
-            PickRobot("Garage");
+            PickRobot("owner@example.com", "Garage");
 
             Assert.True(Phone.WaitFor(() => ConsoleEx.DeveloperLog.Any(line => line.Contains("responseCode WrongLocalRobotPassword"))));
             Assert.False(RobotManager.Instance.Scope.Data.WifiConnected);
