@@ -19,22 +19,11 @@ namespace TelsaRio.Tests
         /// <summary>
         /// In the test script schedule@example.com owns Loft (T15), a robot without maps, and
         /// zones@example.com owns Pantry (T16), which has maps, custom cleaning, power levels and
-        /// power per zone. Signs in as the owner and opens the dashboard of the account's one robot.
+        /// power per zone. Opens the dashboard of the account's one robot.
         /// </summary>
         private static void OpenDashboard(string email)
         {
-            Phone.Run(SharedDataManager.LogoutAsync).Wait();
-            try
-            {
-                Phone.Run(() => Cloud.NewAccount(email, "secret123", false, "en", "en-GB", true)).Wait();
-            }
-            catch (AggregateException e) when (e.InnerException is Cloud.ResponseException)
-            {
-                Phone.Run(() => Cloud.Login(email, "secret123")).Wait();
-            }
-            Phone.Launch();
-            Assert.True(Phone.WaitFor(() => Find<LinearLayout>(Resource.Id.robotsLayout)?.IsShown == true && Find<LinearLayout>(Resource.Id.robotsLayout).ChildCount == 1));
-            Phone.Run(() => Find<LinearLayout>(Resource.Id.robotsLayout).GetChildAt(0).PerformClick());
+            PickRobot(email);
             Assert.True(Phone.WaitFor(() => RobotManager.Instance.Scope.Data.WifiConnected && RobotManager.Instance.Scope.Data.Capabilities != null && Find<View>(Resource.Id.fabPlay)?.IsShown == true));
         }
 
