@@ -1,6 +1,7 @@
 // Stand-in of the maker's cloud: the robots' cleans (stubs/Robot/Sessions.cs) as the app reads them.
-// Each clean is a cleaning session: Maps_StartSubscription answers them, newest first, and
-// Maps_SessionUpdate pushes each change to a subscribed app. An ended clean is a cleaned area:
+// Each clean is a cleaning session (a clean of chosen zones names the map, the zones and how far it
+// got with each): Maps_StartSubscription answers them, newest first, and Maps_SessionUpdate pushes
+// each change to a subscribed app. An ended clean is a cleaned area:
 // api/v1/robots/CleanedAreas pages them newest first by Next, and AppUpdateEvent
 // CleanedAreasAvaiable tells the robot's apps of a new one. GET image/map/png/NAME draws the area
 // that a session had cleaned when it was named so, as a PNG as wide as the app asks.
@@ -90,6 +91,9 @@ namespace StandIn.Cloud
                 Completion = cleaning.Completion,
                 PitstopCount = 0,
                 WorldToImage = WorldToImage,
+                PersistentMapId = cleaning.MapId,
+                Zones = cleaning.Zones?.Select(z => new CleaningSessionZone { Id = z.Id, Name = z.Name, Type = (int)z.ZoneType, Vertices = z.Vertices }).ToList(),
+                ZoneStatus = cleaning.Zones?.Select((z, i) => new CleaningSessionZoneStatus { Id = z.Id, Status = (int)cleaning.ZoneStatus(i) }).ToList(),
             };
         }
 

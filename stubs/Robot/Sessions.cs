@@ -1,16 +1,19 @@
 // Stand-in of the robot (a device that cannot be had here): its cleans. From its start to its end a
-// clean drives lanes across the robot's room, starting at its charger, and what the brush passes
-// over is the area cleaned, kept as small square cells with the revision that first covered each,
-// so that the cloud stand-in can report the session and draw its map from it. A clean ends when
-// the robot docks (sent home, or home by itself once the room is covered), stops at a pitstop for
-// its battery, or is stopped.
+// clean drives lanes across the robot's room, starting at its charger, or across each zone of a map
+// that it was sent to clean, in their order, and what the brush passes over is the area cleaned,
+// kept as small square cells with the revision that first covered each, so that the cloud stand-in
+// can report the session and draw its map from it. A clean ends when the robot docks (sent home, or
+// home by itself once the room or its zones are covered), stops at a pitstop for its battery, or is
+// stopped.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Bratazo.Common.CleaningSessions;
+using Bratazo.Common.InteractiveMaps;
 using BratazoCloud.Common.Models.Robot;
 using TelsaRio.Common.Common;
+using ZoneCleaningStatus = TelsaRio.Common.CleaningSessions.CleaningSessionsHandler.ZoneCleaningStatus;
 
 namespace StandIn.Robot
 {
@@ -32,13 +35,24 @@ namespace StandIn.Robot
         public const int Lanes = 6;
         /// <summary>In metres, and metres a second.</summary>
         public const float BrushWidth = 0.3f, RoomWidth = 3.0f, RoomDepth = Lanes * BrushWidth, Speed = 0.4f, Cell = 0.05f;
-        private const float Radius = BrushWidth / 2, LaneLength = RoomWidth - BrushWidth;
-        private const float PathLength = Lanes * LaneLength + (Lanes - 1) * BrushWidth;
+        private const float Radius = BrushWidth / 2;
 
         public static Pose Charger => new Pose(new[] { 0.05f, Radius, 0f });
 
+        private static readonly Region Room = new Region(0, 0, RoomWidth, RoomDepth);
+
         private DateTime drivenAt;
         private bool moving;
+        /// <summary>What it drives across, in order: the room, or each zone's bounding box in the room.</summary>
+        private readonly List<Region> regions;
+
+        /// <summary>A clean of those zones of that map, in their order; of the whole room when zones is null.</summary>
+        public Cleaning(string mapId, List<Zone> zones)
+        {
+            MapId = mapId;
+            Zones = zones;
+            regions = zones == null ? new List<Region> { Room } : zones.Select(Region.Around).ToList();
+        }
 
         public int Number { get; private set; }
         public DateTime StartTime { get; private set; }
@@ -54,7 +68,13 @@ namespace StandIn.Robot
         public Dictionary<(int X, int Y), int> Covered { get; } = new Dictionary<(int X, int Y), int>();
         /// <summary>How far along its lanes it has driven, in metres.</summary>
         public float Driven { get; private set; }
+        /// <summary>Null for a clean of the whole room.</summary>
+        public string MapId { get; }
+        /// <summary>The zones it cleans, in order; null for the whole room.</summary>
+        public List<Zone> Zones { get; }
+        /// <summary>The room, or all its zones, covered.</summary>
         public bool RoomCovered => Driven >= PathLength;
+        private float PathLength => regions.Sum(a => a.PathLength);
         public float Area => Covered.Count * Cell * Cell;
 
         /// <summary>Follows the robots' statuses and drives their cleans on, a second at a time.</summary>
@@ -91,7 +111,8 @@ namespace StandIn.Robot
                     {
                         return;
                     }
-                    cleaning = new Cleaning { Number = robot.Cleanings.Count + 1, StartTime = now, drivenAt = now };
+                    var zones = robot.TakeZonesToClean();
+                    cleaning = new Cleaning(zones.MapId, zones.Zones) { Number = robot.Cleanings.Count + 1, StartTime = now, drivenAt = now };
                     robot.Cleanings.Add(cleaning);
                     cleaning.DriveOn(0);
                 }
@@ -148,7 +169,7 @@ namespace StandIn.Robot
                 : CleaningSessionCompletion.AbortedByUser;
             if (status == RobotStatus.Charging || status == RobotStatus.Pitstop)
             {
-                RobotPose = At(0);
+                RobotPose = Room.At(0);
             }
             Revision++;
         }
@@ -181,24 +202,78 @@ namespace StandIn.Robot
             RobotPose = At(to);
         }
 
-        /// <summary>Where the robot is, and which way it heads, that far along its lanes: back and forth, a brush width apart.</summary>
-        private static Pose At(float distance)
+        /// <summary>Where the robot is, and which way it heads, that far along the lanes of its regions, one after another.</summary>
+        private Pose At(float distance)
         {
-            for (var lane = 0; ; lane++)
+            foreach (var region in regions)
             {
-                var forth = lane % 2 == 0;
-                var y = Radius + lane * BrushWidth;
-                if (distance <= LaneLength || lane == Lanes - 1)
+                if (distance <= region.PathLength || region == regions.Last())
                 {
-                    distance = Math.Min(distance, LaneLength);
-                    return new Pose(new[] { forth ? Radius + distance : RoomWidth - Radius - distance, y, forth ? 0f : (float)Math.PI });
+                    return region.At(distance);
                 }
-                distance -= LaneLength;
-                if (distance <= BrushWidth)
+                distance -= region.PathLength;
+            }
+            return Room.At(0);
+        }
+
+        /// <summary>
+        /// How far it got with its zone of that number: Finished once its lanes are driven, else
+        /// Started while it drives them, Idle before, Abandoned once the clean ended without it.
+        /// </summary>
+        public ZoneCleaningStatus ZoneStatus(int zone)
+        {
+            var start = regions.Take(zone).Sum(a => a.PathLength);
+            return Driven >= start + regions[zone].PathLength ? ZoneCleaningStatus.Finished
+                : Completion != null ? ZoneCleaningStatus.Abandoned
+                : Driven > start || (Driven == start && moving) ? ZoneCleaningStatus.Started
+                : ZoneCleaningStatus.Idle;
+        }
+
+        /// <summary>A rectangle of the room, in metres, that a clean drives lanes across.</summary>
+        private class Region
+        {
+            private readonly float x, y, width, depth;
+
+            public Region(float x, float y, float width, float depth)
+            {
+                this.x = x;
+                this.y = y;
+                this.width = width;
+                this.depth = depth;
+            }
+
+            /// <summary>The bounding box of the zone's vertices, within the room.</summary>
+            public static Region Around(Zone zone)
+            {
+                float left = Math.Clamp(zone.Vertices.Min(v => v.X), 0, RoomWidth), right = Math.Clamp(zone.Vertices.Max(v => v.X), left, RoomWidth);
+                float top = Math.Clamp(zone.Vertices.Min(v => v.Y), 0, RoomDepth), bottom = Math.Clamp(zone.Vertices.Max(v => v.Y), top, RoomDepth);
+                return new Region(left, top, right - left, bottom - top);
+            }
+
+            /// <summary>Lanes a brush width apart, enough to cover its depth.</summary>
+            private int Lanes => Math.Max(1, (int)Math.Ceiling(depth / BrushWidth - 0.001f));
+            private float LaneLength => Math.Max(0, width - BrushWidth);
+            public float PathLength => Lanes * LaneLength + (Lanes - 1) * BrushWidth;
+
+            /// <summary>Where the robot is, and which way it heads, that far along its lanes: back and forth, a brush width apart.</summary>
+            public Pose At(float distance)
+            {
+                for (var lane = 0; ; lane++)
                 {
-                    return new Pose(new[] { forth ? RoomWidth - Radius : Radius, y + distance, (float)Math.PI / 2 });
+                    var forth = lane % 2 == 0;
+                    var laneY = y + Radius + lane * BrushWidth;
+                    if (distance <= LaneLength || lane == Lanes - 1)
+                    {
+                        distance = Math.Min(distance, LaneLength);
+                        return new Pose(new[] { forth ? x + Radius + distance : x + width - Radius - distance, laneY, forth ? 0f : (float)Math.PI });
+                    }
+                    distance -= LaneLength;
+                    if (distance <= BrushWidth)
+                    {
+                        return new Pose(new[] { forth ? x + width - Radius : x + Radius, laneY + distance, (float)Math.PI / 2 });
+                    }
+                    distance -= BrushWidth;
                 }
-                distance -= BrushWidth;
             }
         }
     }
