@@ -3,6 +3,7 @@ using System.Linq;
 using Android.App;
 using Android.Views;
 using Android.Widget;
+using Bratazo.Common.InteractiveMaps;
 using StandIn;
 using TelsaRio.Common.Common;
 using TelsaRio.Common.Common.Model;
@@ -93,6 +94,28 @@ namespace TelsaRio.Tests
             Assert.True(Find<RadioButton>(Resource.Id.ecoModeRadioButton).Checked);
             Assert.False(Find<RadioButton>(Resource.Id.normalModeRadioButton).Checked);
             Phone.Back();
+        }
+        /// <summary>A zone dragged to another place, or swiped away, takes its tick and power mode along.</summary>
+        [Fact]
+        public void DraggedOrDismissedZoneTakesItsTickAndPowerModeAlong()
+        {
+            Phone.Run(() =>
+            {
+                var adapter = new ScheduleAdapter(null);
+                foreach (var (name, ticked, mode) in new[] { ("Hall", true, 1), ("Den", false, 2), ("Bath", true, 3) })
+                {
+                    adapter.Items.Add(new Zone { Id = name, Name = name });
+                    adapter.mSelectedItems.Add(ticked);
+                    adapter.mPowerModes.Add(mode);
+                }
+                adapter.OnItemMove(0, 2);
+                Assert.Equal(new[] { "Den", "Bath", "Hall" }, adapter.Items.Select(z => z.Name));
+                Assert.Equal(new[] { false, true, true }, adapter.mSelectedItems);
+                Assert.Equal(new[] { 2, 3, 1 }, adapter.mPowerModes);
+                adapter.OnItemDismiss(1);
+                Assert.Equal(new[] { "Den", "Hall" }, adapter.Items.Select(z => z.Name));
+                Assert.Equal(new[] { 2, 1 }, adapter.mPowerModes);
+            });
         }
     }
 }
