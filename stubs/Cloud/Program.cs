@@ -61,6 +61,7 @@ namespace StandIn.Cloud
             accounts.Save();
             RobotNetwork.Start(accounts.Robots);
             Cleaning.Start(accounts.Robots);
+            RobotState.StartMaps(accounts.Robots);
             var certificate = X509Certificate2.CreateFromPemFile(Arg("--cert"), Arg("--key"));
 
             var builder = WebApplication.CreateBuilder();
@@ -187,17 +188,7 @@ namespace StandIn.Cloud
                 await Json(context, new CertificateData { RobotID = robot.Id, SHA1Thumbprint = robot.Thumbprint });
             });
 
-            app.MapGet("/api/v1/robots/{id}/interactivemaps", async (HttpContext context, string id) =>
-            {
-                var credentials = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(context.Request.Headers.Authorization.ToString().Substring(6))).Split(':', 2);
-                if (Owned(accounts, credentials[0], credentials[1], id) == null)
-                {
-                    Fail(context, 401, "WrongEmailOrPassword");
-                    return;
-                }
-                await Json(context, new object[0]);
-            });
-
+            Maps.Map(app, accounts);
             Push.Map(app, accounts, Args(args, "--push-category"));
             Sessions.Map(app, accounts);
 

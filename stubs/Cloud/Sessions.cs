@@ -24,10 +24,10 @@ namespace StandIn.Cloud
     public static class Sessions
     {
         /// <summary>The map shows the room with this margin around it, in metres.</summary>
-        private const float Margin = 0.2f, MapWidth = Cleaning.RoomWidth + 2 * Margin, MapDepth = Cleaning.RoomDepth + 2 * Margin;
+        internal const float Margin = 0.2f, MapWidth = Cleaning.RoomWidth + 2 * Margin, MapDepth = Cleaning.RoomDepth + 2 * Margin;
 
         /// <summary>From the room (metres) to the map image, whose sides run from 0 to 1.</summary>
-        private static Matrix2d WorldToImage => new Matrix2d(1 / MapWidth, 0, 0, 0, 1 / MapDepth, 0, Margin / MapWidth, Margin / MapDepth, 1);
+        internal static Matrix2d WorldToImage => new Matrix2d(1 / MapWidth, 0, 0, 0, 1 / MapDepth, 0, Margin / MapWidth, Margin / MapDepth, 1);
 
         public static void Map(WebApplication app, Accounts accounts)
         {
@@ -135,7 +135,7 @@ namespace StandIn.Cloud
         }
 
         /// <summary>The map: the covered cells in blue, on white (method 2) or on nothing.</summary>
-        private static byte[] Png(HashSet<(int X, int Y)> covered, int width, bool white)
+        internal static byte[] Png(HashSet<(int X, int Y)> covered, int width, bool white)
         {
             var height = (int)Math.Round(width * MapDepth / MapWidth);
             var pixels = new byte[width * height * 4];

@@ -63,6 +63,8 @@ namespace StandIn.Robot
                     Schedule = Schedule,
                     PowerMode = (int)PowerLevel,
                     RobotCapabilities = new RobotCapabilitiesEx { Capabilities = Capabilities },
+                    PersistentMaps = PersistentMaps(),
+                    NumberOfMapSlots = MakesMaps ? MapSlots : (int?)null,
                     LocalRobotPassword = LocalRobotPassword,
                     LocalRobotPasswordTimestamp = LocalRobotPasswordTimestamp,
                 };
