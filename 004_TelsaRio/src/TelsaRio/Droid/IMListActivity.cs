@@ -57,6 +57,7 @@ namespace TelsaRio.Droid
             if (!contextHelp.IsShown)
             {
                 ShowContextHelp();
+                contextHelp.SetShown();
             }
         }
 

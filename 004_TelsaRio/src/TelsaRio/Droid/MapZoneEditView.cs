@@ -195,7 +195,7 @@ namespace TelsaRio.Droid
             tmpPoints.Add(new MapPoint(-_posX / _scaleFactor + 200 / _scaleFactor, -_posY / _scaleFactor + (300 + rectSize) / _scaleFactor));
             
 
-            GuiZone poly = new GuiZone(GuiType.Polygon, IMActivity.mapManager.guimap, tmpPoints);
+            GuiZone poly = new GuiZone(GuiType.Rect, IMActivity.mapManager.guimap, tmpPoints);
             AddZoneToMap(poly, ZoneType.Clean, GenerateAvoidZoneName());
             Invalidate();
             return poly;
@@ -503,7 +503,7 @@ namespace TelsaRio.Droid
                         tmpPoints.Add(new MapPoint(tmpX2, tmpY2));
                         tmpPoints.Add(new MapPoint(tmpX, tmpY2));
 
-                        GuiZone newgpoly = new GuiZone(GuiType.Polygon, IMActivity.mapManager.guimap, tmpPoints);
+                        GuiZone newgpoly = new GuiZone(GuiType.Rect, IMActivity.mapManager.guimap, tmpPoints);
                         
 
                         UiHelper.AddZon(
