@@ -64,6 +64,8 @@ namespace StandIn.Robot
                     ScheduleV2 = ScheduleV2,
                     PowerMode = (int)PowerLevel,
                     RobotCapabilities = new RobotCapabilitiesEx { Capabilities = Capabilities },
+                    PersistentMaps = PersistentMaps(),
+                    NumberOfMapSlots = MakesMaps ? MapSlots : (int?)null,
                     LocalRobotPassword = LocalRobotPassword,
                     LocalRobotPasswordTimestamp = LocalRobotPasswordTimestamp,
                 };
