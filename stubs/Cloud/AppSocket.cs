@@ -124,6 +124,10 @@ namespace StandIn.Cloud
             {
                 robot.SetScheduleV2(request.ScheduleV2);
             }
+            if (request.CustomPlay != null)
+            {
+                robot.CleanZones(request.CustomPlay.PersistentMapId, request.CustomPlay.ZoneIds);
+            }
         }
 
         private void OnRobotChanged(RobotState changed, AppUpdateResponse update)

@@ -27,14 +27,16 @@ namespace StandIn.Robot
         private (string MapId, List<Zone> Zones) zonesToClean;
 
         /// <summary>
-        /// Starts a clean of those zones of that map, in that order (status Cleaning). False while a
-        /// clean goes on.
+        /// Starts a clean of the zones of its map with those ids, in that order (status Cleaning).
+        /// False while a clean goes on, or when it has no such map or none of those zones.
         /// </summary>
-        public bool CleanZones(string mapId, List<Zone> zones)
+        public bool CleanZones(string mapId, List<string> zoneIds)
         {
+            var map = Maps(mapId).SingleOrDefault();
+            var zones = map == null ? new List<Zone>() : zoneIds.Select(id => map.Zones.FirstOrDefault(z => z.Id == id)).Where(z => z != null).ToList();
             lock (Cleanings)
             {
-                if (Cleanings.Any(c => c.Completion == null))
+                if (zones.Count == 0 || Cleanings.Any(c => c.Completion == null))
                 {
                     return false;
                 }
