@@ -1,13 +1,20 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using Android.Views;
+using Android.Support.V7.Widget;
+using Android.Support.V7.Widget.Helper;
 using Android.Widget;
 using Bratazo.Common.InteractiveMaps;
+using Newtonsoft.Json.Linq;
 using StandIn;
+using TelsaRio.Common;
+using TelsaRio.Common.CleaningSessions;
 using TelsaRio.Common.Common;
 using TelsaRio.Common.Common.Model;
 using TelsaRio.Common.Functionallity;
+using TelsaRio.Common.InteractiveMaps;
 using TelsaRio.Droid;
 using Xunit;
 using static TelsaRio.Tests.Finger;
@@ -28,6 +35,48 @@ namespace TelsaRio.Tests
             Assert.True(Phone.WaitFor(() => RobotManager.Instance.Scope.Data.WifiConnected && RobotManager.Instance.Scope.Data.Capabilities != null && Find<View>(Resource.Id.fabPlay)?.IsShown == true));
         }
 
+        private static bool zonesMade;
+
+        /// <summary>
+        /// Opens Larder's dashboard; the first time lets it clean a little, so that it makes its
+        /// map, and gives the map two clean zones, as the map editor saves them: Kitchen on the
+        /// room's left half, then Bath on its right half. Waits until the app has them.
+        /// </summary>
+        private static GuiMap OpenLarder()
+        {
+            OpenDashboard("zones@example.com");
+            if (!zonesMade)
+            {
+                Tap(Resource.Id.fabPlay);
+                Assert.True(Phone.WaitFor(() => CleaningSessionsHandler.Instance.LiveCleaningSession?.AreaRaw() > 0.2));
+                Tap(Resource.Id.fabHome);
+                Assert.True(Phone.WaitFor(() => InteractiveMapsHandler.CurrentInstance().GuiMaps.Count == 1));
+                var marked = Phone.Run(() => JObject.FromObject(InteractiveMapsHandler.CurrentInstance().GuiMaps.Single().Map).ToObject<InteractiveMap>());
+                marked.Zones = new List<Zone> { Room("Kitchen", RoomCategory.Kitchen, 0), Room("Bath", RoomCategory.Bathroom, 1.5f) };
+                Phone.Run(() => Cloud.UpdateInteractiveMap(RobotManager.Instance.Scope.RobotId, marked));
+                zonesMade = true;
+            }
+            Assert.True(Phone.WaitFor(() => InteractiveMapsHandler.CurrentInstance().GuiMaps.SingleOrDefault()?.Zones.Count == 2 && DashBoardFacade.ShowCustomPlay()));
+            return Phone.Run(() => InteractiveMapsHandler.CurrentInstance().GuiMaps.Single());
+        }
+
+        /// <summary>A clean zone 1.5 m wide across the room's depth, from x on.</summary>
+        private static Zone Room(string name, RoomCategory category, float x)
+        {
+            return new Zone
+            {
+                Id = Guid.NewGuid().ToString(),
+                Name = name,
+                ZoneType = ZoneType.Clean,
+                RoomCategory = category,
+                Vertices = new List<MapPoint> { new MapPoint(x, 0), new MapPoint(x + 1.5f, 0), new MapPoint(x + 1.5f, 1.8f), new MapPoint(x, 1.8f) },
+            };
+        }
+
+        private static string[] Rows(int id) => Phone.Run(() => Find<RecyclerView>(id).Holders.Select(h => h.ItemView.FindViewById<TextView>(Resource.Id.nameTextView).Text).ToArray());
+
+        private static void Tick(int id, int row) => Phone.Run(() => Find<RecyclerView>(id).Holders[row].ItemView.FindViewById<CheckBox>(Resource.Id.checkBox).Checked = true);
+
         /// <summary>Asks again, off the UI thread, until the condition holds or 10 s have passed.</summary>
         private static bool Until(Func<bool> condition)
         {
@@ -41,6 +90,16 @@ namespace TelsaRio.Tests
                 System.Threading.Thread.Sleep(200);
             }
             return true;
+        }
+
+        /// <summary>Back from the schedule's screens (the entry's and the week's), which are left only so.</summary>
+        private static void BackToDashboard(int screens = 2)
+        {
+            for (int i = 0; i < screens; i++)
+            {
+                Phone.Back();
+            }
+            Assert.True(Phone.WaitFor(() => Phone.Top is DashboardMainActivity && Find<View>(Resource.Id.nextscheduleButton)?.IsShown == true));
         }
 
         private static string Shown(int id) => Find<TextView>(id)?.Text;
@@ -93,8 +152,9 @@ namespace TelsaRio.Tests
             Assert.True(Phone.WaitFor(() => Phone.Top is DetailScheduleActivity));
             Assert.True(Find<RadioButton>(Resource.Id.ecoModeRadioButton).Checked);
             Assert.False(Find<RadioButton>(Resource.Id.normalModeRadioButton).Checked);
-            Phone.Back();
+            BackToDashboard();
         }
+
         /// <summary>A zone dragged to another place, or swiped away, takes its tick and power mode along.</summary>
         [Fact]
         public void DraggedOrDismissedZoneTakesItsTickAndPowerModeAlong()
@@ -116,6 +176,74 @@ namespace TelsaRio.Tests
                 Assert.Equal(new[] { "Den", "Hall" }, adapter.Items.Select(z => z.Name));
                 Assert.Equal(new[] { 2, 1 }, adapter.mPowerModes);
             });
+        }
+        /// <summary>
+        /// A Thursday entry for the zone Bath is kept by the cloud with the map and the zone, and
+        /// the schedule opened again shows it; Save waits for a ticked zone.
+        /// </summary>
+        [Fact]
+        public void ZonesEntryIsStoredInTheCloudAndShowsAgain()
+        {
+            var map = OpenLarder();
+            var bath = Phone.Run(() => map.Zones.Single(z => z.Name == "Bath").Id);
+            Tap(Resource.Id.nextscheduleButton);
+            Assert.True(Phone.WaitFor(() => Phone.Top is ScheduleActivity));
+            Phone.Run(() => Row(3).FindViewById(Resource.Id.btnEditZone).PerformClick());
+            Assert.True(Phone.WaitFor(() => Phone.Top is DetailScheduleActivity));
+            Phone.Run(() =>
+            {
+                Find<RadioButton>(Resource.Id.zonesRadioButton).Checked = true;
+                Find<RadioButton>(Resource.Id.zonesRadioButton).PerformClick();
+            });
+            Assert.Equal(new[] { "Kitchen", "Bath" }, Rows(Resource.Id.recyclerView));
+            Assert.False(Find<Button>(Resource.Id.confirmButton).Enabled);
+            Tick(Resource.Id.recyclerView, 1);
+            Tap(Resource.Id.confirmButton);
+            Assert.True(Phone.WaitFor(() => Phone.Top is ScheduleActivity));
+            Assert.True(Until(() =>
+            {
+                var entry = Phone.Run(Cloud.Account.GetRobots).Result.Single().ScheduleV2?.Entries.Single(e => e.WeekDays[3]);
+                return entry?.Enabled == true && entry.PersistentMapId == map.Id && entry.GoZoneIds.SequenceEqual(new[] { bath });
+            }));
+
+            BackToDashboard(1);
+            Tap(Resource.Id.nextscheduleButton);
+            Assert.True(Phone.WaitFor(() => Phone.Top is ScheduleActivity));
+            Assert.Equal("Bath", Phone.Run(() => Row(3).FindViewById<TextView>(Resource.Id.taskZones).Text));
+            Phone.Run(() => Row(3).FindViewById(Resource.Id.btnEditZone).PerformClick());
+            Assert.True(Phone.WaitFor(() => Phone.Top is DetailScheduleActivity));
+            Assert.True(Find<RadioButton>(Resource.Id.zonesRadioButton).Checked);
+            Assert.Equal(new[] { "Bath", "Kitchen" }, Rows(Resource.Id.recyclerView));
+            Assert.Equal(new[] { true, false }, Phone.Run(() => Find<RecyclerView>(Resource.Id.recyclerView).Holders.Select(h => h.ItemView.FindViewById<CheckBox>(Resource.Id.checkBox).Checked).ToArray()));
+            BackToDashboard();
+        }
+
+        /// <summary>
+        /// A custom clean of both zones, Bath dragged before Kitchen, starts the robot cleaning
+        /// them in that order, and its session names the map and the zones; Start waits for a
+        /// ticked zone.
+        /// </summary>
+        [Fact]
+        public void CustomCleanOfTwoZonesStartsTheRobotCleaningThem()
+        {
+            var map = OpenLarder();
+            Tap(Resource.Id.fabCustomPlay);
+            Assert.True(Phone.WaitFor(() => Phone.Top is CustomPlayActivity));
+            Assert.Equal(new[] { "Kitchen", "Bath" }, Rows(Resource.Id.scheduleChooseZonesRV));
+            Assert.False(Find<Button>(Resource.Id.scheduleSaveScheduleZones).Enabled);
+            Phone.Run(() => ItemTouchHelper.Drag(Find<RecyclerView>(Resource.Id.scheduleChooseZonesRV), 1, 0));
+            Assert.Equal(new[] { "Bath", "Kitchen" }, Rows(Resource.Id.scheduleChooseZonesRV));
+            Tick(Resource.Id.scheduleChooseZonesRV, 0);
+            Tick(Resource.Id.scheduleChooseZonesRV, 1);
+            Tap(Resource.Id.scheduleSaveScheduleZones);
+
+            Assert.True(Phone.WaitFor(() => Phone.Top is DashboardMainActivity && Shown(Resource.Id.textCommandStatus) == "Cleaning"));
+            Assert.True(Phone.WaitFor(() => CleaningSessionsHandler.Instance.LiveCleaningSession?.Zones != null));
+            var session = Phone.Run(() => CleaningSessionsHandler.Instance.LiveCleaningSession);
+            Assert.Equal(map.Id, session.PersistentMapId);
+            Assert.Equal(new[] { "Bath", "Kitchen" }, session.Zones.Select(z => z.Name));
+            Assert.Equal((int)CleaningSessionsHandler.ZoneCleaningStatus.Started, session.ZoneStatus[0].Status);
+            Tap(Resource.Id.fabHome);
         }
     }
 }

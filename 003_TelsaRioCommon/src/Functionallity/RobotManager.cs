@@ -144,7 +144,9 @@ namespace TelsaRio.Common.Functionallity
 			{
 				CleaningSchedule.Instance.RobotSchedule = robot.Schedule;
 			}
-			if (robot?.ScheduleV2 != null)
+			// The robot's own V2 schedule, or none, so that a robot without one does not keep the
+			// one of the robot connected before.
+			if (robot != null)
 			{
 				CleaningSchedule.Instance.RobotSchedule2 = robot.ScheduleV2;
 			}
