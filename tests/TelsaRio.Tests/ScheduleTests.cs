@@ -26,13 +26,14 @@ namespace TelsaRio.Tests
     {
         /// <summary>
         /// In the test script schedule@example.com owns Loft (T15), a robot without maps, and
-        /// zones@example.com owns Pantry (T16), which has maps, custom cleaning, power levels and
+        /// zones@example.com owns Larder (T16), which has maps, custom cleaning, power levels and
         /// power per zone. Opens the dashboard of the account's one robot.
         /// </summary>
         private static void OpenDashboard(string email)
         {
             PickRobot(email);
-            Assert.True(Phone.WaitFor(() => RobotManager.Instance.Scope.Data.WifiConnected && RobotManager.Instance.Scope.Data.Capabilities != null && Find<View>(Resource.Id.fabPlay)?.IsShown == true));
+            Assert.True(Phone.WaitFor(() => RobotManager.Instance.Scope.Data.WifiConnected && RobotManager.Instance.Scope.Data.Capabilities != null && Find<View>(Resource.Id.fabPlay)?.IsShown == true),
+                Phone.Run(() => "local link " + RobotManager.Instance.Scope.Data.WifiConnected + ", capabilities " + (RobotManager.Instance.Scope.Data.Capabilities != null) + ", " + Phone.Top));
         }
 
         private static bool zonesMade;

@@ -144,9 +144,7 @@ namespace TelsaRio.Common.Functionallity
 			{
 				CleaningSchedule.Instance.RobotSchedule = robot.Schedule;
 			}
-			// The robot's own V2 schedule, or none, so that a robot without one does not keep the
-			// one of the robot connected before.
-			if (robot != null)
+			if (robot?.ScheduleV2 != null)
 			{
 				CleaningSchedule.Instance.RobotSchedule2 = robot.ScheduleV2;
 			}

@@ -49,12 +49,13 @@ namespace TelsaRio.Common.Functionallity
                 this.PropertyChanged?.Invoke(sender, e);
             };
 
-            // A change of robot id clears the robot data and the schedule, so values from the
+            // A change of robot id clears the robot data and both schedules, so values from the
             // previous robot are not shown for the new one.
             bindings.Add(new PropertySubscriber<SharedData, string>(SharedDataManager.Instance.Data, e => e.RobotID).OnUpdate(robotId =>
             {
                 this.Data.ResetToDefaults();
                 this.CleaningSchedule.RobotSchedule = null;
+                this.CleaningSchedule.RobotSchedule2 = null;
             }));
 
             // The selector is a bool, so this fires both on entering and on leaving FWUpgrade;
