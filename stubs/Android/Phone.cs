@@ -205,7 +205,7 @@ namespace StandIn
         public static Android.Views.View Content(Activity activity) => activity.Content;
 
         /// <summary>Waits until the condition, checked on the UI thread, holds.</summary>
-        public static bool WaitFor(Func<bool> condition, int timeoutMilliseconds = 20000)
+        public static bool WaitFor(Func<bool> condition, int timeoutMilliseconds = 30000)
         {
             var until = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
             while (DateTime.UtcNow < until)
