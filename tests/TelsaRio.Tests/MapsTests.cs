@@ -29,18 +29,7 @@ namespace TelsaRio.Tests
         /// </summary>
         private static GuiMap OpenMapList()
         {
-            Phone.Run(SharedDataManager.LogoutAsync).Wait();
-            try
-            {
-                Phone.Run(() => Cloud.NewAccount("maps@example.com", "secret123", false, "en", "en-GB", true)).Wait();
-            }
-            catch (System.AggregateException e) when (e.InnerException is Cloud.ResponseException)
-            {
-                Phone.Run(() => Cloud.Login("maps@example.com", "secret123")).Wait();
-            }
-            Phone.Launch();
-            Assert.True(Phone.WaitFor(() => Find<LinearLayout>(Resource.Id.robotsLayout)?.IsShown == true && Find<LinearLayout>(Resource.Id.robotsLayout).ChildCount == 1));
-            Phone.Run(() => Find<LinearLayout>(Resource.Id.robotsLayout).GetChildAt(0).PerformClick());
+            PickRobot("maps@example.com");
             Assert.True(Phone.WaitFor(() => RobotManager.Instance.Scope.Data.WifiConnected && Find<View>(Resource.Id.fabPlay)?.IsShown == true));
             if (!cleaned)
             {
