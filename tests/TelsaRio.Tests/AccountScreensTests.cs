@@ -43,15 +43,6 @@ namespace TelsaRio.Tests
             SignIn(email, "secret123");
         }
 
-        /// <summary>The left menu's app settings, from the menu button of the dashboard shown.</summary>
-        private static void OpenAppSettings(int menuButton)
-        {
-            Assert.True(Phone.WaitFor(() => Find<Android.Views.View>(menuButton)?.IsShown == true));
-            Tap(menuButton);
-            Tap(Resource.String.LeftMenu_AppSettings);
-            Assert.True(Phone.WaitFor(() => Phone.Top is AppSettingsActivity));
-        }
-
         private static AlertDialog Alert() => Phone.Run(() => Phone.Dialogs.OfType<AlertDialog>().LastOrDefault(d => !(d is ProgressDialog)));
 
         private static bool AlertShows(string key) => Phone.WaitFor(() => Alert()?.Message == Language.Get(key));

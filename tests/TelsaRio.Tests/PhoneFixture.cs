@@ -84,6 +84,15 @@ namespace TelsaRio.Tests
             Phone.Run(() => Robots().Single(b => name == null || b.Text == name).PerformClick());
         }
 
+        /// <summary>The left menu's app settings, from the menu button of the dashboard shown.</summary>
+        public static void OpenAppSettings(int menuButton)
+        {
+            Assert.True(Phone.WaitFor(() => Find<Android.Views.View>(menuButton)?.IsShown == true));
+            Tap(menuButton);
+            Tap(Resource.String.LeftMenu_AppSettings);
+            Assert.True(Phone.WaitFor(() => Phone.Top is AppSettingsActivity));
+        }
+
         /// <summary>The robot list's buttons, while it shows.</summary>
         public static Button[] Robots()
         {

@@ -27,10 +27,7 @@ namespace TelsaRio.Tests
 
         private static void OpenPushSettings()
         {
-            Assert.True(Phone.WaitFor(() => Find<Android.Views.View>(Resource.Id.robotmenu) != null));
-            Tap(Resource.Id.robotmenu);
-            Tap(Resource.String.LeftMenu_AppSettings);
-            Assert.True(Phone.WaitFor(() => Phone.Top is AppSettingsActivity));
+            OpenAppSettings(Resource.Id.robotmenu);
             Tap(Resource.Id.notification_wrapper);
             Assert.True(Phone.WaitFor(() => Phone.Top is PushSettingsActivity));
         }

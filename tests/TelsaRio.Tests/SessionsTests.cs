@@ -26,11 +26,7 @@ namespace TelsaRio.Tests
         [Fact]
         public void EndedCleanIsLastCleaningMonthTotalAndHistory()
         {
-            Phone.Run(SharedDataManager.LogoutAsync).Wait();
-            Phone.Run(() => Cloud.NewAccount("history@example.com", "secret123", false, "en", "en-GB", true)).Wait();
-            Phone.Launch();
-            Assert.True(Phone.WaitFor(() => Find<LinearLayout>(Resource.Id.robotsLayout)?.IsShown == true && Find<LinearLayout>(Resource.Id.robotsLayout).ChildCount == 1));
-            Phone.Run(() => Find<LinearLayout>(Resource.Id.robotsLayout).GetChildAt(0).PerformClick());
+            PickRobot("history@example.com");
             Assert.True(Phone.WaitFor(() => RobotManager.Instance.Scope.Data.WifiConnected && Find<View>(Resource.Id.fabPlay)?.IsShown == true));
 
             Tap(Resource.Id.ic_mapsactivity);
