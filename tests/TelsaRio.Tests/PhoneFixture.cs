@@ -71,6 +71,9 @@ namespace TelsaRio.Tests
         public static void PickRobot(string email, string name = null)
         {
             Phone.Run(SharedDataManager.LogoutAsync).Wait();
+            // The calls the screens shown still had under way end first, so that none of their
+            // refusals signs out the account signed in next.
+            Phone.WaitQuiet();
             try
             {
                 Phone.Run(() => Cloud.NewAccount(email, "secret123", false, "en", "en-GB", true)).Wait();
