@@ -287,16 +287,18 @@ namespace Bratazo.WebSocketClient
                 // construction queue behind the connect.
                 await initTask;
                 var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(message));
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(ct);
-                cts.CancelAfter(6000);
-                await client.SendAsync(new ArraySegment<byte>(bytes, 0, bytes.Length), WebSocketMessageType.Text, true, cts.Token);
-                // A send can finish without error while the socket has meanwhile closed, so the
-                // state is checked afterwards.
-                if (client.State != WebSocketState.Open)
+                using (var cts = CancellationTokenSource.CreateLinkedTokenSource(ct))
                 {
-                    throw new Exception("Disconnected");
+                    cts.CancelAfter(6000);
+                    await client.SendAsync(new ArraySegment<byte>(bytes, 0, bytes.Length), WebSocketMessageType.Text, true, cts.Token);
+                    // A send can finish without error while the socket has meanwhile closed, so the
+                    // state is checked afterwards.
+                    if (client.State != WebSocketState.Open)
+                    {
+                        throw new Exception("Disconnected");
+                    }
+                    cts.Token.ThrowIfCancellationRequested();
                 }
-                cts.Token.ThrowIfCancellationRequested();
             }
             catch (Exception ex)
             {

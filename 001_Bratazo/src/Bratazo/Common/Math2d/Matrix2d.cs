@@ -143,13 +143,13 @@ namespace Bratazo.Common.Math2d
     }
 
     /// <summary>
-    /// Result is in radians in the range -PI..PI, from Atan2. The whole transform is applied,
-    /// translation included.
+    /// Result is in radians in the range -PI..PI, from Atan2. Only the linear part acts on the
+    /// direction; translation is left out.
     /// </summary>
     public float TransformAngle(float angle)
     {
       var vector = Vector2d.FromAngle(angle);
-      vector = Transform(vector);
+      vector = new Vector2d((vector.X * M_1_1) + (vector.Y * M_2_1), (vector.X * M_1_2) + (vector.Y * M_2_2));
       vector = vector.Normalized();
       return vector.DirectionToAngle();
     }

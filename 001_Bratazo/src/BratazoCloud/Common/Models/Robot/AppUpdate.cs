@@ -142,6 +142,8 @@ namespace BratazoCloud.Common.Models.Robot
     /// </summary>
     public bool Equals(RobotScheduleObject other)
     {
+      if (other == null)
+        return false;
       for (int i = 0; i < 7; i++)
       {
         if (!Days[i].Equals(other.Days[i]))
