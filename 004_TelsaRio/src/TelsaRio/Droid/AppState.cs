@@ -67,15 +67,7 @@ namespace TelsaRio.Droid
         public void OnActivityResumed(Activity activity)
         {
             Console.WriteLine("ALC+OnActivityResumed: " + activity);
-            // The count goes up on resume but down on stop, so during a switch it can briefly
-            // reach 2; Init runs only on the first 0 to 1 change.
-            ++activeActivities;
             AppEvents.Instance.WillEnterForeground();
-
-            if (activeActivities == 1)
-            {
-                RobotManager.Instance.Init();
-            }
         }
 
         public void OnActivitySaveInstanceState(Activity activity, Bundle outState)
@@ -86,6 +78,14 @@ namespace TelsaRio.Droid
         public void OnActivityStarted(Activity activity)
         {
             Console.WriteLine("ALC+OnActivityStarted: " + activity);
+            // The count goes up on start and down on stop, so during a switch it can briefly
+            // reach 2; Init runs only on the first 0 to 1 change.
+            ++activeActivities;
+
+            if (activeActivities == 1)
+            {
+                RobotManager.Instance.Init();
+            }
         }
 
         public void OnActivityStopped(Activity activity)
