@@ -48,6 +48,13 @@ namespace TelsaRio.Droid
                 OnCreate(_savedInstanceState);
             }
         }
+        protected override void OnDestroy()
+        {
+            // Stop raises no Completion, so a stopped player is released here.
+            player?.Release();
+            player = null;
+            base.OnDestroy();
+        }
         public override void OnBackPressed()
         {
 
@@ -172,7 +179,8 @@ namespace TelsaRio.Droid
             // scan.
             if (waitingForPermission)
             {
-                canScan = false;
+                // A camera granted earlier was not asked again, so it has no entry in the result.
+                canScan = PlatformChecks.IsPermissionGranted(this, Android.Manifest.Permission.Camera);
                 for (int i = 0; i < permissions.Length; i++)
                 {
                     // Only the camera grant decides whether scanning can go ahead. Flashlight and
@@ -293,7 +301,14 @@ namespace TelsaRio.Droid
 
                         if (currentSsid == wifi)
                         {
-                            await FindRobotAndTakeAction(robotid);
+                            try
+                            {
+                                await FindRobotAndTakeAction(robotid);
+                            }
+                            catch (Exception ex)
+                            {
+                                AlertMessage.ShowError(this, ex, null);
+                            }
                             return;
                         }
                     }
@@ -317,8 +332,9 @@ namespace TelsaRio.Droid
                 else
                 {
                     screen++;
-                    // Clearing keepplay before Stop makes the Completion handler release the
-                    // player instead of restarting it.
+                    // Clearing keepplay before Stop keeps a late Completion from restarting the
+                    // player. Stop raises no Completion, so the player is released when screen 1
+                    // is rebuilt or the activity is destroyed.
                     keepplay = false;
                     player.Stop();
                     OnCreate(_savedInstanceState);
@@ -378,7 +394,7 @@ namespace TelsaRio.Droid
         {
             var robotClient = await RobotClient.Create(robot.RobotID, robot.IPAdress ,true);
             // Only a robot answering Phase1 goes on to pairing. Its thumbprint is fetched first,
-            // and a failure there throws out of this method.
+            // and a failure there throws out of this method to the Next button, which shows it.
             if (robotClient.ResponseCode == RobotClient.Response.Ok)
             {
                 // The next activity is only started after this completes.
@@ -503,6 +519,8 @@ namespace TelsaRio.Droid
             sh.SetType(SurfaceType.PushBuffers);
             sh.AddCallback(this);
 
+            // A rebuilt screen 1 plays again with a new player, so the previous one is released.
+            player?.Release();
             player = new MediaPlayer();
             var b = Assets.OpenFd(fullPath);
 

@@ -173,6 +173,14 @@ namespace TelsaRio.Droid
             }
         }
 
+        protected override void OnDestroy()
+        {
+            // Stop raises no Completion, so the stopped player is released here.
+            player?.Release();
+            player = null;
+            base.OnDestroy();
+        }
+
 
     }
 }

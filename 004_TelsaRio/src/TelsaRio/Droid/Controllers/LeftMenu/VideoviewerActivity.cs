@@ -109,8 +109,12 @@ namespace TelsaRio.Droid.Controllers.LeftMenu
 		/// <param name="holder"></param>
 		public void SurfaceCreated(ISurfaceHolder holder)
 		{
-			// The player can already be released by the completion handler or a previous surface
-			// teardown.
+			// A previous surface teardown, or the end of the video, released the player; it plays
+			// again from the saved position.
+			if (player == null)
+			{
+				play("videofiles/maintenance.mp4");
+			}
 			if (player != null)
 			{
 				player.SetDisplay(holder);
