@@ -12,10 +12,12 @@ namespace Android.OS
 
         public void PutString(string key, string value) => values[key] = value;
         public void PutBoolean(string key, bool value) => values[key] = value;
+        public void PutInt(string key, int value) => values[key] = value;
 
         public string GetString(string key) => values.TryGetValue(key, out var v) ? v as string : null;
         public bool GetBoolean(string key) => GetBoolean(key, false);
         public bool GetBoolean(string key, bool defaultValue) => values.TryGetValue(key, out var v) && v is bool b ? b : defaultValue;
+        public int GetInt(string key) => values.TryGetValue(key, out var v) && v is int i ? i : 0;
     }
 
     public enum BuildVersionCodes

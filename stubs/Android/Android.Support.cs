@@ -23,6 +23,7 @@ namespace Android.Support.V4.App
         private bool resumed;
 
         public FragmentActivity Activity { get; internal set; }
+        public Bundle Arguments { get; set; }
         public Context Context => Activity;
         public View View { get; private set; }
         public bool IsAdded => Activity != null && !IsRemoving;

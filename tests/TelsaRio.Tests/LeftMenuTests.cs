@@ -1,8 +1,10 @@
 using System.Linq;
+using Android.Content;
 using Android.Widget;
 using StandIn;
 using TelsaRio.Common.Common.Model;
 using TelsaRio.Common.Functionallity;
+using TelsaRio.Common.Services.Delta.Messages;
 using TelsaRio.Droid;
 using TelsaRio.Droid.Controllers.LeftMenu;
 using Xunit;
@@ -38,6 +40,26 @@ namespace TelsaRio.Tests
                 return Phone.OutsideIntents.Last().ToString();
             });
             Assert.Equal("android.intent.action.DIAL tel:+49 555 0104", dialled);
+        }
+
+        /// <summary>A message screen opened as the schedule opens it, for a message that names no image.</summary>
+        [Fact]
+        public void MessageWithoutImageIsDismissedToTheDashboard()
+        {
+            OpenLeftMenu();
+            var message = new SunsetMessage { Title = "Schedule", Body = "Not on this robot", DismissButtonText = "Not now" };
+            Phone.Run(() =>
+            {
+                SharedState.CustomMessage = message;
+                var intent = new Intent(Phone.Top, typeof(MessageActivity));
+                intent.PutExtra("useCustomMessage", true);
+                Phone.Top.StartActivity(intent);
+            });
+            Assert.True(Phone.WaitFor(() => Find<TextView>(Resource.Id.message_title)?.Text == "Schedule"));
+
+            Tap(Resource.Id.message_dismiss_button);
+            Assert.True(Phone.WaitFor(() => Phone.Top is DashboardMainActivity && Phone.Activities.Count == 1));
+            Assert.False(message.Show);
         }
 
         [Fact]

@@ -21,15 +21,26 @@ namespace TelsaRio.Droid
         int helpposition = 0;
         public string contextHelpString;
 
+        /// <summary>
+        /// The system recreates the fragment through this constructor and hands it the arguments
+        /// that the other one stored.
+        /// </summary>
+        public HelpFragment()
+        {
+        }
+
         public HelpFragment(int position, string cHelp)
         {
-           helpposition = position;
-            this.contextHelpString = cHelp;
+            Arguments = new Bundle();
+            Arguments.PutInt("position", position);
+            Arguments.PutString("contextHelp", cHelp);
         }
 
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            helpposition = Arguments.GetInt("position");
+            this.contextHelpString = Arguments.GetString("contextHelp");
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container,

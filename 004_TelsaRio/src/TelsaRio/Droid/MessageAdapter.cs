@@ -26,6 +26,11 @@ namespace TelsaRio.Droid
         private readonly List<ISunsetMessage> messages;
 
         /// <summary>
+        /// The pager's messages, from which a recreated page takes its message again.
+        /// </summary>
+        public List<ISunsetMessage> Messages => this.messages;
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="MessageAdapter"/> class.
         /// </summary>
         /// <param name="context">Context holding the message adapter.</param>
@@ -66,7 +71,7 @@ namespace TelsaRio.Droid
         {
             try
             {
-                return new MessageFragment(this.messages[position]);
+                return new MessageFragment(this.messages[position], position);
             }
             catch (Exception ex)
             {

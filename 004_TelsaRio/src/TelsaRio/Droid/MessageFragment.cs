@@ -18,13 +18,20 @@ namespace TelsaRio.Droid
     {
 
         /// <summary>
-        /// Passed in through the constructor, so the fragment keeps no copy of it in saved state.
+        /// Passed in through the constructor. The system recreates the fragment without it, so its
+        /// page is kept in the arguments and the message is taken again from the pager's list.
         /// </summary>
         private ISunsetMessage message;
 
-        public MessageFragment(ISunsetMessage sunsetMessage)
+        public MessageFragment()
+        {
+        }
+
+        public MessageFragment(ISunsetMessage sunsetMessage, int position)
         {
             message = sunsetMessage;
+            Arguments = new Bundle();
+            Arguments.PutInt("position", position);
         }
 
         public override void OnCreate(Bundle savedInstanceState)
@@ -33,14 +40,18 @@ namespace TelsaRio.Droid
         }
 
         /// <summary>
-        /// Any error while filling the view is swallowed; the result may be null, or a partly
-        /// filled view. Shown is only reported if every step before it succeeded.
+        /// Any error while filling the view is logged; the result may be null, or a partly filled
+        /// view. Shown is only reported if every step before it succeeded.
         /// </summary>
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             View rootView = null;
             try
             {
+                if (message == null)
+                {
+                    message = ((MessageActivity)Activity).mAdapter.Messages[Arguments.GetInt("position")];
+                }
                 rootView = LayoutInflater.From(Activity).Inflate(Resource.Layout.message_fragment, container, false);
                 rootView.FindViewById<TextView>(Resource.Id.message_title).Text = message.Title;
                 rootView.FindViewById<TextView>(Resource.Id.textViewMessage).Text = message.Body;
@@ -57,9 +68,8 @@ namespace TelsaRio.Droid
                 {
                     rootView.FindViewById(Resource.Id.message_dismiss_button).Visibility = ViewStates.Gone;
                 }
-                // Any image name other than this one gets the default picture; a null ImageName
-                // throws here and ends up in the catch.
-                if (message.ImageName.Equals("Phase2.png"))
+                // Any image name other than this one, or none, gets the default picture.
+                if ("Phase2.png".Equals(message.ImageName))
                 {
                     rootView.FindViewById<ImageView>(Resource.Id.dlg_popup_image).SetImageResource(Resource.Drawable.Lostink);
                 }
@@ -105,8 +115,9 @@ namespace TelsaRio.Droid
                 message.Shown();
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Console.WriteLine(e);
             }
             return rootView;
         }
