@@ -210,7 +210,8 @@ namespace TelsaRio.Droid
                     {
                         textViewFoundWifi.Text = Resources.GetString(Resource.String.onboarding_screen1_good_wifi);
                         btnNext.Visibility = ViewStates.Visible;
-                        if(await UiHelper.WaitForWifiConnect(this, targetWifi))
+                        // Next or the activity's end may have stopped the polling during the wait.
+                        if(await UiHelper.WaitForWifiConnect(this, targetWifi) && !timerStop)
                         {
                             await TryToFindRobot();
                             return;

@@ -72,9 +72,8 @@ namespace TelsaRio.Droid
         {
             WifiManager wifiMgr = (WifiManager)GetSystemService(WifiService);
             WifiInfo info = wifiMgr.ConnectionInfo;
-            // NetworkId is -1 when the phone is on no network, so null is returned then; a network
-            // with id 0 is also treated as none here.
-            if (info.NetworkId > 0)
+            // NetworkId is -1 when the phone is on no network, so null is returned then.
+            if (info.NetworkId > -1)
             {
                 // Android reports the SSID wrapped in double quotes, so every quote character is
                 // stripped before comparing or showing it.

@@ -230,7 +230,7 @@ namespace TelsaRio.Droid
 
         /// <summary>
         /// Returns the SSID in its quoted form, as WifiInfo reports it, or "" when the network id
-        /// is not positive.
+        /// is -1 (no network).
         /// </summary>
         public static String getCurrentSsid(this Activity _this)
         {
@@ -238,7 +238,7 @@ namespace TelsaRio.Droid
             WifiManager wifimanager = (WifiManager)_this.GetSystemService(Context.WifiService);
                   
             var _wifiInfo = wifimanager.ConnectionInfo;
-            if (_wifiInfo.NetworkId>0)
+            if (_wifiInfo.NetworkId>-1)
             {
                 return _wifiInfo.SSID;
             }
