@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 using Android.App;
 using Android.Content.PM;
@@ -252,6 +253,17 @@ namespace Android.Content.PM
         {
             Installed(packageName);
             return new ApplicationInfo();
+        }
+
+        /// <summary>The launcher activity's intent of an installed package, or null.</summary>
+        public Intent GetLaunchIntentForPackage(string packageName)
+        {
+            if (packageName != AppResources.PackageName)
+            {
+                return null;
+            }
+            var launcher = Phone.App.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+            return new Intent(Phone.Application, launcher);
         }
 
         /// <summary>Only the app itself is installed on the stand-in phone.</summary>

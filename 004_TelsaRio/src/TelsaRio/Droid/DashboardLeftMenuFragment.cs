@@ -60,7 +60,8 @@ namespace TelsaRio.Droid
 
 
         /// <summary>
-        /// Takes the region part of the UI culture name, for example "GB" from "en-GB".
+        /// Takes the region part of the UI culture name, for example "GB" from "en-GB" or "RS"
+        /// from "sr-Latn-RS".
         /// </summary>
         private string Getcountrycode()
         {
@@ -69,8 +70,9 @@ namespace TelsaRio.Droid
                 // get en-UK
                 var twoletter_ISOLanguageName = CultureInfo.CurrentUICulture.Name;
                 // A neutral culture name such as "en" has no '-', so indexing [1] throws and the
-                // catch returns an empty string.
-                var cc = twoletter_ISOLanguageName.Split('-')[1];
+                // catch returns an empty string. A four-letter script subtag comes before the region.
+                var parts = twoletter_ISOLanguageName.Split('-');
+                var cc = parts[parts[1].Length == 4 ? 2 : 1];
                 return cc;
             }
             catch (Exception e)

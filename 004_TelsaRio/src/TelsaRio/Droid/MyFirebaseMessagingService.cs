@@ -69,9 +69,9 @@ namespace TelsaRio.Droid
                 intent.PutExtra(key, data[key]);
             }
 
-            // Request code 0 and OneShot mean each new notification's intent replaces the previous
-            // one and can be fired once.
-            var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot);
+            // Request code 0 with UpdateCurrent gives each new notification's intent the new
+            // payload in place of the previous one, and OneShot lets it be fired once.
+            var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
 
             // The title is used as the key, so a duplicate title within one event is not a concern
             // here, but an empty title still gives an empty key.

@@ -66,23 +66,38 @@ namespace TelsaRio.Droid
 
                 FindViewById<RadioButton>(Resource.Id.power_card_radio_low).Click += async (sender, e) =>
                 {
-                    await RobotManager.Instance.SetPowerLevel(PowerLevel.Low);
-                };
-
-                // Low is subscribed twice, so one click on it sends SetPowerLevel(Low) twice.
-                FindViewById<RadioButton>(Resource.Id.power_card_radio_low).Click += async (sender, e) =>
-                {
-                    await RobotManager.Instance.SetPowerLevel(PowerLevel.Low);
+                    try
+                    {
+                        await RobotManager.Instance.SetPowerLevel(PowerLevel.Low);
+                    }
+                    catch (Exception ex)
+                    {
+                        AlertMessage.ShowError(this, ex);
+                    }
                 };
 
                 FindViewById<RadioButton>(Resource.Id.power_card_radio_medium).Click += async (sender, e) =>
                 {
-                    await RobotManager.Instance.SetPowerLevel(PowerLevel.Medium);
+                    try
+                    {
+                        await RobotManager.Instance.SetPowerLevel(PowerLevel.Medium);
+                    }
+                    catch (Exception ex)
+                    {
+                        AlertMessage.ShowError(this, ex);
+                    }
                 };
 
                 FindViewById<RadioButton>(Resource.Id.power_card_radio_high).Click += async (sender, e) =>
                 {
-                    await RobotManager.Instance.SetPowerLevel(PowerLevel.High);
+                    try
+                    {
+                        await RobotManager.Instance.SetPowerLevel(PowerLevel.High);
+                    }
+                    catch (Exception ex)
+                    {
+                        AlertMessage.ShowError(this, ex);
+                    }
                 };
             }
 

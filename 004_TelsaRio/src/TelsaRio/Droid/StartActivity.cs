@@ -50,7 +50,6 @@ namespace TelsaRio.Droid
             }
             else
             {
-                Common.Common.Model.Cloud.Account.AcceptDataPrivacy();
                 Intent createSignInIntent = new Intent(this, typeof(CreateSignInActivity));
                 createSignInIntent.SetFlags(ActivityFlags.ClearTop | ActivityFlags.NewTask);
                 StartActivity(createSignInIntent);

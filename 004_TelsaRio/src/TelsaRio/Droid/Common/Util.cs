@@ -44,8 +44,10 @@ namespace TelsaRio.Droid
             // Focus comes first so that the soft input attaches to this view.
             view.RequestFocus();
             var inputManager = Application.Context.GetSystemService(Context.InputMethodService) as InputMethodManager;
-            inputManager.ShowSoftInput(view, ShowFlags.Forced);
-            inputManager.ToggleSoftInput(ShowFlags.Forced, HideSoftInputFlags.ImplicitOnly);
+            // The toggle would hide a keyboard that is shown, so it only serves when the view
+            // could not show it.
+            if (!inputManager.ShowSoftInput(view, ShowFlags.Forced))
+                inputManager.ToggleSoftInput(ShowFlags.Forced, HideSoftInputFlags.ImplicitOnly);
         }
 
         /// <summary>
@@ -94,8 +96,8 @@ namespace TelsaRio.Droid
         /// </summary>
         public static bool LaunchApp(this Activity activity, string packageName)
         {
-            Intent intent = new Intent(Intent.ActionView);
-            intent.SetPackage(packageName);
+            // The app's launcher intent; null, which fails the start, when it is not installed.
+            Intent intent = activity.PackageManager.GetLaunchIntentForPackage(packageName);
             try
             {
                 activity.StartActivityForResult(intent, 1000);
