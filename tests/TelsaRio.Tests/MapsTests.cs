@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Android.App;
 using Android.Support.Design.Widget;
 using Android.Views;
@@ -109,6 +110,24 @@ namespace TelsaRio.Tests
             Assert.Empty(Saved(map).Zones);
             zones = OpenMap();
             Assert.Equal(0, Phone.Run(() => zones.Count));
+        }
+
+        /// <summary>How many handlers a change of the current robot's maps calls.</summary>
+        private static int MapListeners() => Phone.Run(() => ((System.Delegate)typeof(InteractiveMapsHandler)
+            .GetField("PropertyChanged", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(InteractiveMapsHandler.CurrentInstance()))?.GetInvocationList().Length ?? 0);
+
+        [Fact]
+        public void MapListListensToTheMapsOnceWhileItShows()
+        {
+            OpenMapList();
+            var shown = MapListeners();
+            OpenMap();
+            Phone.Back();
+            Assert.True(Phone.WaitFor(() => Phone.Top is IMListActivity));
+            Assert.Equal(shown, MapListeners());
+            Phone.Back();
+            Assert.True(Phone.WaitFor(() => Phone.Top is DashboardMainActivity));
+            Assert.Equal(shown - 1, MapListeners());
         }
 
         [Fact]

@@ -101,10 +101,10 @@ namespace TelsaRio.Droid
                 ShowContextHelp();
             };
             var maplist = InteractiveMapsHandler.Instance(RobotManager.Instance.Scope.RobotId).GuiMaps;
-            InteractiveMapsHandler.CurrentInstance().PropertyChanged += (sender, e) =>
-            {
-                RenderPage();
-            };
+            // One handler while the page shows: each render replaces the one before, and OnPause
+            // removes it.
+            InteractiveMapsHandler.CurrentInstance().PropertyChanged -= Maps_PropertyChanged;
+            InteractiveMapsHandler.CurrentInstance().PropertyChanged += Maps_PropertyChanged;
 
             // With no maps, the list is hidden and an empty-state message is shown instead.
             if (maplist == null || maplist.Count == 0)
@@ -149,6 +149,17 @@ namespace TelsaRio.Droid
         protected override void OnResume()
         {
             base.OnResume();
+            RenderPage();
+        }
+
+        protected override void OnPause()
+        {
+            base.OnPause();
+            InteractiveMapsHandler.CurrentInstance().PropertyChanged -= Maps_PropertyChanged;
+        }
+
+        private void Maps_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
             RenderPage();
         }
     }

@@ -189,6 +189,7 @@ namespace TelsaRio.Droid
 
             // The square's top-left corner is the screen point (200, 300) converted to image
             // space, so the zone appears in view whatever the current pan and zoom.
+            tmpPoints = new List<MapPoint>();
             tmpPoints.Add(new MapPoint(-_posX /_scaleFactor + 200 / _scaleFactor , -_posY / _scaleFactor + 300 / _scaleFactor));
             tmpPoints.Add(new MapPoint(-_posX / _scaleFactor + 200 / _scaleFactor + rectSize / _scaleFactor, -_posY / _scaleFactor + 300 / _scaleFactor));
             tmpPoints.Add(new MapPoint(-_posX / _scaleFactor + 200 / _scaleFactor + rectSize/_scaleFactor, -_posY / _scaleFactor + (300 + rectSize) / _scaleFactor));
@@ -203,11 +204,13 @@ namespace TelsaRio.Droid
 
         internal void CreateRect(bool avoid)
         {
-            // CreateGuiZone already adds the zone as a clean zone. The avoid branch adds the same
-            // polygon again as an avoid zone.
+            // CreateGuiZone already adds the zone as a clean zone, so both branches take it off the
+            // map before adding it again as the zone it is to be.
             var poly = CreateGuiZone();
             if (avoid) //Make the zone avoid
             {
+                IMActivity.mapManager.guimap.Zones.Remove(poly.zoneRef);
+                IMActivity.mapManager.guimap.GuiZones.Remove(poly);
                 AddZoneToMap(poly, ZoneType.Avoid, GenerateAvoidZoneName());
             }
             else
@@ -221,6 +224,8 @@ namespace TelsaRio.Droid
                     () =>
                     {
                         SetMode(mapmode.Pointer);
+                        IMActivity.mapManager.guimap.Zones.Remove(poly.zoneRef);
+                        IMActivity.mapManager.guimap.GuiZones.Remove(poly);
                         AddZoneToMap(poly, UiHelper.goZone ? ZoneType.Clean : ZoneType.Avoid, GenerateCleanZoneName(UiHelper.zoneName));
                     },TelsaRio.Common.Common.Language.Get("Cancel"), TelsaRio.Common.Common.Language.Get("Ok"));
             }
@@ -321,7 +326,11 @@ namespace TelsaRio.Droid
                     _lastTouchY = ev.GetY();
                     tmpX = ev.GetX() / _scaleFactor - _posX / _scaleFactor;
                     tmpY = ev.GetY() / _scaleFactor - _posY / _scaleFactor;
-                    tmpPoints.Add(new MapPoint(tmpX, tmpY));
+                    // Each touch starts a new figure at its first corner; the far corner starts
+                    // there too until the finger moves.
+                    tmpPoints = new List<MapPoint> { new MapPoint(tmpX, tmpY) };
+                    tmpX2 = tmpX;
+                    tmpY2 = tmpY;
 
                     if (mode == mapmode.Pointer) //Modifying zones
                     {
@@ -730,8 +739,8 @@ namespace TelsaRio.Droid
                 _view.createFigureInProgress = false;
                 var scaleChange = detector.ScaleFactor;
                 // This offset keeps the pinch focus point fixed on screen while the zoom changes.
-                var deltax = (detector.FocusX / scaleChange) * (1 - scaleChange);
-                var deltay = (detector.FocusY / scaleChange) * (1 - scaleChange);
+                var deltax = (detector.FocusX - _view._posX) * (1 - scaleChange);
+                var deltay = (detector.FocusY - _view._posY) * (1 - scaleChange);
 
                 // The zoom and pan are applied only if the result stays strictly inside MINZOOM
                 // and MAXZOOM and inside the pan bounds. Otherwise the step is refused and false

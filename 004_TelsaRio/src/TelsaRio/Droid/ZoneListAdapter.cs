@@ -160,16 +160,18 @@ namespace TelsaRio.Droid
                 viewHolder.ListHeader.SetTypeface(typeFace, TypefaceStyle.Normal);
                 viewHolder.edit.SetTypeface(typeFace, TypefaceStyle.Normal);
                 view.Tag = viewHolder;
-            }
 
-            // Tapping the row and tapping the edit button both mark the zone and open its
-            // properties.
-            var layout = view.FindViewById<RelativeLayout>(Resource.Id.layout);
-            layout.Click += (object sender, EventArgs e) => { ShowEdit(groupPosition); };
-            view.FindViewById<View>(Resource.Id.btnEdit).Click += (object sender, EventArgs e) =>
-            {
-                ShowEdit(groupPosition);
-            };
+                // Tapping the row and tapping the edit button both mark the zone and open its
+                // properties. The handlers are added once per view and read the group it shows
+                // now, so a recycled header opens its current zone only.
+                var layout = view.FindViewById<RelativeLayout>(Resource.Id.layout);
+                layout.Click += (object sender, EventArgs e) => { ShowEdit(viewHolder.groupPosition); };
+                view.FindViewById<View>(Resource.Id.btnEdit).Click += (object sender, EventArgs e) =>
+                {
+                    ShowEdit(viewHolder.groupPosition);
+                };
+            }
+            viewHolder.groupPosition = groupPosition;
 
             // The status icon is set only when zones exist, and then groupPosition must lie within
             // GuiZones.
@@ -241,6 +243,8 @@ namespace TelsaRio.Droid
             public ImageView indicator { get; set; }
 
             public Button edit { get; set; }
+
+            public int groupPosition { get; set; }
         }
 
         private class ChildViewHolder : Java.Lang.Object
