@@ -204,6 +204,7 @@ namespace Android.Animation
     public class Animator : Java.Lang.Object
     {
         public virtual void Start() { }
+        public virtual void Cancel() { }
     }
 
     public class ValueAnimator : Animator

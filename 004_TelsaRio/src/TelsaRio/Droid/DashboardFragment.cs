@@ -160,13 +160,13 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 			//Actual load
 			Bitmap bitdddd = MapHelper.LoadScaledDownBitmapForDisplayAsync(options, 512, 512, arr);
 
-			// On API 21 and above the scaled 512x512 map is enlarged again without filtering, so
-			// magnifymap 2 gives a 1024x1024 bitmap before the overlays are drawn.
+			// On API 21 and above the scaled map is enlarged again without filtering, so
+			// magnifymap 2 gives a bitmap of twice the map's size before the overlays are drawn.
 			if (magnifymap != 1)
 			{
 				bitdddd = Android.Graphics.Bitmap.CreateScaledBitmap(bitdddd,
-									 512 * magnifymap,
-									 512 * magnifymap, false);
+									 options.OutWidth * magnifymap,
+									 options.OutHeight * magnifymap, false);
 			}
 
 
@@ -625,6 +625,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 
 		subscribing = false;
 		CleaningSessionsHandler.Instance.UnsubscribeAll();
+		CleanedAreasHandler.Instance.PropertyChanged -= CleanedAreasHandler_PropertyChanged;
 
 
         foreach (var binding in this.bindings) {

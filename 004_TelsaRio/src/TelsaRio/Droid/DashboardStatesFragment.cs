@@ -311,10 +311,10 @@ namespace TelsaRio.Droid
 				Bitmap tempBitmap = MapHelper.LoadScaledDownBitmapForDisplayAsync(options, 512, 512, arr);
 
 
-				// With magnifymap 2, the decoded 512x512 image is stretched to 1024x1024 so it
+				// With magnifymap 2, the decoded image is stretched to twice the map's size so it
 				// matches extendTopX and extendTopY.
 				if (magnifymap != 1) {
-					tempBitmap = Bitmap.CreateScaledBitmap(tempBitmap, 512 * magnifymap, 512 * magnifymap, false);
+					tempBitmap = Bitmap.CreateScaledBitmap(tempBitmap, options.OutWidth * magnifymap, options.OutHeight * magnifymap, false);
 				}
 
 
@@ -823,6 +823,8 @@ namespace TelsaRio.Droid
             subscribing = false;
 
             CleaningSessionsHandler.Instance.UnsubscribeAll();
+            // No update would close the loading dialog now; ShowMap opens it again on resume.
+            AlertMessage.Dismiss(ref this.pd);
 
             // The same handler is unsubscribed that OnResume adds, so resumes do not pile up
             // handlers.

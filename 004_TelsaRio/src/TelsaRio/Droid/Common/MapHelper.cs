@@ -26,6 +26,7 @@ namespace TelsaRio.Droid
         public static Bitmap chargerOrg;
         public static Bitmap robotInCharger;
         public static Bitmap robotInMap;
+        static ObjectAnimator circleAnimator;
 
         /// <summary>
         /// Reads only the image size into OutWidth and OutHeight without allocating pixels. Pass
@@ -220,12 +221,14 @@ namespace TelsaRio.Droid
             imageRobot.BringToFront();
 
             // Each direction takes 1400 ms and Reverse plays it back, so one full pulse takes 2800
-            // ms. Every call starts another animator.
+            // ms. Each call cancels the animator of the call before and starts another.
+            circleAnimator?.Cancel();
             ObjectAnimator animator = ObjectAnimator.OfFloat(imageRobot, "alpha", 0f, 1f);
             animator.RepeatCount = ValueAnimator.Infinite;
             animator.SetDuration(1400);
             animator.RepeatMode = ValueAnimatorRepeatMode.Reverse;
             animator.Start();
+            circleAnimator = animator;
         }
 
         /// <summary>
