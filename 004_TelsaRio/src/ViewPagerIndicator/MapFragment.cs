@@ -49,6 +49,14 @@ namespace ViewPagerIndicator
         }
 
         /// <summary>
+        /// The fragment manager makes a card again after rotation or a restore with no session;
+        /// it then shows the bare layout, as OnCreateView does for a null session.
+        /// </summary>
+        public MapFragment() : this(null, null)
+        {
+        }
+
+        /// <summary>
         /// 增加一个缓存大小的参数
         /// </summary>
         /// <param name="cleaningSession"></param>
@@ -373,18 +381,17 @@ namespace ViewPagerIndicator
 		{
 			try
 			{
-				// Both date and time are filled only when the session allows it; each text view
-				// gets the other's localized text as written.
+				// Both date and time are filled only when the session allows it.
 				if (cleaning.DisplayDateTime())
 				{
 					var timeText = view.FindViewById<TextView>(Resource.Id.textTimeCleaning);
 
-					timeText.Text = cleaning.LocalizedDateText();
+					timeText.Text = cleaning.LocalizedTimeText();
 				
 
 				var dateText = view.FindViewById<TextView>(Resource.Id.textDateCleaning);
 
-				dateText.Text = cleaning.LocalizedTimeText();
+				dateText.Text = cleaning.LocalizedDateText();
 				}
 			}
 			catch (Exception)

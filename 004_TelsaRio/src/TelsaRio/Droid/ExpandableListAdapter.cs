@@ -51,6 +51,7 @@ namespace TelsaRio.Droid
             public TextView CleaningArea { get; set; }
             public TextView MapName { get; set; }
             public ImageView imageMap { get; set; }
+            public string CleaningId { get; set; }
         }
 
         public ExpandableListAdapter(Activity context, List<string> listDataHeader,
@@ -127,12 +128,11 @@ namespace TelsaRio.Droid
 
                 if (magnifymap != 1)
                 {
-                    groundBitmap = Bitmap.CreateScaledBitmap(groundBitmap, 512 * magnifymap, 512 * magnifymap, false);
+                    groundBitmap = Bitmap.CreateScaledBitmap(groundBitmap, bitmapOptions.OutWidth * magnifymap, bitmapOptions.OutHeight * magnifymap, false);
                 }
 
                 // Sizes come from the undecoded bounds, not from groundBitmap, so with magnify 2 a
-                // 512x512 map gives 1024x1024 while the ground image is scaled to 1024x1024 as
-                // well.
+                // 512x300 map gives 1024x600, the size the ground image is scaled to as well.
                 var imgWidth = bitmapOptions.OutWidth * magnifymap;
                 var imgHeight = bitmapOptions.OutHeight * magnifymap;
                 var scaleFactor = (float)(cleaning.RobotScaleFactor());
@@ -241,10 +241,10 @@ namespace TelsaRio.Droid
                         var anim = Android.Views.Animations.AnimationUtils.LoadAnimation(Application.Context, Resource.Animation.fade_in);
                         imageMap.StartAnimation(anim);
                         // The callback captures this row's ImageView; if the row is recycled
-                        // before the fetch finishes, the map draws into whatever run the view
-                        // shows by then.
+                        // for another run before the fetch finishes, the map is not drawn.
                         cimg.OnFetched(() =>
                         {
+                            if ((convertView.Tag as ChildViewHolder)?.CleaningId != cleaning.Id) return;
                             imageMap.ClearAnimation();
                             MakeMap(cleaning, cimg.ImageMemStream.ToArray(), imageMap, imageRobot);
                         });
@@ -298,6 +298,7 @@ namespace TelsaRio.Droid
             viewHolder.CleaningArea.Typeface = tf;
             viewHolder.CleaningArea.Text = item.LocalizedPromptAreaAndUnitText();
             viewHolder.MapName.Text = item.CleaningSession.PersistentMapName();
+            viewHolder.CleaningId = item.CleaningSession.Id;
 
             if (item.CleaningSession.MapImageUrl != null)
             {

@@ -27,14 +27,20 @@ namespace TelsaRio.Droid.Controllers.Dashboard
 				ActionBar.SetBackgroundDrawable(new ColorDrawable(this.Resources.GetColor(Resource.Color.blue_low)));
 			}
             // A missing extra becomes an empty string, which DownloadData rejects with an
-            // exception.
+            // exception; like a network error, it leaves the no-map image.
             string imageurl = Intent.GetStringExtra("Imageurl") ?? "";
 			var ivMap = this.FindViewById<ImageView>(Resource.Id.iv1);
-			Bitmap imgbitmap = GetImageBitmapFromUrl(imageurl);
-			ivMap.SetImageBitmap(imgbitmap);
+			System.Threading.Tasks.Task.Run(() => {
+				try {
+					Bitmap imgbitmap = GetImageBitmapFromUrl(imageurl);
+					RunOnUiThread(() => ivMap.SetImageBitmap(imgbitmap));
+				} catch (Exception) {
+					RunOnUiThread(() => ivMap.SetImageResource(Resource.Drawable.nomap));
+				}
+			});
 		}
 		/// <summary>
-		/// Downloads synchronously on the calling thread, here the UI thread, and returns null when
+		/// Downloads synchronously on the calling thread, here a worker thread, and returns null when
 		/// no bytes arrive or decoding fails.
 		/// </summary>
 		Bitmap GetImageBitmapFromUrl(string url){
