@@ -34,6 +34,11 @@ namespace TelsaRio.Common.Functionallity
 			}
 		}
 
+		/// <summary>
+		/// Counts the calls of Run and Stop, so a Run still waiting for the lock knows whether it is
+		/// the last one.
+		/// </summary>
+		private int runs = 0;
 		private System.Threading.SemaphoreSlim runLock = new System.Threading.SemaphoreSlim(1);
 		private SLAction action;
         private int interval;
@@ -49,18 +54,24 @@ namespace TelsaRio.Common.Functionallity
 		public async void Run()
 		{
             // Stops any loop already running first; the semaphore then waits until that loop has
-            // left before this one starts.
+            // left before this one starts, unless a later Run or Stop was called meanwhile.
             Running = false;
+            var run = ++runs;
   			await runLock.WaitAsync();
 			try {
-				Running = true;
+				Running = run == runs;
 				while (Running) {
                     ConsoleEx.WriteLine("");
-                    // The action receives the current stop source so it can end early when Stop is
-                    // called.
-                    actionTask = action(stopRunning);
+					try {
+                        // The action receives the current stop source so it can end early when Stop
+                        // is called.
+                        actionTask = action(stopRunning);
 
-                    await actionTask;
+                        await actionTask;
+					} catch (Exception e) {
+						ConsoleEx.LogInCloud(e, new System.Collections.Generic.List<string>() {"safe-loop", "critical-non-crash"});
+						ConsoleEx.WriteLine(e);
+					}
 
                     if (Running)
                     {
@@ -68,9 +79,6 @@ namespace TelsaRio.Common.Functionallity
                         await Task.WhenAny(Task.Delay(interval), stopRunning.Task);
                     }
 				}
-			} catch (Exception e) {
-				ConsoleEx.LogInCloud(e, new System.Collections.Generic.List<string>() {"safe-loop", "critical-non-crash"});
-				ConsoleEx.WriteLine(e);
 			} finally {
 				runLock.Release();
 			}
@@ -82,6 +90,7 @@ namespace TelsaRio.Common.Functionallity
 		/// </summary>
 		public async Task Stop()
 		{
+			++runs;
 			Running = false;
 			await runLock.WaitAsync();
 			runLock.Release();
