@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Android.Views;
+using Bratazo.Common.CleaningSessions;
 using Android.Widget;
 using StandIn;
 using TelsaRio.Common.CleanedAreas;
@@ -57,6 +60,31 @@ namespace TelsaRio.Tests
             Assert.True(Phone.WaitFor(() => list.Count == 2 && list.ItemViews()[1].FindViewById<ImageView>(Resource.Id.imageMap).ImageBitmap?.Width > 0));
             Phone.Run(() => list.PerformItemClick(list.ItemViews()[0], 0, 0));
             Assert.Equal(1, Phone.Run(() => list.Count));
+        }
+
+        /// <summary>
+        /// A batch, newest first, in which a new clean with a map is deleted again: the clean is
+        /// dropped and its map is not fetched.
+        /// </summary>
+        [Fact]
+        public void CleanDeletedInTheBatchThatAddsItIsDropped()
+        {
+            PickRobot("history@example.com");
+            Assert.True(Phone.WaitFor(() => RobotManager.Instance.Scope.Data.WifiConnected && Find<View>(Resource.Id.fabPlay)?.IsShown == true));
+
+            var now = DateTime.UtcNow;
+            Phone.Run(() => RobotManager.Instance.OnSubscriptionUpdate(new MapsSessionUpdateModel
+            {
+                Timestamp = now,
+                Sessions = new List<CleaningSession>
+                {
+                    new CleaningSession("si_gone", CleaningSessionAction.Delete, now),
+                    new CleaningSession("si_gone", CleaningSessionAction.Update, now) { MapImageUrl = "T12_99_1" },
+                },
+            }));
+
+            Assert.DoesNotContain("si_gone", Phone.Run(() => CleaningSessionsHandler.Instance.CleaningSessions.Select(s => s.Id).ToList()));
+            Assert.Null(Phone.Run(() => CleaningSessionsHandler.Instance.GetImage("si_gone")));
         }
     }
 }

@@ -361,6 +361,7 @@ namespace TelsaRio.Common.CleaningSessions
                         if (session.Action == CleaningSessionAction.Delete)
                         {
                             CachedImages.Remove(id);
+                            needData.Remove(id);
                         }
                         else if (session.HasImage() && CachedImages[id].Version != session.MapImageUrl)
                         {
