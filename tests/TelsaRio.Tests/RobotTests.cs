@@ -1,5 +1,7 @@
 using System.Linq;
+using System.Threading.Tasks;
 using Android.Widget;
+using BratazoCloud.Common.Models.Robot;
 using StandIn;
 using TelsaRio.Common.Common;
 using TelsaRio.Common.Common.Model;
@@ -40,6 +42,34 @@ namespace TelsaRio.Tests
             Assert.True(Phone.WaitFor(() => StatusShown(RobotStatus.PausedCleaning)));
             Tap(Resource.Id.fabHome);
             Assert.True(Phone.WaitFor(() => StatusShown(RobotStatus.Return)));
+        }
+
+        /// <summary>
+        /// A robot that the cloud reports offline is searched for 18 s; the label's refresh then
+        /// says that it is not available.
+        /// </summary>
+        [Fact]
+        public void OfflineRobotIsNotAvailableAfterTheSearch()
+        {
+            PickRobot("owner@example.com", "Kitchen");
+            var refreshed = new TaskCompletionSource<string>();
+            var shown = Phone.Run(() =>
+            {
+                var scope = new RobotScope(new RobotData());
+                scope.Data.LatestDataFromCloud = new AppUpdateResponse { Connected = false };
+                scope.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(RobotScope.DashboardStatusTextKey))
+                    {
+                        refreshed.TrySetResult(scope.DashboardStatusTextKey);
+                    }
+                };
+                return scope.DashboardStatusTextKey;
+            });
+
+            Assert.Equal("SearchingForRobot", shown);
+            Assert.True(refreshed.Task.Wait(30000));
+            Assert.Equal("RobotNotAvailable", refreshed.Task.Result);
         }
 
         [Fact]

@@ -15,12 +15,10 @@ namespace TelsaRio.Common.Functionallity
     public class RobotScope : INotifyPropertyChanged
     {
         /// <summary>
-        /// The delay before the label refresh (10 s) is shorter than the window in which
-        /// "SearchingForRobot" is shown (18 s). The refresh raised after 10 s still returns the
-        /// searching text, so the switch to "RobotNotAvailable" depends on some later change
-        /// notification.
+        /// The label refresh comes 1 s after the end of the window in which "SearchingForRobot" is
+        /// shown (18 s), so it no longer returns the searching text.
         /// </summary>
-        private const int SearchingStateDurationMilliseconds = 10000;
+        private const int SearchingStateDurationMilliseconds = 19000;
         private const double SearchingStateDurationSeconds = 18;
 
         private readonly RobotData data;
