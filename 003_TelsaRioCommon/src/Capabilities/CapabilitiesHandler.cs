@@ -60,9 +60,7 @@ namespace TelsaRio.Common.Capabilities
             switch (capability)
             {
                 case Capability.PowerLevels:
-                    // Unlike the other cases, Scope is not null-conditional here, so a null Scope
-                    // throws instead of giving false.
-                    return RobotManager.Instance.Scope.Data.Capabilities?.PowerLevels != null;
+                    return RobotManager.Instance.Scope?.Data.Capabilities?.PowerLevels != null;
                 case Capability.InteractiveMaps:
                     return RobotManager.Instance.Scope?.Data.Capabilities?.InteractiveMap != null;
                 case Capability.AvoidZones:

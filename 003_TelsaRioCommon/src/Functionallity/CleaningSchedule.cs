@@ -403,7 +403,7 @@ namespace TelsaRio.Common.Functionallity
 
         /// <summary>
         /// Fire-and-forget. On any failure the schedule is put back in the queue for the next send
-        /// attempt.
+        /// attempt, unless a newer schedule for the same robot was queued meanwhile.
         /// </summary>
         private static async void SendLocalChange(LocalChange change){
             ConsoleEx.Log();
@@ -417,7 +417,10 @@ namespace TelsaRio.Common.Functionallity
                     ScheduleV2 = change.Schedule
                 });
             }catch(Exception){
-                AddLocalChange(change.RobotID, change.Schedule);
+                if (!LocalChanges.Any(queued => queued.RobotID == change.RobotID))
+                {
+                    AddLocalChange(change.RobotID, change.Schedule);
+                }
             }
         }
     }

@@ -265,6 +265,7 @@ namespace TelsaRio.Common.Functionallity
             HasScheduleLocalChanges = false;
             messageList = null;
             settings = null;
+            powerLevel = null;
             // Capabilities are reloaded from shared data for the current robot instead of being
             // cleared, so the last persisted set survives a reset.
             Capabilities = SharedDataManager.Instance.Data.GetRobotCapabilities(SharedDataManager.Instance.Data.RobotID);

@@ -96,7 +96,7 @@ namespace TelsaRio.Common.Functionallity
 		[Obsolete("Use Capability.AvoidZones.IsActive() instead")]
 		public bool CapabilityAvoidZones => App.IsDeveloper == false ? (CapabilityInteractiveMaps ? Scope?.Data.Capabilities?.DisabledAvoidZones == null : false) : true;
 		[Obsolete("Use Capability.PowerMode.IsActive() instead")]
-		public bool CapabilityPowerMode => Scope.Data.Capabilities?.PowerLevels != null;
+		public bool CapabilityPowerMode => Scope?.Data.Capabilities?.PowerLevels != null;
 
 		private RobotManager()
 		{
@@ -339,7 +339,7 @@ namespace TelsaRio.Common.Functionallity
 			}
 			else
 			{
-				var messages = Data.LatestDataFromCloud.AcknowledgeMessages == null ? new List<int>() : Data.LatestDataFromCloud.AcknowledgeMessages;
+				var messages = Data.LatestDataFromCloud?.AcknowledgeMessages == null ? new List<int>() : Data.LatestDataFromCloud.AcknowledgeMessages;
 				await cloudClient.AppUpdateAsync(new AppUpdateRequest
 				{
 					AcknowledgeMessages = new List<int>() { messageID }

@@ -119,9 +119,9 @@ namespace TelsaRio.Common.ViewModels
             }
         }
         /// <summary>
-        /// Reads CleaningSession.Id, so this must only be bound while a session is set.
+        /// Null while no session is set.
         /// </summary>
-        public CachedImage CleaningSessionImage => CleaningSessionsHandler.Instance.GetImage(CleaningSession.Id);
+        public CachedImage CleaningSessionImage => CleaningSession == null ? null : CleaningSessionsHandler.Instance.GetImage(CleaningSession.Id);
 
         public DashboardViewModel()
         {
