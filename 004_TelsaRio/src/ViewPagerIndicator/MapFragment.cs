@@ -343,7 +343,7 @@ namespace ViewPagerIndicator
             {
                 var metrics = imageMap.Context.Resources.DisplayMetrics;
                 imageMap.Visibility = ViewStates.Visible;
-                switch (CleaningSessionsHandler.Instance.GetImage(cleaning.Id).State)
+                switch (CleaningSessionsHandler.Instance.GetImage(cleaning.Id)?.State)
                 {
                     case CachedImageStatus.failed:
                     case CachedImageStatus.invalid:

@@ -274,7 +274,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 
             var record = CleaningSessionsHandler.Instance.GetImage(cleaning.Id);
 
-			switch (record.State)
+			switch (record?.State)
 			{
 				case CachedImageStatus.fetching:
 					imageMap.SetEnableZoom(false);

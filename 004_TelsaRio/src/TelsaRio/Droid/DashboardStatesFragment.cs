@@ -448,10 +448,10 @@ namespace TelsaRio.Droid
 				if (cleaning.MapImageUrl != null)
 				{
 					var image = CleaningSessionsHandler.Instance.GetImage(cleaning.Id);
-					switch (image.State)
+					switch (image?.State)
 					{
-						// The cached image can be Failed, Completed or Updating. Any other state
-						// leaves the view unchanged.
+						// The cached image can be Failed, Completed or Updating. Any other state, or
+						// no cached image yet, leaves the view unchanged.
 						case CachedImageStatus.failed:
 							scalePreview.SetEnableZoom(false);
                             if (this.pd != null)
