@@ -40,6 +40,25 @@ namespace TelsaRio.Tests
             Assert.Equal("android.intent.action.DIAL tel:+49 555 0104", dialled);
         }
 
+        [Theory]
+        [InlineData("555 0111", "tel:+352 555 0111")]
+        [InlineData("555 0133", "tel:+56 555 0133")]
+        public void HotlineDialsItsCountrysPrefix(string line, string number)
+        {
+            OpenLeftMenu();
+            Tap(Resource.String.LeftMenu_online);
+            Tap(Resource.String.LeftMenu_Contactcenter);
+            Assert.True(Phone.WaitFor(() => Phone.Top is ContactcenterActivity));
+
+            var dialled = Phone.Run(() =>
+            {
+                var list = Phone.Top.FindViewById<LinearLayout>(Resource.Id.ccIncludeLayout);
+                Enumerable.Range(0, list.ChildCount).Select(list.GetChildAt).OfType<TextView>().Single(t => t.Text.Contains(line)).PerformClick();
+                return Phone.OutsideIntents.Last().ToString();
+            });
+            Assert.Equal("android.intent.action.DIAL " + number, dialled);
+        }
+
         [Fact]
         public void MaintenanceVideoOpensAndCloses()
         {
