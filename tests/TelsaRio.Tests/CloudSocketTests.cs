@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Bratazo.WebSocketClient.Client;
@@ -34,6 +36,24 @@ namespace TelsaRio.Tests
                 Assert.Same(pushed.Task, await Task.WhenAny(pushed.Task, Task.Delay(5000)));
                 Assert.Equal((int)RobotStatus.Cleaning, (await pushed.Task).RobotStatus);
             }
+        }
+
+        [Fact]
+        public async Task RobotIdRequestLeavesTheRobotsPasswordOutOfTheLog()
+        {
+            var log = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(log));
+            try
+            {
+                await Phone.Run(() => new CloudConnection().GenerateRandomRobotID("T1", "robot-secret-1"));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("GenerateRandomRobotID", log.ToString());
+            Assert.DoesNotContain("robot-secret-1", log.ToString());
         }
 
         /// <summary>Robot T5 belongs to gone@example.com in the test script.</summary>

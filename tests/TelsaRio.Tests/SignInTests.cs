@@ -3,6 +3,7 @@ using StandIn;
 using TelsaRio.Common.Common;
 using TelsaRio.Common.Common.Model;
 using TelsaRio.Common.Functionallity;
+using TelsaRio.Common.Services;
 using TelsaRio.Droid;
 using Xunit;
 using static TelsaRio.Tests.Finger;
@@ -32,6 +33,18 @@ namespace TelsaRio.Tests
             Assert.True(Phone.WaitFor(() => Phone.Top is DashboardMainActivity));
             Assert.True(SharedDataManager.IsLoggedIn());
             Assert.Equal(email, SharedDataManager.Instance.Data.Email);
+        }
+
+        [Fact]
+        public async Task AccountDataAsTextLeavesOutTheEmailAndPassword()
+        {
+            var email = NewEmail();
+            await Phone.Run(() => Cloud.NewAccount(email, "secret123", false, "en", "en-GB", true));
+
+            var text = Phone.Run(() => SharedDataManager.Instance.Data.ToString());
+            Assert.StartsWith("[SharedData:", text);
+            Assert.DoesNotContain(email, text);
+            Assert.DoesNotContain("secret123".SimpleHashPassword(), text);
         }
 
         [Fact]

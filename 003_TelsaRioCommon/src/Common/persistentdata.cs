@@ -135,14 +135,14 @@ namespace TelsaRio.Common.Common
         }
 
         /// <summary>
-        /// The output includes the email and the account password in plain text.
+        /// The email and the account password are masked, so the text can go to logs and reports.
         /// </summary>
         public override string ToString()
         {
             return
                 string.Format(
-                    "[SharedData: CertificateData={0}, RobotID={1}, Email={2}, AccountPassword={3}, User2ID={4}, LastFirmwareUpdateCheck={5}]",
-                    CertificateData, RobotID, Email, AccountPassword, User2ID,
+                    "[SharedData: CertificateData={0}, RobotID={1}, Email=***, AccountPassword=***, User2ID={2}, LastFirmwareUpdateCheck={3}]",
+                    CertificateData, RobotID, User2ID,
                     LastFirmwareUpdateCheck.ToString(CultureInfo.InvariantCulture));
         }
 

@@ -114,7 +114,7 @@ namespace TelsaRio.Common.Services
                 {
                     string json = JsonConvert.SerializeObject(sendObj, new JsonSerializerSettings {DateFormatHandling = DateFormatHandling.IsoDateFormat, DateParseHandling = DateParseHandling.None, DateTimeZoneHandling = DateTimeZoneHandling.Utc, Converters = { new Newtonsoft.Json.Converters.IsoDateTimeConverter() { Culture = CultureInfo.InvariantCulture } } });
 
-                    ConsoleEx.WriteLine(json);
+                    ConsoleEx.WriteLine($"Request body: {json.Length} characters");
 
                     await streamWriter.WriteAsync(json);
 
@@ -124,8 +124,8 @@ namespace TelsaRio.Common.Services
 
                     WebResponse wr = await httpWebRequest.GetResponseAsync();
                     responseObj.httpResponse = (HttpWebResponse)wr;
-                    // With ReturnType object the body is skipped; every other type is deserialized
-                    // from the JSON text.
+                    // With ReturnType object the body is closed unread; every other type is
+                    // deserialized from the JSON text.
                     if (typeof(ReturnType) != typeof(object))
                     {
                         using (var reader = new StreamReader(responseObj.httpResponse.GetResponseStream()))
@@ -142,10 +142,14 @@ namespace TelsaRio.Common.Services
                             }
                             else
                             {
-                                Console.Out.WriteLine("Response Body: \r\n " + res);
+                                Console.Out.WriteLine("Response Body: " + res.Length + " characters");
                             }
 
                         }
+                    }
+                    else
+                    {
+                        responseObj.httpResponse.GetResponseStream().Close();
                     }
                 }
             }
@@ -184,6 +188,7 @@ namespace TelsaRio.Common.Services
                             ConsoleEx.LogInCloud(ex, new List<string> { "Unknown error", $"httpResponse.StatusDescription: {httpResponse.StatusDescription} does not map to GMessage. Will fail to provide user with correct info."});
                             responseObj.Message = GMessage.None;
                         }
+                        httpResponse.GetResponseStream().Close();
 
                     }
                     else
