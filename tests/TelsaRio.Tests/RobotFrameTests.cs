@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using TelsaRio.Common.Common.Model;
 using TelsaRio.Common.RobotCommunications;
@@ -43,6 +44,31 @@ namespace TelsaRio.Tests
             frame.payload.payloadData = frame.payload.payloadData.Take(frame.payload.payloadData.Length - 3).ToArray();
 
             Assert.Null(OB.Network.GetValidatedOB(frame));
+        }
+
+        /// <summary>A link that waits for its next frame holds up no other link's reads.</summary>
+        [Fact]
+        public async Task FrameIsReadWhileAnotherLinkWaitsForItsNext()
+        {
+            var stopIdle = new TaskCompletionSource<object>();
+            var idle = OB.Network.ReadOBAsync(new SilentStream(), stopIdle, Version);
+            try
+            {
+                var read = ReadBack(OB.Ping().GetBytesToSend(Version));
+
+                Assert.Same(read, await Task.WhenAny(read, Task.Delay(5000)));
+                Assert.NotNull(await read);
+            }
+            finally
+            {
+                stopIdle.SetResult(null);
+            }
+            Assert.Null(await idle);
+        }
+
+        private class SilentStream : MemoryStream
+        {
+            public override Task<int> ReadAsync(byte[] buffer, int offset, int count, CancellationToken token) => new TaskCompletionSource<int>().Task;
         }
     }
 }

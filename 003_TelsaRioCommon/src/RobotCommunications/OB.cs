@@ -9,6 +9,7 @@ using TelsaRio.Common.Services;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Exception = System.Exception;
@@ -182,10 +183,11 @@ namespace TelsaRio.Common.RobotCommunications
 			}
 
 
-			private static SemaphoreSlim readPacketLock = new SemaphoreSlim(1);
+			private static readonly ConditionalWeakTable<Stream, SemaphoreSlim> readPacketLocks = new ConditionalWeakTable<Stream, SemaphoreSlim>();
 			private static async Task<byte[]> ReadPacketAsync(Stream stream, int packetSize, TaskCompletionSource<object> stop) {
-				// Only one packet read at a time across all streams; the semaphore is released in
+				// Only one packet read at a time on each stream; the semaphore is released in
 				// finally so an exception or early return cannot leave it held.
+				var readPacketLock = readPacketLocks.GetValue(stream, s => new SemaphoreSlim(1));
 				await readPacketLock.WaitAsync();
 
 				try {
@@ -238,10 +240,11 @@ namespace TelsaRio.Common.RobotCommunications
 				}
 			}
 
-			private static readonly SemaphoreSlim readOBLock = new SemaphoreSlim(1);
+			private static readonly ConditionalWeakTable<Stream, SemaphoreSlim> readOBLocks = new ConditionalWeakTable<Stream, SemaphoreSlim>();
 			public static async Task<BratazoBinary> ReadOBAsync(Stream stream, TaskCompletionSource<object> stop, uint protocolVersion) {
 
-				//Simple hack to ensure that multiple threads can't access this method at the same time
+				//Simple hack to ensure that multiple threads can't read the same stream at the same time
+				var readOBLock = readOBLocks.GetValue(stream, s => new SemaphoreSlim(1));
 				await readOBLock.WaitAsync();
 				try {
 					var headerBytes = await ReadPacketAsync(stream, BratazoBinaryHeaderSize, stop);
