@@ -101,9 +101,12 @@ namespace TelsaRio.Common
             {
                 // A plain request to a public site separates general internet trouble from cloud
                 // trouble.
-                var res = await new HttpClient() { BaseAddress = new Uri("https://www.google.com/") }.GetAsync("/");
-                stopWatch.Stop();
-                Write($"Google Status Code: {res.StatusCode}, elapsed: {stopWatch.Elapsed.TotalSeconds}");
+                using (var client = new HttpClient() { BaseAddress = new Uri("https://www.google.com/") })
+                using (var res = await client.GetAsync("/"))
+                {
+                    stopWatch.Stop();
+                    Write($"Google Status Code: {res.StatusCode}, elapsed: {stopWatch.Elapsed.TotalSeconds}");
+                }
             }
             catch (Exception e)
             {

@@ -273,14 +273,14 @@ namespace TelsaRio.Common.RobotCommunications
 			};
 
 			// Only the last byte is scanned, so for masks wider than /24 only the device's own /24
-			// is covered. With .0 and .255 this runs .1 to .253; highest itself is never sent.
+			// is covered. With .0 and .255 this runs .1 to .254.
 			byte lowest = (byte)(networkBytes[3] + 1);
 			byte highest = (byte)(broadcastBytes[3] - 1);
-			for (byte b = lowest; b < highest; b++)
+			for (int b = lowest; b <= highest; b++)
 			{
 				yield return new FindRobot2Address
 				(
-					new IPAddress(new byte[] { meBytes[0], meBytes[1], meBytes[2], b }),
+					new IPAddress(new byte[] { meBytes[0], meBytes[1], meBytes[2], (byte)b }),
 					false
 				);
 			}

@@ -332,11 +332,14 @@ namespace TelsaRio.Common.RobotCommunications
             {
                 // Pending requests are completed with null so callers waiting on a reply return
                 // instead of waiting for their timeout.
-                foreach (var buffered in callbackQueue)
+                lock (listLock)
                 {
-                    buffered.Response.TrySetResult(null);
+                    foreach (var buffered in callbackQueue)
+                    {
+                        buffered.Response.TrySetResult(null);
+                    }
+                    callbackQueue.Clear();
                 }
-                callbackQueue.Clear();
                 ConsoleEx.WriteLine("End Receive");
             }
         }

@@ -69,9 +69,9 @@ namespace TelsaRio.Common.Services.DeltaCloud
         /// </summary>
         public static async Task Login(string anEmailAddress, string aPassword)
         {
-            // Cleared up front so a failed login never leaves the previous user's access token in
-            // place.
+            // Cleared up front so a failed login never leaves the previous user's tokens in place.
             InvalidateAccessToken();
+            InvalidateRefreshToken();
             var clientHeader = await GetClientAuthenticationHeader();
             if(clientHeader == null)
             {
