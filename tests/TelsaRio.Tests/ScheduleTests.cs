@@ -25,9 +25,10 @@ namespace TelsaRio.Tests
     public class ScheduleTests
     {
         /// <summary>
-        /// In the test script schedule@example.com owns Loft (T15), a robot without maps, and
+        /// In the test script schedule@example.com owns Loft (T15), a robot without maps,
         /// zones@example.com owns Larder (T16), which has maps, custom cleaning, power levels and
-        /// power per zone. Opens the dashboard of the account's one robot.
+        /// power per zone, and nomaps@example.com owns Shed (T17), which can make maps but has
+        /// none. Opens the dashboard of the account's one robot.
         /// </summary>
         private static void OpenDashboard(string email)
         {
@@ -178,6 +179,51 @@ namespace TelsaRio.Tests
                 Assert.Equal(new[] { 2, 1 }, adapter.mPowerModes);
             });
         }
+
+        /// <summary>The view holder of the first row of a list of those zones.</summary>
+        private static ScheduleAdapter.ItemViewHolder FirstRow(ScheduleAdapter adapter, params (string Name, bool Ticked, int Mode)[] zones)
+        {
+            foreach (var (name, ticked, mode) in zones)
+            {
+                adapter.Items.Add(new Zone { Id = name, Name = name });
+                adapter.mSelectedItems.Add(ticked);
+                adapter.mPowerModes.Add(mode);
+            }
+            var list = new RecyclerView(Phone.Top);
+            list.SetAdapter(adapter);
+            return (ScheduleAdapter.ItemViewHolder)list.Holders[0];
+        }
+
+        /// <summary>A tap on a zone's power image goes on from the level it shows, the robot's level at first.</summary>
+        [Fact]
+        public void PowerTapGoesOnFromTheShownLevel()
+        {
+            Phone.Run(() =>
+            {
+                var adapter = new ScheduleAdapter(null);
+                var row = FirstRow(adapter, ("Hall", true, 2));
+                row.btnPowerimg.PerformClick();
+                Assert.Equal(RobotManager.Instance.Scope.Data.Capabilities?.PowerLevels != null ? 3 : 1, adapter.mPowerModes[0]);
+            });
+        }
+
+        /// <summary>A row bound again takes one level a tap, and shows its own zone's tick where zones cannot be ticked.</summary>
+        [Fact]
+        public void RowBoundAgainTakesOneLevelATapAndShowsItsZonesTick()
+        {
+            Phone.Run(() =>
+            {
+                var adapter = new ScheduleAdapter(null);
+                var row = FirstRow(adapter, ("Hall", true, 1), ("Den", false, 1));
+                adapter.OnItemMove(0, 1);
+                adapter.OnBindViewHolder(row, 0);
+                Assert.Equal("Den", row.textView.Text);
+                Assert.False(row.checkView.Checked);
+                row.btnPowerimg.PerformClick();
+                Assert.Equal(new[] { 2, 1 }, adapter.mPowerModes);
+            });
+        }
+
         /// <summary>
         /// A Thursday entry for the zone Bath is kept by the cloud with the map and the zone, and
         /// the schedule opened again shows it; Save waits for a ticked zone.
@@ -245,6 +291,76 @@ namespace TelsaRio.Tests
             Assert.Equal(new[] { "Bath", "Kitchen" }, session.Zones.Select(z => z.Name));
             Assert.Equal((int)CleaningSessionsHandler.ZoneCleaningStatus.Started, session.ZoneStatus[0].Status);
             Tap(Resource.Id.fabHome);
+        }
+
+        /// <summary>A custom clean opens on the first map when the robot's schedule has no entries.</summary>
+        [Fact]
+        public void CustomCleanOpensOnTheFirstMapWhenTheScheduleHasNoEntries()
+        {
+            OpenLarder();
+            var schedule = Phone.Run(() => CleaningSchedule.Instance.RobotSchedule2);
+            try
+            {
+                Phone.Run(() => CleaningSchedule.Instance.RobotSchedule2 = new ScheduleV2 { Entries = new List<ScheduleV2Entry>() });
+                Tap(Resource.Id.fabCustomPlay);
+                Assert.True(Phone.WaitFor(() => Phone.Top is CustomPlayActivity));
+                Assert.Equal(new[] { "Kitchen", "Bath" }, Rows(Resource.Id.scheduleChooseZonesRV));
+                Phone.Back();
+            }
+            finally
+            {
+                Phone.Run(() => CleaningSchedule.Instance.RobotSchedule2 = schedule);
+            }
+        }
+
+        /// <summary>
+        /// On a robot that has made no map yet, a new entry of the custom schedule (its seventh
+        /// title tap) opens for the whole map.
+        /// </summary>
+        [Fact]
+        public void NewEntryOpensForTheWholeMapWhenTheRobotHasNoMap()
+        {
+            OpenDashboard("nomaps@example.com");
+            Tap(Resource.Id.nextscheduleButton);
+            Assert.True(Phone.WaitFor(() => Phone.Top is ScheduleActivity));
+            for (int i = 0; i < 7; i++)
+            {
+                Tap(Resource.Id.title);
+            }
+            Assert.True(Phone.WaitFor(() => Phone.Top is TelsaRio.Droid.Controllers.Scheduling.CustomScheduleActivity));
+            Tap(Resource.Id.fab);
+            Assert.True(Phone.WaitFor(() => Phone.Top is DetailScheduleActivity));
+            Assert.True(Find<RadioButton>(Resource.Id.completeMapRadioButton).Checked);
+            BackToDashboard(3);
+        }
+
+        /// <summary>
+        /// On a robot without maps, a Monday whose map was deleted (which leaves its map id empty)
+        /// is saved for the whole map.
+        /// </summary>
+        [Fact]
+        public void EntryOfADeletedMapIsSavedForTheWholeMap()
+        {
+            OpenDashboard("nomaps@example.com");
+            Phone.Run(() =>
+            {
+                var schedule = CleaningSchedule.Instance.RobotSchedule2.Clone();
+                schedule.Entries[0].PersistentMapId = "";
+                schedule.Entries[0].Enabled = false;
+                CleaningSchedule.Instance.RobotSchedule2 = schedule;
+            });
+            Tap(Resource.Id.nextscheduleButton);
+            Assert.True(Phone.WaitFor(() => Phone.Top is ScheduleActivity));
+            Phone.Run(() => Row(0).FindViewById(Resource.Id.btnEditZone).PerformClick());
+            Assert.True(Phone.WaitFor(() => Phone.Top is DetailScheduleActivity));
+            Tap(Resource.Id.confirmButton);
+            Assert.True(Phone.WaitFor(() => Phone.Top is ScheduleActivity));
+            Assert.True(Until(() =>
+            {
+                var entry = Phone.Run(Cloud.Account.GetRobots).Result.Single().ScheduleV2?.Entries.Single(e => e.WeekDays[0]);
+                return entry?.Enabled == true && entry.PersistentMapId == null;
+            }));
+            BackToDashboard(1);
         }
     }
 }

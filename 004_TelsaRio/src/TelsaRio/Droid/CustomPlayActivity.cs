@@ -142,10 +142,10 @@ namespace TelsaRio.Droid
                 int i = 0;
                 foreach (var it in maps)
                 {
-                    // Takes the map of the first entry of the robot schedule; this assumes the
-                    // schedule has at least one entry. If several maps match, SelectMap runs for
-                    // each and their zones are appended.
-                    if (it.Id == CleaningSchedule.Instance.RobotSchedule2.Entries[0].PersistentMapId)
+                    // Takes the map of the first entry of the robot schedule; a schedule without
+                    // entries matches no map. If several maps match, SelectMap runs for each and
+                    // their zones are appended.
+                    if (it.Id == CleaningSchedule.Instance.RobotSchedule2.Entries.FirstOrDefault()?.PersistentMapId)
                     {
                         editMaps.Text = it.DisplayName;
                         pos = i;
@@ -182,12 +182,8 @@ namespace TelsaRio.Droid
 
             this.FindViewById<Button>(Resource.Id.scheduleSaveScheduleZones).Click += (sender, e) =>
             {
-                //Send custom clean request to robot
+                //Send custom clean request to robot; the screen closes once the cloud has taken it
                 this.SendCustomCleanCommand();
-
-                // The screen closes straight after the request is started, without waiting for the
-                // reply.
-                Finish();
             };
         }
 
@@ -209,11 +205,10 @@ namespace TelsaRio.Droid
                     }
                 }
 
-                // Runs without waiting: the save handler calls this and then Finish, so the
-                // activity may already be finishing when an error is shown here. maps[pos].Id is
-                // read after the await has started, so pos must still point at the map whose zones
-                // fill the adapter.
+                // Runs without waiting: the save handler only starts it. The screen closes after
+                // the reply, so an error is shown here on a screen that is still open.
                 await RobotManager.Instance.SendCustomCleanThrows(maps[pos].Id, zoneIds, powerModes);
+                Finish();
             }
             catch (Exception ex)
             {

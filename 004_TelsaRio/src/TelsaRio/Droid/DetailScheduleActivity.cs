@@ -35,7 +35,7 @@ namespace TelsaRio.Droid
         /// Index into maps of the chosen map; -1 means none is chosen yet. It is set from the
         /// "MAPPOS" extra or found by matching the entry's PersistentMapId.
         /// </summary>
-        int pos;
+        int pos = -1;
         bool zonemode = false;
         List<GuiMap> maps;
 
@@ -346,8 +346,8 @@ namespace TelsaRio.Droid
                     ChoiceMap();
             };
 
-            // This overrides the radio state set above: an entry with no PersistentMapId always
-            // opens in whole-map mode.
+            // This overrides the radio state set above: an entry with no PersistentMapId, or with
+            // no map to choose, always opens in whole-map mode.
             DisableZoneChoiseIfNoMap();
             // Power level support.
             if (CapabilitiesExtensions.IsActive(Capability.CustomPlay))
@@ -487,8 +487,8 @@ namespace TelsaRio.Droid
 
         private void DisableZoneChoiseIfNoMap()
         {
-            // Locks map selection when the entry has no persistent map.
-            if (CleaningSchedule.Instance.Schedule.Entries[weekday].PersistentMapId == null)
+            // Locks map selection when the entry has no persistent map or no map was chosen.
+            if (CleaningSchedule.Instance.Schedule.Entries[weekday].PersistentMapId == null || pos < 0)
             {
                 radioButtonComplete.Checked = true;
                 DisableZoneChoice(true);

@@ -101,37 +101,44 @@ namespace TelsaRio.Droid
 			// Touching the handle starts a drag through the listener, which leads to OnItemMove.
 			itemHolder.handleView.SetOnTouchListener(new XamarinItemTouchHelper.TouchListenerHelper(itemHolder, this.mDragStartListener));
 
-			itemHolder.checkView.CheckedChange += delegate (object sender, CheckBox.CheckedChangeEventArgs e)
+			// The handlers read the row's position when they fire, so a view holder that the list
+			// binds again keeps the ones of its first bind instead of gaining more.
+			bool firstBind = !itemHolder.bound;
+			itemHolder.bound = true;
+			if (firstBind)
 			{
-				// While enable is false, mSelectedItems is never updated from the check box.
-				if (!this.enable)
+				itemHolder.checkView.CheckedChange += delegate (object sender, CheckBox.CheckedChangeEventArgs e)
 				{
-					// Reset false value of the check box when needed
-					itemHolder.checkView.Checked = !itemHolder.checkView.Checked;
-					return;
-				}
+					// While enable is false, mSelectedItems is never updated from the check box.
+					if (!this.enable)
+					{
+						// Puts back the zone's stored tick, which a tap or a new bind may have changed
+						itemHolder.checkView.Checked = this.mSelectedItems[holder.AdapterPosition];
+						return;
+					}
 
-				// The position is read when the event fires, not when the row was bound, so a tick
-				// lands on the zone after any moves.
-				if (itemHolder.checkView.Checked)
-				{
-					this.mSelectedItems[holder.AdapterPosition] = true;
-				}
-				else
-				{
-					this.mSelectedItems[holder.AdapterPosition] = false;
-				}
+					// The position is read when the event fires, not when the row was bound, so a tick
+					// lands on the zone after any moves.
+					if (itemHolder.checkView.Checked)
+					{
+						this.mSelectedItems[holder.AdapterPosition] = true;
+					}
+					else
+					{
+						this.mSelectedItems[holder.AdapterPosition] = false;
+					}
 
-				// Check which activity implemented the interface
-				if (this.mDragStartListener is DetailScheduleActivity)
-				{
-					((DetailScheduleActivity)this.mDragStartListener).EnableSave(this.ExistCheckedZones());
-				}
-				else
-				{
-					((CustomPlayActivity)this.mDragStartListener).EnableSave(this.ExistCheckedZones());
-				}			
-				};
+					// Check which activity implemented the interface
+					if (this.mDragStartListener is DetailScheduleActivity)
+					{
+						((DetailScheduleActivity)this.mDragStartListener).EnableSave(this.ExistCheckedZones());
+					}
+					else
+					{
+						((CustomPlayActivity)this.mDragStartListener).EnableSave(this.ExistCheckedZones());
+					}			
+					};
+			}
 
 			// mPowerModes may be shorter than Items. Rows without an entry keep whatever image the
 			// view already shows.
@@ -144,52 +151,54 @@ namespace TelsaRio.Droid
 				}
 			}
 
-			itemHolder.btnPowerimg.Click += delegate
+			if (firstBind)
 			{
-				// Tag holds the current level as a string, and a button with no tag counts as
-				// level 1. The image set at bind time does not set Tag, so the first click always
-				// gives level 2.
-				string pos = itemHolder.btnPowerimg.Tag != null ? itemHolder.btnPowerimg.Tag.ToString() : "1";
-				Console.WriteLine("btnPowerimg.Click value=" + pos);
-				// With PowerLevels the level cycles 1, 2, 3, 1. Without it, it cycles 1, 2, 1. For
-				// example, a tag of "3" becomes "4" and wraps to "1".
-				pos = (int.Parse(pos) + 1).ToString();
-				if (RobotManager.Instance.Scope.Data.Capabilities?.PowerLevels != null)
+				itemHolder.btnPowerimg.Click += delegate
 				{
-					if (pos == "4") 
+					// The current level is the zone's stored power mode, whose image the bind step
+					// shows.
+					string pos = this.mPowerModes[holder.AdapterPosition].ToString();
+					Console.WriteLine("btnPowerimg.Click value=" + pos);
+					// With PowerLevels the level cycles 1, 2, 3, 1. Without it, it cycles 1, 2, 1. For
+					// example, a level of 3 becomes 4 and wraps to 1.
+					pos = (int.Parse(pos) + 1).ToString();
+					if (RobotManager.Instance.Scope.Data.Capabilities?.PowerLevels != null)
 					{
-						pos = "1";
+						if (pos == "4") 
+						{
+							pos = "1";
+						}
 					}
-				}
-				else
-				{
-					if (pos == "3")
+					else
 					{
-						pos = "1";
+						if (pos == "3")
+						{
+							pos = "1";
+						}
 					}
-				}
 
-				// Unlike the bind step, this write needs mPowerModes to already hold an entry at
-				// this position.
-				this.mPowerModes[holder.AdapterPosition] = int.Parse(pos);
-				SetBtnImge(itemHolder, int.Parse(pos));
-				itemHolder.btnPowerimg.Tag = pos;
-			};
+					// Unlike the bind step, this write needs mPowerModes to already hold an entry at
+					// this position.
+					this.mPowerModes[holder.AdapterPosition] = int.Parse(pos);
+					SetBtnImge(itemHolder, int.Parse(pos));
+					itemHolder.btnPowerimg.Tag = pos;
+				};
 
-			itemHolder.btnPower.Click += delegate
-			{
-				// The chosen mode is stored only when a non-empty zoneName came back. The choice
-				// index is stored plus one to match the levels that start at 1, used by
-				// SetBtnImge.
-				UiHelper.ChoiceCleaningMode((Android.App.Activity)this.mDragStartListener, () => { }, () =>
+				itemHolder.btnPower.Click += delegate
 				{
-					if (UiHelper.zoneName != null && UiHelper.zoneName.Length > 0)
+					// The chosen mode is stored only when a non-empty zoneName came back. The choice
+					// index is stored plus one to match the levels that start at 1, used by
+					// SetBtnImge.
+					UiHelper.ChoiceCleaningMode((Android.App.Activity)this.mDragStartListener, () => { }, () =>
 					{
-						itemHolder.btnPower.Text = UiHelper.zoneName;
-						this.mPowerModes[holder.AdapterPosition] = UiHelper.pos + 1;
-					}
-				}, string.Empty, string.Empty);
-			};
+						if (UiHelper.zoneName != null && UiHelper.zoneName.Length > 0)
+						{
+							itemHolder.btnPower.Text = UiHelper.zoneName;
+							this.mPowerModes[holder.AdapterPosition] = UiHelper.pos + 1;
+						}
+					}, string.Empty, string.Empty);
+				};
+			}
         }
 
 		/// <summary>
@@ -265,6 +274,11 @@ namespace TelsaRio.Droid
             public ImageButton btnPowerimg;
 
             public View _itemView;
+
+            /// <summary>
+            /// Whether the adapter has bound this holder before and so given it its handlers.
+            /// </summary>
+            public bool bound;
 
             /// <summary>
             /// Initializes a new instance of the <see cref="ItemViewHolder"/> class.
