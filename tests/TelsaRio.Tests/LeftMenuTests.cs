@@ -25,8 +25,11 @@ namespace TelsaRio.Tests
             Tap(Resource.Id.robotmenu);
         }
 
-        [Fact]
-        public void ContactNumberTapLeavesTheAppToDialIt()
+        [Theory]
+        [InlineData("+49 555 0104", "tel:+49 555 0104")]
+        [InlineData("+352 555 0111", "tel:+352 555 0111")]
+        [InlineData("+56 555 0133 (desde celulares)", "tel:+56 555 0133")]
+        public void ContactNumberTapLeavesTheAppToDialIt(string shown, string number)
         {
             OpenLeftMenu();
             Tap(Resource.String.LeftMenu_online);
@@ -36,10 +39,10 @@ namespace TelsaRio.Tests
             var dialled = Phone.Run(() =>
             {
                 var list = Phone.Top.FindViewById<LinearLayout>(Resource.Id.ccIncludeLayout);
-                Enumerable.Range(0, list.ChildCount).Select(list.GetChildAt).OfType<TextView>().First(t => t.Text == "+49 555 0104").PerformClick();
+                Enumerable.Range(0, list.ChildCount).Select(list.GetChildAt).OfType<TextView>().First(t => t.Text == shown).PerformClick();
                 return Phone.OutsideIntents.Last().ToString();
             });
-            Assert.Equal("android.intent.action.DIAL tel:+49 555 0104", dialled);
+            Assert.Equal("android.intent.action.DIAL " + number, dialled);
         }
 
         /// <summary>A message screen opened as the schedule opens it, for a message that names no image.</summary>
@@ -60,25 +63,6 @@ namespace TelsaRio.Tests
             Tap(Resource.Id.message_dismiss_button);
             Assert.True(Phone.WaitFor(() => Phone.Top is DashboardMainActivity && Phone.Activities.Count == 1));
             Assert.False(message.Show);
-        }
-
-        [Theory]
-        [InlineData("555 0111", "tel:+352 555 0111")]
-        [InlineData("555 0133", "tel:+56 555 0133")]
-        public void HotlineDialsItsCountrysPrefix(string line, string number)
-        {
-            OpenLeftMenu();
-            Tap(Resource.String.LeftMenu_online);
-            Tap(Resource.String.LeftMenu_Contactcenter);
-            Assert.True(Phone.WaitFor(() => Phone.Top is ContactcenterActivity));
-
-            var dialled = Phone.Run(() =>
-            {
-                var list = Phone.Top.FindViewById<LinearLayout>(Resource.Id.ccIncludeLayout);
-                Enumerable.Range(0, list.ChildCount).Select(list.GetChildAt).OfType<TextView>().Single(t => t.Text.Contains(line)).PerformClick();
-                return Phone.OutsideIntents.Last().ToString();
-            });
-            Assert.Equal("android.intent.action.DIAL " + number, dialled);
         }
 
         [Fact]
