@@ -45,10 +45,7 @@ namespace Bratazo.Common.CleaningSessions
 			float pX = pose.X + Math2d.Mathf.Cos(pose.Theta);
 			float pY = pose.Y + Math2d.Mathf.Sin(pose.Theta);
 			matrix.Transform(pX, pY, out px, out py);
-			pX = px - x;
-			float theta = Math2d.Mathf.Atan2(py - y, pX);
-			
-			result.Theta = theta;
+			result.Theta = Math2d.Mathf.Atan2(py - y, px - x);
 			return result;
 		}
 	}
