@@ -5,7 +5,7 @@ namespace TelsaRio.Common.Common.Model {
 
     public Header() {
       // Default sets only the magic; all other fields start at zero.
-      magic = 0x01CCBA4A;
+      magic = MAGIC;
     }
 
     public Header(uint magic, uint major, OBMinor minor, uint user1, uint user2, uint payloadLength) {
@@ -24,6 +24,6 @@ namespace TelsaRio.Common.Common.Model {
     public uint user2 { get; set; }
     public uint payloadLength { get; set; }
 
-    public const Int32 MAGIC = (Int32)0x01CCBA4A;
+    public const Int32 MAGIC = 0x01CCBA4A;
   }
 }
