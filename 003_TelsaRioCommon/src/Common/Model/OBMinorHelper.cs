@@ -1,4 +1,5 @@
 using System;
+using TelsaRio.Common.RobotCommunications;
 
 namespace TelsaRio.Common.Common.Model {
     public static class OBMinorHelper {
@@ -8,15 +9,15 @@ namespace TelsaRio.Common.Common.Model {
         /// </summary>
         public static int ToInt(this OBMinor minor, uint protocolVersion) {
             var minorString = minor.ToString();
-            if (protocolVersion == 2019041001u) {
+            if (protocolVersion == OB.ProtocolVersion_2019041001) {
                 if (!Enum.TryParse(minorString, out OBMinor_2019041001 minor2_1)) { return -1; }
                 return (int)minor2_1;
             }
-            if (protocolVersion == 2016100701u) {
+            if (protocolVersion == OB.ProtocolVersion_2016100701) {
                 if (!Enum.TryParse(minorString, out OBMinor_2016100701 minor2_0)) { return -1; }
                 return (int)minor2_0;
             }
-            if (protocolVersion == 2016062801u) {
+            if (protocolVersion == OB.ProtocolVersion_2016062801) {
                 if (!Enum.TryParse(minorString, out OBMinor_2016062801 minor1)) { return -1; }
                 return (int)minor1;
             }
@@ -34,13 +35,13 @@ namespace TelsaRio.Common.Common.Model {
         }
 
         static string ToString(int intValue, uint protocolVersion) { 
-            if (protocolVersion == 2019041001u) {
+            if (protocolVersion == OB.ProtocolVersion_2019041001) {
                 return ((OBMinor_2019041001)intValue).ToString();
             }
-            if (protocolVersion == 2016100701u) {
+            if (protocolVersion == OB.ProtocolVersion_2016100701) {
                 return ((OBMinor_2016100701)intValue).ToString();
             }
-            if (protocolVersion == 2016062801u) {
+            if (protocolVersion == OB.ProtocolVersion_2016062801) {
                 return ((OBMinor_2016062801)intValue).ToString();
             }
             return null;
