@@ -21,10 +21,10 @@ namespace TelsaRio.Common.Common.Model {
 
       // The localization value is a comma list of page keys, each optionally written as
       // "key:image". A missing key returns the key itself, which gives zero pages.
-      var credential = "ContextHelp_" + Id;
-      var credentialInfo = Language.Get(credential);
-      if (credentialInfo != credential) {
-        var pages = credentialInfo.Split(',');
+      var key = "ContextHelp_" + Id;
+      var pageKeys = Language.Get(key);
+      if (pageKeys != key) {
+        var pages = pageKeys.Split(',');
         if (pages.Length > 0) {
           for (var i=0; i<pages.Length; i++) {
             var pageContent = new HelpPageContent();
