@@ -13,8 +13,7 @@ namespace TelsaRio.Common.Common
         public static List<KeyValuePair<string, string>> CollectRobotInformation()
         {
             var list = new List<KeyValuePair<string, string>>();
-            var instance = RobotManager.Instance;
-            var scope = instance.Scope;
+            var scope = RobotManager.Instance.Scope;
 
             if (!scope.IsConnected)
             {

@@ -409,8 +409,7 @@ namespace TelsaRio.Common.Common
                     var region = new System.Globalization.RegionInfo(countryCode);
                     // NativeName is in the region's own language, for example "Deutschland" for
                     // DE, and fallbackName is never used even when the lookup fails.
-                    var name = region.NativeName;
-                    this.Country = name;
+                    this.Country = region.NativeName;
                 }
                 catch (System.Exception e)
                 {

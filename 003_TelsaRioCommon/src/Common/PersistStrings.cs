@@ -20,8 +20,7 @@ namespace TelsaRio.Common.Common {
             set {
                 // Null is stored as an empty string, so after assigning null, Contains reports
                 // true.
-                var safe = value ?? string.Empty;
-                PlatformSpecific.Instance.StorageSetString(safe, key);
+                PlatformSpecific.Instance.StorageSetString(value ?? string.Empty, key);
             }
         }
 

@@ -42,7 +42,7 @@ namespace TelsaRio.Common.Common
                 }
             }
 
-            set { var s = JsonConvert.SerializeObject(value, settings); PlatformSpecific.Instance.StorageSetString(s, key); }
+            set { PlatformSpecific.Instance.StorageSetString(JsonConvert.SerializeObject(value, settings), key); }
         }
     }
 
@@ -391,8 +391,7 @@ namespace TelsaRio.Common.Common
         {
             get
             {
-                int unitImperial = Ints["unitImperial"];
-                switch (unitImperial)
+                switch (Ints["unitImperial"])
                 {
                     case 0:
                         if (PlatformSpecific.Instance.IsMetric)

@@ -937,7 +937,7 @@ namespace TelsaRio.Common.Common.Model
 
 		public static async Task<IsFirmwareUpdateAvailable2Response> IsFirmwareUpdateAvailable2()
 		{
-			var result = await ReadAsync<IsFirmwareUpdateAvailable2Response>(
+			return await ReadAsync<IsFirmwareUpdateAvailable2Response>(
 				await PostAsync("/api/v2/robots/IsFirmwareUpdateAvailable",
 				 new IsFirmwareUpdateAvailable2Request()
 				 {
@@ -948,8 +948,6 @@ namespace TelsaRio.Common.Common.Model
 					 Platform = PlatformSpecific.Instance.Platform,
 					 AppVersion = PlatformSpecific.Instance.AppVersion
 				 }));
-
-			return result;
 		}
 
 		public static async Task UpdateFirmware()

@@ -93,8 +93,7 @@ namespace TelsaRio.Common.Common.Model {
       ConsoleEx.WriteLine("");
       var response = await Cloud.ConnectToAccount(Email, Password);
       // Guarantees a non-null list. ConnectToAccount failures still propagate to the caller.
-      var robots = response.RobotList ?? new List<AppUpdateResponseWithID>();
-      return robots;
+      return response.RobotList ?? new List<AppUpdateResponseWithID>();
     }
 
     /// <summary>

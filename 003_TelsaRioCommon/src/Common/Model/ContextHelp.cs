@@ -36,10 +36,8 @@ namespace TelsaRio.Common.Common.Model {
               pageContent.ImageName = page.Substring(cindex + 1).Trim();
               page = page.Substring(0, cindex).Trim();
             }
-            var title = Language.Get(string.Format("ContextHelpContent_{0}_Title", page));
-            pageContent.Title = title;
-            var body = Language.Get(string.Format("ContextHelpContent_{0}_Body", page));
-            pageContent.Body = body;
+            pageContent.Title = Language.Get(string.Format("ContextHelpContent_{0}_Title", page));
+            pageContent.Body = Language.Get(string.Format("ContextHelpContent_{0}_Body", page));
             PageContents.Add(pageContent);
           }
         }

@@ -29,8 +29,7 @@ namespace TelsaRio.Common.Common.Model {
       RobotSettings p = obj as RobotSettings;
       // Cast to object comparison goes through the overloaded != operator, which handles null
       // before calling Equals.
-      var pequal = p != (RobotSettings)null && Equals(p);
-      return pequal;
+      return p != (RobotSettings)null && Equals(p);
     }
 
     public static bool operator ==(RobotSettings sch1, RobotSettings sch2) {
