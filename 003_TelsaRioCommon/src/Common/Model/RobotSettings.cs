@@ -27,9 +27,9 @@ namespace TelsaRio.Common.Common.Model {
 
     public override bool Equals(object obj) {
       RobotSettings p = obj as RobotSettings;
-      // Cast to object comparison goes through the overloaded != operator, which handles null
+      // The comparison with null goes through the overloaded != operator, which handles null
       // before calling Equals.
-      return p != (RobotSettings)null && Equals(p);
+      return p != null && Equals(p);
     }
 
     public static bool operator ==(RobotSettings sch1, RobotSettings sch2) {
