@@ -955,11 +955,6 @@ namespace TelsaRio.Common.Common.Model
 			await PostAsync("/api/v1/robots/UpdateFirmware", new { robotId = SharedDataManager.Instance.Data.RobotID, email = Account.Email, accountPassword = Account.Password });
 		}
 
-		public static async Task UpdateFirmware2()
-		{
-			await PostAsync("/api/v1/robots/UpdateFirmware", new { robotId = SharedDataManager.Instance.Data.RobotID, email = Account.Email, accountPassword = Account.Password });
-		}
-
 		public static async void GetInteractiveMaps(string robotID)
 		{
 			try
