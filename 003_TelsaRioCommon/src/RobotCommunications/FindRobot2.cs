@@ -394,7 +394,7 @@ namespace TelsaRio.Common.RobotCommunications
 						udpClient.EnableBroadcast = true;
 					}
 
-					udpClient.Connect(address.IPAddress, 3000);
+					udpClient.Connect(address.IPAddress, OB.ServerUdpListenPort);
 					await udpClient.SendAsync(getAdressRequestBytes, getAdressRequestBytesLength);
 				}
 			}

@@ -86,7 +86,7 @@ namespace TelsaRio.Common.RobotCommunications
 				try {
 					// The header is always 24 bytes on the wire, read in full before the payload
 					// length is known.
-					var headerBytes = ReadPacket(stream, 24);
+					var headerBytes = ReadPacket(stream, BratazoBinaryHeaderSize);
 					var header = BratazoBinary.GetHeader(headerBytes, protocolVersion);
 					if(header.magic != Header.MAGIC) { ConsoleEx.WriteLine("if(header.magic != Header.MAGIC) {"); return null; }
 					// Payloads above 100000 bytes are refused before any buffer is allocated, so a

@@ -208,7 +208,7 @@ namespace TelsaRio.Common.RobotCommunications
                 }
 
                 initializestep = "tcpClient.ConnectAsync";
-                await tcpClient.ConnectAsync(adress, 3002);
+                await tcpClient.ConnectAsync(adress, OB.ServerTcpListenPort);
                 initializestep = "SslStream";
                 client = new SslStream(tcpClient.GetStream(), false, HandleRemoteCertificateValidationCallback, null);
                 client.ReadTimeout = ReadTimeout;
@@ -292,7 +292,7 @@ namespace TelsaRio.Common.RobotCommunications
             {
                 while (await IsConnected())
                 {
-                    if (await Task.WhenAny(Task.Delay(2000), stop.Task) == stop.Task)
+                    if (await Task.WhenAny(Task.Delay(OB.PingInterval), stop.Task) == stop.Task)
                         break;
                 }
             }
