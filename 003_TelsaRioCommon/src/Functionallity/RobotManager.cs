@@ -160,7 +160,7 @@ namespace TelsaRio.Common.Functionallity
 					throw new LocalizedException("CouldNotSendCommand");
 				// The robot reports success with user1 equal to 1. Any other value means it
 				// rejected the request.
-				if (response1.header.user1 != 1)
+				if (response1.header.user1 != RobotCommunications.OB.Sts.OK)
 					throw new LocalizedException("RobotCouldNotCompleteRequest");
 			}
 			else
@@ -207,7 +207,7 @@ namespace TelsaRio.Common.Functionallity
 				var response = await client.SendWithCallback(RobotCommunications.OB.SetRobotSettingsRequest(newSettings), new OBMinor[] { OBMinor.SET_ROBOT_SETTINGS_RESPONSE });
 				if (response == null)
 					throw new LocalizedException("CouldNotSendCommand");
-				if (response.header.user1 != 1)
+				if (response.header.user1 != RobotCommunications.OB.Sts.OK)
 					throw new LocalizedException("RobotCouldNotCompleteRequest");
 			}
 			else
@@ -226,7 +226,7 @@ namespace TelsaRio.Common.Functionallity
 				var response1 = await client.SendWithCallback(RobotCommunications.OB.SetPowerLevelRequest(level), new OBMinor[] { OBMinor.SET_POWER_MODE_RESPONSE });
 				if (response1 == null)
 					throw new LocalizedException("CouldNotSendCommand");
-				if (response1.header.user1 != 1)
+				if (response1.header.user1 != RobotCommunications.OB.Sts.OK)
 					throw new LocalizedException("RobotCouldNotCompleteRequest");
 			}
 			else
@@ -334,7 +334,7 @@ namespace TelsaRio.Common.Functionallity
 				var response = await client.SendWithCallback(RobotCommunications.OB.AcknowledgeMessageRequest((uint)messageID), new OBMinor[] { OBMinor.ACKNOWLEDGE_MESSAGE_RESPONSE });
 				if (response == null)
 					throw new LocalizedException("CouldNotSendCommand");
-				if (response.header.user1 != 1)
+				if (response.header.user1 != RobotCommunications.OB.Sts.OK)
 					throw new LocalizedException("RobotCouldNotCompleteRequest");
 			}
 			else

@@ -950,15 +950,15 @@ namespace TelsaRio.Common.RobotCommunications
 		public static BratazoBinary LocalRobotPasswordResponse(bool ok) {
 			// user1 is 1 for accepted and 2 for rejected; readers treat any value other than 1,
 			// including 0, as not accepted.
-			return HeaderOnlyMessage(new Header { minor = OBMinor.LOCAL_ROBOT_PASSWORD_RESPONSE, user1 = (uint)(ok ? 1 : 2) });
+			return HeaderOnlyMessage(new Header { minor = OBMinor.LOCAL_ROBOT_PASSWORD_RESPONSE, user1 = ok ? Sts.OK : Sts.NOK });
 		}
 
 		public static void LocalRobotPasswordResponse(BratazoBinary ob, out bool ok) {
-			ok = ob.header.user1 == 1;
+			ok = ob.header.user1 == Sts.OK;
 		}
 
 		public static bool IsLocalRobotPasswordOK(this BratazoBinary ob) {
-			return ob.header.user1 == 1;
+			return ob.header.user1 == Sts.OK;
 		}
 
 
@@ -1022,11 +1022,11 @@ namespace TelsaRio.Common.RobotCommunications
 
 		public static BratazoBinary AcknowledgeMessageResponse(bool ok) {
 			// Same 1 or 2 encoding as LocalRobotPasswordResponse; only 1 reads back as ok.
-			return HeaderOnlyMessage(new Header { minor = OBMinor.ACKNOWLEDGE_MESSAGE_RESPONSE, user1 = (uint)(ok ? 1 : 2) });
+			return HeaderOnlyMessage(new Header { minor = OBMinor.ACKNOWLEDGE_MESSAGE_RESPONSE, user1 = ok ? Sts.OK : Sts.NOK });
 		}
 
 		public static void AcknowledgeMessageResponse(BratazoBinary ob, out bool ok) {
-			ok = ob.header.user1 == 1;
+			ok = ob.header.user1 == Sts.OK;
 		}
 
 		// Header: minor = GetRobotSettingsRequest

@@ -393,7 +393,7 @@ namespace TelsaRio.Common.RobotCommunications
                         var setTimeZoneResponse = await SendWithCallback(OB.SetTimeZone(PlatformSpecific.Instance.TimeZone), OBMinor.SET_TIME_ZONE_RESPONSE);
 
                         // The robot signals success by user1 being 1.
-                        if (setTimeZoneResponse == null || setTimeZoneResponse.header.user1 != 1)
+                        if (setTimeZoneResponse == null || setTimeZoneResponse.header.user1 != OB.Sts.OK)
                         {
                             ConsoleEx.WriteLine("Failed to set time zone");
                             return Response.UnknownError;
