@@ -465,7 +465,7 @@ namespace TelsaRio.Common.Functionallity
 						await robotStatusTask;
 						// Settings and message list requests are sent only to robots on protocol
 						// 2016100701 or later.
-						if (client.currentProtcolVersion >= 2016100701)
+						if (client.currentProtcolVersion >= RobotCommunications.OB.ProtocolVersion_2016100701)
 						{
 							var settingsTask = client.SendThrows(RobotCommunications.OB.GetRobotSettingsRequest());
 							await client.SendThrows(RobotCommunications.OB.GetMessageListRequest());
@@ -473,7 +473,7 @@ namespace TelsaRio.Common.Functionallity
 						}
 						// Capability and power level requests are sent only to robots on protocol
 						// 2019041001 or later.
-						if (client.currentProtcolVersion >= 2019041001)
+						if (client.currentProtcolVersion >= RobotCommunications.OB.ProtocolVersion_2019041001)
 						{
 							var capTask = client.SendThrows(RobotCommunications.OB.GetCapabilitiesRequest());
 							await client.SendThrows(RobotCommunications.OB.GetPowerLevelRequest());
