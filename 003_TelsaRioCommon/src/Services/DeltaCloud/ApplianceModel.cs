@@ -19,7 +19,7 @@ namespace TelsaRio.Common.Services.DeltaCloud
                 if (string.IsNullOrWhiteSpace(ModelName))
                     return ApplianceModel.Unknown;
 
-                if (ModelName.Equals("PUREA9", StringComparison.InvariantCultureIgnoreCase))
+                if (ModelName.Equals(DeltaConstants.Himalaya, StringComparison.InvariantCultureIgnoreCase))
                     return ApplianceModel.Himalaya;
 
                 return ApplianceModel.Robot;
