@@ -365,7 +365,7 @@ namespace TelsaRio.Common.RobotCommunications
 			uint offset = size / 2;
 
 			for(uint i = 0; i < count; i++) {
-				var key = BratazoBinary.GetInt(payload, (uint)(i * 4));
+				var key = BratazoBinary.GetInt(payload, i * 4);
 				var value = BratazoBinary.GetInt(payload, offset + i * 4);
 				// Dictionary.Add throws on a repeated key, so a payload with duplicate keys makes
 				// this parser throw instead of keeping one value.

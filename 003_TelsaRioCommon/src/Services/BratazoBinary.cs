@@ -84,7 +84,7 @@ namespace TelsaRio.Common.Services
 	    /// e.g. bytes 01 00 00 00 give 1.
 	    /// </summary>
 	    public static uint BytesToUInt(byte b1, byte b2,  byte b3,  byte b4){return (uint)((b1<<24)+(b2<<16)+(b3<<8)+(b4));}
-        public static int BytesToInt(byte b1, byte b2, byte b3, byte b4) { return (int)((b1 << 24) + (b2 << 16) + (b3 << 8) + (b4)); }
+        public static int BytesToInt(byte b1, byte b2, byte b3, byte b4) { return (b1 << 24) + (b2 << 16) + (b3 << 8) + (b4); }
 
 	    /// <summary>
 	    /// Reads a little-endian uint at offset; needs offset+4 bytes available or indexing throws.
@@ -141,18 +141,18 @@ namespace TelsaRio.Common.Services
 	    }
         public static void SetUInt(byte[] m_Stream, uint offset, uint value)
         {
-            m_Stream[offset + 3] = HiByte(HiWord((uint)value));
-            m_Stream[offset + 2] = LoByte(HiWord((uint)value));
-            m_Stream[offset + 1] = HiByte(LoWord((uint)value));
-            m_Stream[offset + 0] = LoByte(LoWord((uint)value));
+            m_Stream[offset + 3] = HiByte(HiWord(value));
+            m_Stream[offset + 2] = LoByte(HiWord(value));
+            m_Stream[offset + 1] = HiByte(LoWord(value));
+            m_Stream[offset + 0] = LoByte(LoWord(value));
 
         }
 	    public static void SetString(byte[] m_Stream, uint offset, string value)
 	    {
             // GetStringSize adds 4 for the length prefix, so subtracting 4 leaves the UTF-8 byte
             // count; the buffer must hold 4 plus that many bytes.
-            uint size = (uint)GetStringSize(value) - 4;
-            SetUInt(m_Stream, offset, (uint) (size));
+            uint size = GetStringSize(value) - 4;
+            SetUInt(m_Stream, offset, size);
 
             if (size > 0)
             {
