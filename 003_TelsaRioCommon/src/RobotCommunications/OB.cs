@@ -344,9 +344,7 @@ namespace TelsaRio.Common.RobotCommunications
 				offset += 4;
 			}
 
-			var ob = new BratazoBinary(header) { payload = new Payload(payload) };
-
-			return ob;
+			return new BratazoBinary(header) { payload = new Payload(payload) };
 		}
 
 
@@ -410,9 +408,7 @@ namespace TelsaRio.Common.RobotCommunications
 				offset += valueLength;
 			}
 
-			var ob = new BratazoBinary(header) { payload = new Payload(payload) };
-
-			return ob;
+			return new BratazoBinary(header) { payload = new Payload(payload) };
 		}
 
 
@@ -502,9 +498,7 @@ namespace TelsaRio.Common.RobotCommunications
 				offset += valueLength;
 			}
 
-			var ob = new BratazoBinary(header) { payload = new Payload(payload) };
-
-			return ob;
+			return new BratazoBinary(header) { payload = new Payload(payload) };
 		}
 
 

@@ -122,8 +122,7 @@ namespace TelsaRio.Common.Services
 
                     streamWriter.Close();
 
-                    WebResponse wr = await httpWebRequest.GetResponseAsync();
-                    responseObj.httpResponse = (HttpWebResponse)wr;
+                    responseObj.httpResponse = (HttpWebResponse)await httpWebRequest.GetResponseAsync();
                     // With ReturnType object the body is closed unread; every other type is
                     // deserialized from the JSON text.
                     if (typeof(ReturnType) != typeof(object))
