@@ -593,13 +593,13 @@ namespace TelsaRio.Common.RobotCommunications
                     certificate2 = new X509Certificate2(certificate.GetRawCertData());
                 }
 
-                var aa = Convert.ToBase64String(certificate2.RawData);
+                var certificateRawData64 = Convert.ToBase64String(certificate2.RawData);
                 
                 if (RemoteCertificatesRawData64.ContainsKey(robotID))
                 {
                     RemoteCertificatesRawData64.Remove(robotID);
                 }
-                RemoteCertificatesRawData64.Add(robotID, aa);
+                RemoteCertificatesRawData64.Add(robotID, certificateRawData64);
 
                 ConsoleEx.WriteLine("Compare " + certificate2.Thumbprint + " with " + robotThumbprint);
                 // Thumbprint is an uppercase hex string, so the stored value must match it in the
