@@ -155,12 +155,12 @@ namespace TelsaRio.Common.Functionallity
 			ConsoleEx.WriteLine("SEND CLEANING COMMAND: " + cleaningCommand.ToString());
 			if (Data.WifiConnected && client != null)
 			{
-				var response1 = await client.SendWithCallback(RobotCommunications.OB.CleaningCommandRequest(cleaningCommand), new OBMinor[] { OBMinor.CLEANING_COMMAND_RESPONSE });
-				if (response1 == null)
+				var response = await client.SendWithCallback(RobotCommunications.OB.CleaningCommandRequest(cleaningCommand), new OBMinor[] { OBMinor.CLEANING_COMMAND_RESPONSE });
+				if (response == null)
 					throw new LocalizedException("CouldNotSendCommand");
 				// The robot reports success with user1 equal to 1. Any other value means it
 				// rejected the request.
-				if (response1.header.user1 != RobotCommunications.OB.Sts.OK)
+				if (response.header.user1 != RobotCommunications.OB.Sts.OK)
 					throw new LocalizedException("RobotCouldNotCompleteRequest");
 			}
 			else
@@ -223,10 +223,10 @@ namespace TelsaRio.Common.Functionallity
 		{
 			if (Data.WifiConnected && client != null)
 			{
-				var response1 = await client.SendWithCallback(RobotCommunications.OB.SetPowerLevelRequest(level), new OBMinor[] { OBMinor.SET_POWER_MODE_RESPONSE });
-				if (response1 == null)
+				var response = await client.SendWithCallback(RobotCommunications.OB.SetPowerLevelRequest(level), new OBMinor[] { OBMinor.SET_POWER_MODE_RESPONSE });
+				if (response == null)
 					throw new LocalizedException("CouldNotSendCommand");
-				if (response1.header.user1 != RobotCommunications.OB.Sts.OK)
+				if (response.header.user1 != RobotCommunications.OB.Sts.OK)
 					throw new LocalizedException("RobotCouldNotCompleteRequest");
 			}
 			else
