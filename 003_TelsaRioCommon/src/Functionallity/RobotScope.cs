@@ -18,7 +18,7 @@ namespace TelsaRio.Common.Functionallity
         /// The label refresh comes 1 s after the end of the window in which "SearchingForRobot" is
         /// shown (18 s), so it no longer returns the searching text.
         /// </summary>
-        private const int SearchingStateDurationMilliseconds = 19000;
+        private const int SearchingLabelRefreshMilliseconds = 19000;
         private const double SearchingStateDurationSeconds = 18;
 
         private readonly RobotData data;
@@ -521,7 +521,7 @@ namespace TelsaRio.Common.Functionallity
         /// </summary>
         private async void UpdateNotAvailable()
         {
-            await Task.Delay(SearchingStateDurationMilliseconds);
+            await Task.Delay(SearchingLabelRefreshMilliseconds);
             this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DashboardStatusTextKey)));
         }
 
