@@ -412,7 +412,7 @@ namespace TelsaRio.Common.Functionallity
 				{
 					IsCloudClientConnected = false;
 				}
-				// The cloud snapshot is cleared once the session ends, so a later local link (435)
+				// The cloud snapshot is cleared once the session ends, so a later local link
 				// asks the robot for its schedule instead of relying on stale cloud data.
 				Data.LatestDataFromCloud = null;
 			}
