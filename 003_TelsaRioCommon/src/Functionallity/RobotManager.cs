@@ -155,12 +155,12 @@ namespace TelsaRio.Common.Functionallity
 			ConsoleEx.WriteLine("SEND CLEANING COMMAND: " + cleaningCommand.ToString());
 			if (Data.WifiConnected && client != null)
 			{
-				var response1 = await client.SendWithCallback(RobotCommunications.OB.CleaningCommandRequest(cleaningCommand), new OBMinor[] { OBMinor.CLEANING_COMMAND_RESPONSE });
-				if (response1 == null)
+				var response = await client.SendWithCallback(RobotCommunications.OB.CleaningCommandRequest(cleaningCommand), new OBMinor[] { OBMinor.CLEANING_COMMAND_RESPONSE });
+				if (response == null)
 					throw new LocalizedException("CouldNotSendCommand");
 				// The robot reports success with user1 equal to 1. Any other value means it
 				// rejected the request.
-				if (response1.header.user1 != 1)
+				if (response.header.user1 != RobotCommunications.OB.Sts.OK)
 					throw new LocalizedException("RobotCouldNotCompleteRequest");
 			}
 			else
@@ -207,7 +207,7 @@ namespace TelsaRio.Common.Functionallity
 				var response = await client.SendWithCallback(RobotCommunications.OB.SetRobotSettingsRequest(newSettings), new OBMinor[] { OBMinor.SET_ROBOT_SETTINGS_RESPONSE });
 				if (response == null)
 					throw new LocalizedException("CouldNotSendCommand");
-				if (response.header.user1 != 1)
+				if (response.header.user1 != RobotCommunications.OB.Sts.OK)
 					throw new LocalizedException("RobotCouldNotCompleteRequest");
 			}
 			else
@@ -223,10 +223,10 @@ namespace TelsaRio.Common.Functionallity
 		{
 			if (Data.WifiConnected && client != null)
 			{
-				var response1 = await client.SendWithCallback(RobotCommunications.OB.SetPowerLevelRequest(level), new OBMinor[] { OBMinor.SET_POWER_MODE_RESPONSE });
-				if (response1 == null)
+				var response = await client.SendWithCallback(RobotCommunications.OB.SetPowerLevelRequest(level), new OBMinor[] { OBMinor.SET_POWER_MODE_RESPONSE });
+				if (response == null)
 					throw new LocalizedException("CouldNotSendCommand");
-				if (response1.header.user1 != 1)
+				if (response.header.user1 != RobotCommunications.OB.Sts.OK)
 					throw new LocalizedException("RobotCouldNotCompleteRequest");
 			}
 			else
@@ -334,7 +334,7 @@ namespace TelsaRio.Common.Functionallity
 				var response = await client.SendWithCallback(RobotCommunications.OB.AcknowledgeMessageRequest((uint)messageID), new OBMinor[] { OBMinor.ACKNOWLEDGE_MESSAGE_RESPONSE });
 				if (response == null)
 					throw new LocalizedException("CouldNotSendCommand");
-				if (response.header.user1 != 1)
+				if (response.header.user1 != RobotCommunications.OB.Sts.OK)
 					throw new LocalizedException("RobotCouldNotCompleteRequest");
 			}
 			else
@@ -412,7 +412,7 @@ namespace TelsaRio.Common.Functionallity
 				{
 					IsCloudClientConnected = false;
 				}
-				// The cloud snapshot is cleared once the session ends, so a later local link (435)
+				// The cloud snapshot is cleared once the session ends, so a later local link
 				// asks the robot for its schedule instead of relying on stale cloud data.
 				Data.LatestDataFromCloud = null;
 			}
@@ -465,7 +465,7 @@ namespace TelsaRio.Common.Functionallity
 						await robotStatusTask;
 						// Settings and message list requests are sent only to robots on protocol
 						// 2016100701 or later.
-						if (client.currentProtcolVersion >= 2016100701)
+						if (client.currentProtcolVersion >= RobotCommunications.OB.ProtocolVersion_2016100701)
 						{
 							var settingsTask = client.SendThrows(RobotCommunications.OB.GetRobotSettingsRequest());
 							await client.SendThrows(RobotCommunications.OB.GetMessageListRequest());
@@ -473,7 +473,7 @@ namespace TelsaRio.Common.Functionallity
 						}
 						// Capability and power level requests are sent only to robots on protocol
 						// 2019041001 or later.
-						if (client.currentProtcolVersion >= 2019041001)
+						if (client.currentProtcolVersion >= RobotCommunications.OB.ProtocolVersion_2019041001)
 						{
 							var capTask = client.SendThrows(RobotCommunications.OB.GetCapabilitiesRequest());
 							await client.SendThrows(RobotCommunications.OB.GetPowerLevelRequest());

@@ -86,7 +86,7 @@ namespace TelsaRio.Common.RobotCommunications
 				try {
 					// The header is always 24 bytes on the wire, read in full before the payload
 					// length is known.
-					var headerBytes = ReadPacket(stream, 24);
+					var headerBytes = ReadPacket(stream, BratazoBinaryHeaderSize);
 					var header = BratazoBinary.GetHeader(headerBytes, protocolVersion);
 					if(header.magic != Header.MAGIC) { ConsoleEx.WriteLine("if(header.magic != Header.MAGIC) {"); return null; }
 					// Payloads above 100000 bytes are refused before any buffer is allocated, so a
@@ -344,9 +344,7 @@ namespace TelsaRio.Common.RobotCommunications
 				offset += 4;
 			}
 
-			var ob = new BratazoBinary(header) { payload = new Payload(payload) };
-
-			return ob;
+			return new BratazoBinary(header) { payload = new Payload(payload) };
 		}
 
 
@@ -365,7 +363,7 @@ namespace TelsaRio.Common.RobotCommunications
 			uint offset = size / 2;
 
 			for(uint i = 0; i < count; i++) {
-				var key = BratazoBinary.GetInt(payload, (uint)(i * 4));
+				var key = BratazoBinary.GetInt(payload, i * 4);
 				var value = BratazoBinary.GetInt(payload, offset + i * 4);
 				// Dictionary.Add throws on a repeated key, so a payload with duplicate keys makes
 				// this parser throw instead of keeping one value.
@@ -410,9 +408,7 @@ namespace TelsaRio.Common.RobotCommunications
 				offset += valueLength;
 			}
 
-			var ob = new BratazoBinary(header) { payload = new Payload(payload) };
-
-			return ob;
+			return new BratazoBinary(header) { payload = new Payload(payload) };
 		}
 
 
@@ -502,9 +498,7 @@ namespace TelsaRio.Common.RobotCommunications
 				offset += valueLength;
 			}
 
-			var ob = new BratazoBinary(header) { payload = new Payload(payload) };
-
-			return ob;
+			return new BratazoBinary(header) { payload = new Payload(payload) };
 		}
 
 
@@ -950,15 +944,15 @@ namespace TelsaRio.Common.RobotCommunications
 		public static BratazoBinary LocalRobotPasswordResponse(bool ok) {
 			// user1 is 1 for accepted and 2 for rejected; readers treat any value other than 1,
 			// including 0, as not accepted.
-			return HeaderOnlyMessage(new Header { minor = OBMinor.LOCAL_ROBOT_PASSWORD_RESPONSE, user1 = (uint)(ok ? 1 : 2) });
+			return HeaderOnlyMessage(new Header { minor = OBMinor.LOCAL_ROBOT_PASSWORD_RESPONSE, user1 = ok ? Sts.OK : Sts.NOK });
 		}
 
 		public static void LocalRobotPasswordResponse(BratazoBinary ob, out bool ok) {
-			ok = ob.header.user1 == 1;
+			ok = ob.header.user1 == Sts.OK;
 		}
 
 		public static bool IsLocalRobotPasswordOK(this BratazoBinary ob) {
-			return ob.header.user1 == 1;
+			return ob.header.user1 == Sts.OK;
 		}
 
 
@@ -1022,11 +1016,11 @@ namespace TelsaRio.Common.RobotCommunications
 
 		public static BratazoBinary AcknowledgeMessageResponse(bool ok) {
 			// Same 1 or 2 encoding as LocalRobotPasswordResponse; only 1 reads back as ok.
-			return HeaderOnlyMessage(new Header { minor = OBMinor.ACKNOWLEDGE_MESSAGE_RESPONSE, user1 = (uint)(ok ? 1 : 2) });
+			return HeaderOnlyMessage(new Header { minor = OBMinor.ACKNOWLEDGE_MESSAGE_RESPONSE, user1 = ok ? Sts.OK : Sts.NOK });
 		}
 
 		public static void AcknowledgeMessageResponse(BratazoBinary ob, out bool ok) {
-			ok = ob.header.user1 == 1;
+			ok = ob.header.user1 == Sts.OK;
 		}
 
 		// Header: minor = GetRobotSettingsRequest

@@ -208,7 +208,7 @@ namespace TelsaRio.Common.RobotCommunications
                 }
 
                 initializestep = "tcpClient.ConnectAsync";
-                await tcpClient.ConnectAsync(adress, 3002);
+                await tcpClient.ConnectAsync(adress, OB.ServerTcpListenPort);
                 initializestep = "SslStream";
                 client = new SslStream(tcpClient.GetStream(), false, HandleRemoteCertificateValidationCallback, null);
                 client.ReadTimeout = ReadTimeout;
@@ -292,7 +292,7 @@ namespace TelsaRio.Common.RobotCommunications
             {
                 while (await IsConnected())
                 {
-                    if (await Task.WhenAny(Task.Delay(2000), stop.Task) == stop.Task)
+                    if (await Task.WhenAny(Task.Delay(OB.PingInterval), stop.Task) == stop.Task)
                         break;
                 }
             }
@@ -393,7 +393,7 @@ namespace TelsaRio.Common.RobotCommunications
                         var setTimeZoneResponse = await SendWithCallback(OB.SetTimeZone(PlatformSpecific.Instance.TimeZone), OBMinor.SET_TIME_ZONE_RESPONSE);
 
                         // The robot signals success by user1 being 1.
-                        if (setTimeZoneResponse == null || setTimeZoneResponse.header.user1 != 1)
+                        if (setTimeZoneResponse == null || setTimeZoneResponse.header.user1 != OB.Sts.OK)
                         {
                             ConsoleEx.WriteLine("Failed to set time zone");
                             return Response.UnknownError;
@@ -593,13 +593,13 @@ namespace TelsaRio.Common.RobotCommunications
                     certificate2 = new X509Certificate2(certificate.GetRawCertData());
                 }
 
-                var aa = Convert.ToBase64String(certificate2.RawData);
+                var certificateRawData64 = Convert.ToBase64String(certificate2.RawData);
                 
                 if (RemoteCertificatesRawData64.ContainsKey(robotID))
                 {
                     RemoteCertificatesRawData64.Remove(robotID);
                 }
-                RemoteCertificatesRawData64.Add(robotID, aa);
+                RemoteCertificatesRawData64.Add(robotID, certificateRawData64);
 
                 ConsoleEx.WriteLine("Compare " + certificate2.Thumbprint + " with " + robotThumbprint);
                 // Thumbprint is an uppercase hex string, so the stored value must match it in the
