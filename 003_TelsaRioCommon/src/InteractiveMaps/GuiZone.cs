@@ -35,27 +35,26 @@ namespace TelsaRio.Common.InteractiveMaps
             get { return imageVertices; }
             set
             {
-                // Despite its name, areEqual is true when the lists differ. The new value is
-                // stored only on the first set or on a real change, so near-identical vertices
-                // raise no event.
-                var areEqual = false;
+                // The new value is stored only on the first set or on a real change, so
+                // near-identical vertices raise no event.
+                var areDifferent = false;
                 if (imageVertices != null)
                 {
                     if (imageVertices.Count() != value.Count())
-                        areEqual = true;
+                        areDifferent = true;
                     else
                     {
                         for (int i = 0; i < imageVertices.Count(); i++)
                         {
                             if (!imageVertices[i].EqualEnough(value[i]))
                             {
-                                areEqual = true;
+                                areDifferent = true;
                                 break;
                             }
                         }
                     }
                 }
-                if (imageVertices == null || areEqual)
+                if (imageVertices == null || areDifferent)
                 {
                     imageVertices = value;
                     NotifyPropertyChanged("ImageVertices");
