@@ -229,13 +229,13 @@ namespace TelsaRio.Common.InteractiveMaps
                 return false;
             // Single throws when Map.Zones holds the Id more than once. The check compares
             // references, so a copy of the Zone with the same Id fails it.
-            var newCustomZone = guiMap.Zones.Single(z => z.Id == zoneRef.Id);
+            var mapZone = guiMap.Zones.Single(z => z.Id == zoneRef.Id);
             var contained = guiMap.GuiZones.Contains(this);
-            if (newCustomZone != zoneRef || !contained)
+            if (mapZone != zoneRef || !contained)
             {
                 ConsoleEx.Log("Nooooo!");
             }
-            return newCustomZone == zoneRef;
+            return mapZone == zoneRef;
         }
 
         [Obsolete]
