@@ -271,7 +271,7 @@ namespace TelsaRio.Common.ViewModels.Base
          {
          var scope = RobotManager.Instance.Scope;
 
-         string robotRobotStatus;
+         string robotStatusText;
 
          if (scope.Data.RobotStatus == TelsaRio.Common.Common.RobotStatus.Sleeping && scope.Data.BatteryStatus.IsTooLow())
             {
@@ -285,25 +285,25 @@ namespace TelsaRio.Common.ViewModels.Base
             return;
             }
 
-         robotRobotStatus = Language.Get(scope.DashboardStatusTextKey);
+         robotStatusText = Language.Get(scope.DashboardStatusTextKey);
 
          if (scope.Data.RobotStatus == TelsaRio.Common.Common.RobotStatus.Error && scope.Data.MessageList != null && scope.Data.MessageList.Messages.Any())
             {
             int errorCode = scope.Data.MessageList.Messages[0].InternalErrorID;
             if (errorCode >= 10030 && errorCode <= 10041) errorCode = 10026;
 
-            robotRobotStatus = Language.Get("Error_" + errorCode.ToString());
+            robotStatusText = Language.Get("Error_" + errorCode.ToString());
             }
 
          if (scope.IsConnected && scope.IsAvailable)
             {
             if (scope.Data.RobotStatus == TelsaRio.Common.Common.RobotStatus.FWUpgrade)
                {
-               robotRobotStatus += " " + scope.UpgradeProgressString;
+               robotStatusText += " " + scope.UpgradeProgressString;
                }
             }
 
-         RobotStatus = robotRobotStatus;
+         RobotStatus = robotStatusText;
          }
 
       public event Action OnFirmwareAvailableEvent = delegate { };
