@@ -179,9 +179,9 @@ namespace TelsaRio.Common.ViewModels
 
             // Sets the period total right away instead of waiting for the next CleanedAreas
             // change.
-            SetCurrentPeriodAreaTextX();
+            SetCurrentPeriodAreaText();
         }
-        private void SetCurrentPeriodAreaTextX()
+        private void SetCurrentPeriodAreaText()
         {
             CurrentPeriodAreaText = string.Format(
                 Language.Get("TotalArea_Text"),
@@ -197,7 +197,7 @@ namespace TelsaRio.Common.ViewModels
                 // Session and history are refreshed together with the period total whenever the
                 // cleaned areas change.
                 UpdateCleaningSession();
-                SetCurrentPeriodAreaTextX();
+                SetCurrentPeriodAreaText();
                 HasHistory = CleanedAreasHandler.Instance.Periods.Any();
             }
         }
