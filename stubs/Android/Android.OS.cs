@@ -44,11 +44,6 @@ namespace Android.OS
             public const int Lollipop = 21;
             public const int M = 23;
         }
-
-        public static class VersionCodes
-        {
-            public const int Lollipop = 21;
-        }
     }
 
     public static class Environment
