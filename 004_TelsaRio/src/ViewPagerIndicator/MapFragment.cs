@@ -66,7 +66,7 @@ namespace ViewPagerIndicator
 
             // API 21 and above draw the map at twice the decoded size, and this factor multiplies
             // every later position and sprite scale.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
             {
                 // Set Map Resize 2x for material design devices
                 magnifymap = 2;
@@ -234,7 +234,7 @@ namespace ViewPagerIndicator
 				{
 					if (cleaning.IsRobotPoseReliable == true)
 					{
-						if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+						if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
 						{
 							DrawAnimCircle(cleaning, imageRobot, pic2, width, height, margWidth, margHeight);
 						}
@@ -288,7 +288,7 @@ namespace ViewPagerIndicator
             imageRobot.BringToFront();
             ObjectAnimator anim = ObjectAnimator.OfFloat(imageRobot, "alpha", 0.0f, 1.0f);//透明度
             // Infinite reverse repeat fades the ring in and out every 1.4 seconds.
-            anim.RepeatCount = -1;
+            anim.RepeatCount = ValueAnimator.Infinite;
             anim.SetDuration(1400);
             anim.RepeatMode = ValueAnimatorRepeatMode.Reverse;
 
