@@ -87,12 +87,12 @@ namespace ViewPagerIndicator
 		{
 			// Bounds-only decode: no pixels are allocated, only OutWidth and OutHeight are filled
 			// in, and the same options object is reused for the real decode.
-			BitmapFactory.Options args0 = new BitmapFactory.Options();
-			args0.InJustDecodeBounds = true;
-			BitmapFactory.DecodeByteArray(arr, 0, arr.Length, args0);
-			int imageHeight = args0.OutHeight;
-			int imageWidth = args0.OutWidth;
-			return args0;
+			BitmapFactory.Options options = new BitmapFactory.Options();
+			options.InJustDecodeBounds = true;
+			BitmapFactory.DecodeByteArray(arr, 0, arr.Length, options);
+			int imageHeight = options.OutHeight;
+			int imageWidth = options.OutWidth;
+			return options;
 		}
 		//计算 降采样抽样比率
 		public static int CalculateInSampleSize(BitmapFactory.Options options, int reqWidth, int reqHeight)

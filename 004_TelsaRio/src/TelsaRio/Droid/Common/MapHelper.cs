@@ -203,8 +203,8 @@ namespace TelsaRio.Droid
 
             // Pose coordinates are fractions of the map size. Example: width 800, X 0.5 and margin
             // 20 give 420.
-            float param1 = source.Width * cleaning.RobotPoseImageCoordinates.X + margWidth;
-            float param2 = source.Height * cleaning.RobotPoseImageCoordinates.Y + margHeight;
+            float x = source.Width * cleaning.RobotPoseImageCoordinates.X + margWidth;
+            float y = source.Height * cleaning.RobotPoseImageCoordinates.Y + margHeight;
 
             Paint paint = new Paint();
             paint.SetStyle(Paint.Style.Stroke);
@@ -214,8 +214,8 @@ namespace TelsaRio.Droid
      
             // Radii are 0.6 and 0.7 of the scaled robot width. Example: width 100, scale factor
             // 0.5 and magnifymap 2 give 60 and 70 px.
-            canvas.DrawCircle(param1, param2, robotInMap.Width * (float)cleaning.RobotScaleFactor() * (magnifymap) * (6F / 10F), paint);
-            canvas.DrawCircle(param1, param2, robotInMap.Width * (float)cleaning.RobotScaleFactor() * (magnifymap) * (7F / 10F), paint);
+            canvas.DrawCircle(x, y, robotInMap.Width * (float)cleaning.RobotScaleFactor() * (magnifymap) * (6F / 10F), paint);
+            canvas.DrawCircle(x, y, robotInMap.Width * (float)cleaning.RobotScaleFactor() * (magnifymap) * (7F / 10F), paint);
             
             imageRobot.SetImageBitmap(bmOverlay);
             imageRobot.BringToFront();
