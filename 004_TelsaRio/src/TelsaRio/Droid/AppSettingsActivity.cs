@@ -165,7 +165,7 @@ namespace TelsaRio.Droid
         /// Asks for confirmation first; the dialog is not cancelable, so the user must pick logout
         /// or cancel.
         /// </summary>
-        private void Handle_Logout(object sender2, EventArgs e2)
+        private void Handle_Logout(object sender, EventArgs e)
         {
 			Analytics.TrackEvent("Menusub:Logout", null);
             AlertDialog.Builder alert = new AlertDialog.Builder(this);

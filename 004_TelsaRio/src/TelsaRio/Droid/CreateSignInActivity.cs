@@ -383,7 +383,7 @@ namespace TelsaRio.Droid
             checkBoxMarketEmail = FindViewById<CheckBox>(Resource.Id.checkBoxSignUp);
             checkBoxMarketEmail.Checked = marketEmail;
 
-            FindViewById<Button>(Resource.Id.btnRegisterAccount).Click += async (sender2, e2) =>
+            FindViewById<Button>(Resource.Id.btnRegisterAccount).Click += async (sender, e) =>
             {
                 if (string.IsNullOrEmpty(tbxEmailReg.Text))
                 {
