@@ -40,7 +40,7 @@ namespace TelsaRio.Droid
             var version = pInfo.VersionName;
             // Single throws if no host or more than one host carries this id, so the host table
             // must hold exactly one such entry or the screen fails to open.
-            if (CloudConnection.DefaultCloud == CloudConnection.Hosts.Single(host => host.Item3 == 131080u).Item2)
+            if (CloudConnection.DefaultCloud == CloudConnection.Hosts.Single(host => host.Code == 131080u).Description)
             {
                 version += " CE";
             }
@@ -83,7 +83,7 @@ namespace TelsaRio.Droid
                 SharedDataManager.Instance.Data.UnitImperial = true;
             };
 
-            FindViewById<TextView>(Resource.Id.change_cloud_label).Text = CloudConnection.CurrentHost.Item2;
+            FindViewById<TextView>(Resource.Id.change_cloud_label).Text = CloudConnection.CurrentHost.Description;
             FindViewById<TextView>(Resource.Id.email).Text = SharedDataManager.Instance.Data.Email;
 
             FindViewById(Resource.Id.btn_settings_delete).Click += Handle_Logout;

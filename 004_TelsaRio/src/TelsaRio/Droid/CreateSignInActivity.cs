@@ -200,8 +200,8 @@ namespace TelsaRio.Droid
         }
 
         /// <summary>
-        /// The host list is shown by display name (Item2), and a tap uses the same index to pick
-        /// the address (Item1). Both projections must keep the same order as Hosts.
+        /// The host list is shown by display name (Description), and a tap uses the same index to pick
+        /// the address (Host). Both projections must keep the same order as Hosts.
         /// </summary>
         private void ImSettings_Click(object sender, EventArgs e)
         {
@@ -219,14 +219,14 @@ namespace TelsaRio.Droid
             var textViewCurrent = (TextView)v.FindViewById(Resource.Id.textViewCurrent);
             #endregion
 
-            textViewCurrent.Text = "Current:" + CloudConnection.CurrentHost.Item2 + ", " + CloudConnection.CurrentHost.Item1;
-            ArrayAdapter adapter = new ArrayAdapter(this, Android.Resource.Layout.SimpleSelectableListItem, CloudConnection.Hosts.Select(host => host.Item2).ToArray());
+            textViewCurrent.Text = "Current:" + CloudConnection.CurrentHost.Description + ", " + CloudConnection.CurrentHost.Host;
+            ArrayAdapter adapter = new ArrayAdapter(this, Android.Resource.Layout.SimpleSelectableListItem, CloudConnection.Hosts.Select(host => host.Description).ToArray());
             lv.Adapter = adapter;
 
             lv.ItemClick += (listviewsender, ex) => {
                 // Changing the host ends the current cloud session, so the user signs in again
                 // against the new server.
-                CloudConnection.BaseUrlHost = CloudConnection.Hosts.Select(host => host.Item1).ToArray()[ex.Position];
+                CloudConnection.BaseUrlHost = CloudConnection.Hosts.Select(host => host.Host).ToArray()[ex.Position];
                 RobotManager.Instance.DisconnectCloud();
                 // dialog is only assigned when Show returns. A tap cannot come before that, so it
                 // is not null here.
