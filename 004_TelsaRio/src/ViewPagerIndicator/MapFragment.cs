@@ -126,8 +126,7 @@ namespace ViewPagerIndicator
 			options.InSampleSize = CalculateInSampleSize(options, reqWidth, reqHeight);
 			// Decode bitmap with inSampleSize set
 			options.InJustDecodeBounds = false;
-			var image = BitmapFactory.DecodeByteArray(arr, 0, arr.Length, options);
-			return image;
+			return BitmapFactory.DecodeByteArray(arr, 0, arr.Length, options);
 		}
 
         private void MakeMap(CleaningSession cleaning, byte[] arr,ImageView imageMap, ImageView imageRobot)

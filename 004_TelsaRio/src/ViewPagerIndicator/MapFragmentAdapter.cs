@@ -43,8 +43,7 @@ namespace ViewPagerIndicator
 		    try
 		    {
 		        // An out-of-range position is caught and returns null instead of throwing.
-		        var fragment = new MapFragment(GetSessions()[position], this);
-                return fragment;
+		        return new MapFragment(GetSessions()[position], this);
             }
             catch (Exception ex)
             {

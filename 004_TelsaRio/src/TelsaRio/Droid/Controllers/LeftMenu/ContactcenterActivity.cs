@@ -20,8 +20,7 @@ namespace TelsaRio.Droid.Controllers.LeftMenu
         /// </summary>
         string GetCountryName(string countryCode)
         {
-            var region = new RegionInfo(countryCode);
-            return region.NativeName;
+            return new RegionInfo(countryCode).NativeName;
         }
 
         /// <summary>
