@@ -65,8 +65,7 @@ namespace TelsaRio.Droid
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            // 16908332 is the platform id of the Up (home) button in the action bar.
-            if (item.ItemId == 16908332)
+            if (item.ItemId == Android.Resource.Id.Home)
             {
                 Finish();
                 return true;
