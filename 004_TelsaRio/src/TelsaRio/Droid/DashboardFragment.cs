@@ -43,7 +43,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 
         // API 21 and above get a map at twice the resolution. The value is also copied into
         // MapHelper's static field, which its drawing helpers read.
-        if ((int)Build.VERSION.SdkInt >= 21)
+        if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
         {
             magnifymap = 2;
         }
@@ -230,7 +230,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 
 			imageMap.SetImageBitmap(bitmap);
 
-			if (cleaning != null && cleaning.IsRobotCleaning() && cleaning.IsRobotPoseReliable == true && (int)Android.OS.Build.VERSION.SdkInt >= 21 && imageRobot != null && bitdddd != null) {
+			if (cleaning != null && cleaning.IsRobotCleaning() && cleaning.IsRobotPoseReliable == true && Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop && imageRobot != null && bitdddd != null) {
 				MapHelper.DrawAnimCircle(cleaning, imageRobot, bitdddd, width, height, rosboteSize1, rosboteSize2);
 			}
 			// robScal is recycled only after DrawSymbol has used it, and bitdddd only after

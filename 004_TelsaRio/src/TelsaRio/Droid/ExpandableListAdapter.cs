@@ -63,7 +63,7 @@ namespace TelsaRio.Droid
             _periodId = periodId;
 
             // API 21 and later draw the map at twice the size; older devices keep scale 1.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 magnifymap = 2;
             }
