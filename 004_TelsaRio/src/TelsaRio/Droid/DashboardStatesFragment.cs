@@ -908,8 +908,8 @@ namespace TelsaRio.Droid
 				view.FindViewById<ImageView>(Resource.Id.image_battery_status).Visibility = ViewStates.Gone;
 			}
 
-            ((View)view.FindViewById<ImageView>(Resource.Id.image_question)).Click -= warning_Click;
-            ((View)view.FindViewById<ImageView>(Resource.Id.image_question)).Click += warning_Click;
+            view.FindViewById<ImageView>(Resource.Id.image_question).Click -= warning_Click;
+            view.FindViewById<ImageView>(Resource.Id.image_question).Click += warning_Click;
 
         }
 

@@ -85,7 +85,7 @@ namespace TelsaRio.Droid
                 return;
             }
             int totalHeight = 0;
-            int listWidth = ((View)mListview).Width;
+            int listWidth = mListview.Width;
             int desiredWidth = View.MeasureSpec.MakeMeasureSpec(listWidth, MeasureSpecMode.Unspecified);
             for (int i = 0; i < mListview.Count; i++)
             {

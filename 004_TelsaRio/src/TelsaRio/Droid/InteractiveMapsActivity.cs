@@ -172,15 +172,15 @@ namespace TelsaRio.Droid
                     guizone = v.CreateGuiZone();
                     guizone.zoneRef.Name = "";
 
-                    ((Android.App.Activity)this).FindViewById<LinearLayout>(Resource.Id.buttons_create_zone).Visibility
+                    FindViewById<LinearLayout>(Resource.Id.buttons_create_zone).Visibility
              = ViewStates.Visible;
-                    ((Android.App.Activity)this).FindViewById<LinearLayout>(Resource.Id.zonesform).Visibility
+                    FindViewById<LinearLayout>(Resource.Id.zonesform).Visibility
                     = ViewStates.Visible;
-                    ((Android.App.Activity)this).FindViewById<LinearLayout>(Resource.Id.zoneListLayout).Visibility
+                    FindViewById<LinearLayout>(Resource.Id.zoneListLayout).Visibility
                     = ViewStates.Gone;
-                    ((Android.App.Activity)this).FindViewById<LinearLayout>(Resource.Id.zoneTypeForm).Visibility
+                    FindViewById<LinearLayout>(Resource.Id.zoneTypeForm).Visibility
                     = ViewStates.Visible;
-                    ((Android.App.Activity)this).FindViewById<LinearLayout>(Resource.Id.zoneTypeAvoidForm).Visibility
+                    FindViewById<LinearLayout>(Resource.Id.zoneTypeAvoidForm).Visibility
                            = ViewStates.Gone;
                     // Selecting the clean tab makes the tab handler set the zone type to clean.
                     tabLayout.GetTabAt(0).Select();

@@ -320,8 +320,8 @@ namespace TelsaRio.Droid
             switch (action)
             {
                 case MotionEventActions.Down:
-                    var zoneprop = ((Activity) IMActivity).FindViewById<View>(Resource.Id.zone_prop);
-                    var delzone = ((Activity)IMActivity).FindViewById<View>(Resource.Id.del_zone);
+                    var zoneprop = IMActivity.FindViewById<View>(Resource.Id.zone_prop);
+                    var delzone = IMActivity.FindViewById<View>(Resource.Id.del_zone);
                     _lastTouchX = ev.GetX();
                     _lastTouchY = ev.GetY();
                     tmpX = ev.GetX() / _scaleFactor - _posX / _scaleFactor;
@@ -390,7 +390,7 @@ namespace TelsaRio.Droid
 
                     // The zone-properties panel opens only when neither panel is visible yet.
                     // currentMarkedZone may be null here.
-                    if (zoneprop != null && zoneprop.Visibility != ViewStates.Visible && ((Activity)IMActivity).FindViewById<View>(Resource.Id.del_zone).Visibility != ViewStates.Visible) IMActivity.ShowZoneprop(currentMarkedZone);
+                    if (zoneprop != null && zoneprop.Visibility != ViewStates.Visible && IMActivity.FindViewById<View>(Resource.Id.del_zone).Visibility != ViewStates.Visible) IMActivity.ShowZoneprop(currentMarkedZone);
                     break;
 
                 case MotionEventActions.Move:
