@@ -431,7 +431,7 @@ namespace TelsaRio.Droid
 
                     if ((mode == mapmode.Pointer) && (ev.PointerCount == 1) && (markedZoneId != ""))
                     {
-                        float newbdfjkvsb;
+                        float newLeftUpX;
 
                         // Vertex0 means the body, so the whole zone moves by the screen delta
                         // divided by zoom. Vertex1 and Vertex2 resize from the corners at index 0
@@ -451,7 +451,7 @@ namespace TelsaRio.Droid
 
                                 // Holds the target X while tmpX2 is temporarily set to the old X
                                 // for the Y-only step.
-                                newbdfjkvsb = tmpX2;
+                                newLeftUpX = tmpX2;
 
                                 tmpX2 = oldx;
 
@@ -460,10 +460,10 @@ namespace TelsaRio.Droid
                                 //Calculating in x axis
                                 oldy = markedzone.ImageVertices[0].Y;
                                 oldx = markedzone.ImageVertices[0].X;
-                                markedzone.ImageVertices[0].X = newbdfjkvsb;
+                                markedzone.ImageVertices[0].X = newLeftUpX;
 
                                 tmpY2 = oldy;
-                                tmpX2 = newbdfjkvsb;
+                                tmpX2 = newLeftUpX;
 
                                 ResizeCornerLeftUp(oldy, oldx, markedzone, out newx1, out newy1, out newx2, out newy2);
                                 break;
@@ -475,9 +475,8 @@ namespace TelsaRio.Droid
                                 //Calculating in y axis 
                                 markedzone.ImageVertices[2].Y = tmpY2;
 
-                                // Despite the name, this holds the target X coordinate for the
-                                // second step.
-                                float newy = tmpX2;
+                                // This holds the target X coordinate for the second step.
+                                float newRightDownX = tmpX2;
 
                                 tmpX2 = oldx;
 
@@ -486,10 +485,10 @@ namespace TelsaRio.Droid
                                 //Calculating in x axis
                                 oldy = markedzone.ImageVertices[2].Y;
                                 oldx = markedzone.ImageVertices[2].X;
-                                markedzone.ImageVertices[2].X = newy;
+                                markedzone.ImageVertices[2].X = newRightDownX;
 
                                 tmpY2 = oldy;
-                                tmpX2 = newy;
+                                tmpX2 = newRightDownX;
 
                                 ResizeCornerRightDown(oldy, oldx, markedzone, out newx1, out newy1, out newx2, out newy2);
                                 break;
