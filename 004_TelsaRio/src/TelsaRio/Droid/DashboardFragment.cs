@@ -158,13 +158,13 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 			Android.Graphics.BitmapFactory.Options options = MapHelper.GetBitmapOptionsOfImageAsync(arr);
 
 			//Actual load
-			Bitmap bitdddd = MapHelper.LoadScaledDownBitmapForDisplayAsync(options, 512, 512, arr);
+			Bitmap groundBitmap = MapHelper.LoadScaledDownBitmapForDisplayAsync(options, 512, 512, arr);
 
 			// On API 21 and above the scaled map is enlarged again without filtering, so
 			// magnifymap 2 gives a bitmap of twice the map's size before the overlays are drawn.
 			if (magnifymap != 1)
 			{
-				bitdddd = Android.Graphics.Bitmap.CreateScaledBitmap(bitdddd,
+				groundBitmap = Android.Graphics.Bitmap.CreateScaledBitmap(groundBitmap,
 									 options.OutWidth * magnifymap,
 									 options.OutHeight * magnifymap, false);
 			}
@@ -185,7 +185,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 
 			var bmOverlay = new Android.Graphics.Canvas(bitmap);
 
-			bmOverlay.DrawBitmap(bitdddd, rosboteSize1, rosboteSize2, new Paint());
+			bmOverlay.DrawBitmap(groundBitmap, rosboteSize1, rosboteSize2, new Paint());
 
 
             //DRAW CHARGEN:
@@ -230,17 +230,17 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 
 			imageMap.SetImageBitmap(bitmap);
 
-			if (cleaning != null && cleaning.IsRobotCleaning() && cleaning.IsRobotPoseReliable == true && Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop && imageRobot != null && bitdddd != null) {
-				MapHelper.DrawAnimCircle(cleaning, imageRobot, bitdddd, width, height, rosboteSize1, rosboteSize2);
+			if (cleaning != null && cleaning.IsRobotCleaning() && cleaning.IsRobotPoseReliable == true && Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop && imageRobot != null && groundBitmap != null) {
+				MapHelper.DrawAnimCircle(cleaning, imageRobot, groundBitmap, width, height, rosboteSize1, rosboteSize2);
 			}
-			// robScal is recycled only after DrawSymbol has used it, and bitdddd only after
+			// robScal is recycled only after DrawSymbol has used it, and groundBitmap only after
 			// DrawAnimCircle; moving these calls earlier would hand recycled bitmaps to those
 			// helpers.
 			robScal.Recycle();
 			robScal = null;
 
-            bitdddd.Recycle();
-            bitdddd = null;
+            groundBitmap.Recycle();
+            groundBitmap = null;
 
 
 		}
