@@ -89,11 +89,11 @@ namespace TelsaRio.Droid
         /// </summary>
         void HandleMonthTootalCleaning()
         {
-            var text1 = DashBoardFacade.GetTotalAreaText();
+            var totalAreaText = DashBoardFacade.GetTotalAreaText();
             
-            view.FindViewById<TextView>(Resource.Id.textTotalCleaningArea).Text = text1;
+            view.FindViewById<TextView>(Resource.Id.textTotalCleaningArea).Text = totalAreaText;
 
-            System.Console.Write("HandleMonthTootalCleaning:" + text1);
+            System.Console.Write("HandleMonthTootalCleaning:" + totalAreaText);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -642,13 +642,13 @@ namespace TelsaRio.Droid
 
                     .OnUpdate(newValue => {
 
-                        var a = View.FindViewById(Resource.Id.image_star_next_clean);
-                        var b = View.FindViewById(Resource.Id.image_map);
-                        var c = View.FindViewById(Resource.Id.image_next_clean_letter);
+                        var starImage = View.FindViewById(Resource.Id.image_star_next_clean);
+                        var mapImage = View.FindViewById(Resource.Id.image_map);
+                        var mapNameText = View.FindViewById(Resource.Id.image_next_clean_letter);
 
-                        a.Visibility = newValue == 2 ? ViewStates.Visible : ViewStates.Gone;
-                        b.Visibility = newValue == 2 ? ViewStates.Gone : ViewStates.Visible;
-                        c.Visibility = newValue == 2 ? ViewStates.Gone : ViewStates.Visible;
+                        starImage.Visibility = newValue == 2 ? ViewStates.Visible : ViewStates.Gone;
+                        mapImage.Visibility = newValue == 2 ? ViewStates.Gone : ViewStates.Visible;
+                        mapNameText.Visibility = newValue == 2 ? ViewStates.Gone : ViewStates.Visible;
 
                     }));
 
