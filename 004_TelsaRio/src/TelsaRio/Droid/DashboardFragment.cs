@@ -249,8 +249,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 			// Failures are reported only for developer users and are otherwise swallowed, so the
 			// view keeps whatever image it showed before.
 			if (SharedDataManager.Instance.Data.IsDeveloper) {
-                var err = PlatformSpecific.Instance;
-                err.RayGunClientSendInBackground(ex, new List<string>() { "MakeMap" });
+                PlatformSpecific.Instance.RayGunClientSendInBackground(ex, new List<string>() { "MakeMap" });
 			} 
 		}
 	}
@@ -347,8 +346,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 			((ImageView)view.FindViewById(Resource.Id.imagemap)).Visibility = ViewStates.Gone;
 		}
 
-		var text = DashBoardFacade.GetStatusText(key);
-		View.FindViewById<TextView>(Resource.Id.txtstatusmessage).Text = text;
+		View.FindViewById<TextView>(Resource.Id.txtstatusmessage).Text = DashBoardFacade.GetStatusText(key);
     }
 
 	/// <summary>
@@ -357,8 +355,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 	/// <param name="newValue">New robot name.</param>
     void HandleUpdateRobotName(string newValue)
     {
-        var cc = this.View.FindViewById<TextView>(Resource.Id.txtRobotName);
-        cc.Text = newValue;
+        this.View.FindViewById<TextView>(Resource.Id.txtRobotName).Text = newValue;
     }
 
 
@@ -367,8 +364,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 	/// </summary>
     void HandleMonthTootalCleaning()
     {
-        var res = DashBoardFacade.GetTotalAreaText();
-        Console.Write("HandleMonthTootalCleaning:" + res);
+        Console.Write("HandleMonthTootalCleaning:" + DashBoardFacade.GetTotalAreaText());
     }
 
 

@@ -72,8 +72,7 @@ namespace TelsaRio.Droid
                 // A neutral culture name such as "en" has no '-', so indexing [1] throws and the
                 // catch returns an empty string. A four-letter script subtag comes before the region.
                 var parts = twoletter_ISOLanguageName.Split('-');
-                var cc = parts[parts[1].Length == 4 ? 2 : 1];
-                return cc;
+                return parts[parts[1].Length == 4 ? 2 : 1];
             }
             catch (Exception e)
             {

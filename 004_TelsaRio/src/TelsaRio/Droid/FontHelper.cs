@@ -15,20 +15,17 @@ namespace TelsaRio.Droid
 		public static Android.Graphics.Typeface GetFontRegular(this AssetManager _context)
 		{
 			// A new Typeface is created from the asset on every call; nothing is cached.
-			var font = Typeface.CreateFromAsset(_context, "fonts/Regular.otf");
-			return font;
+			return Typeface.CreateFromAsset(_context, "fonts/Regular.otf");
 		}
 
 		public static Android.Graphics.Typeface GetFontSemiBold(this AssetManager _context)
 		{
-			var font = Typeface.CreateFromAsset(_context, "fonts/SemiBold.otf");
-			return font;
+			return Typeface.CreateFromAsset(_context, "fonts/SemiBold.otf");
 		}
 
 		public static Android.Graphics.Typeface GetFontLight(this AssetManager _context)
 		{
-			var font = Typeface.CreateFromAsset(_context, "fonts/Light.otf");
-			return font;
+			return Typeface.CreateFromAsset(_context, "fonts/Light.otf");
 		}
 	}
 }
