@@ -12,20 +12,20 @@ namespace TelsaRio.Droid
 	public static class FontHelper
 	{
 
-		public static Android.Graphics.Typeface GetFontRegular(this AssetManager _context)
+		public static Android.Graphics.Typeface GetFontRegular(this AssetManager assets)
 		{
 			// A new Typeface is created from the asset on every call; nothing is cached.
-			return Typeface.CreateFromAsset(_context, "fonts/Regular.otf");
+			return Typeface.CreateFromAsset(assets, "fonts/Regular.otf");
 		}
 
-		public static Android.Graphics.Typeface GetFontSemiBold(this AssetManager _context)
+		public static Android.Graphics.Typeface GetFontSemiBold(this AssetManager assets)
 		{
-			return Typeface.CreateFromAsset(_context, "fonts/SemiBold.otf");
+			return Typeface.CreateFromAsset(assets, "fonts/SemiBold.otf");
 		}
 
-		public static Android.Graphics.Typeface GetFontLight(this AssetManager _context)
+		public static Android.Graphics.Typeface GetFontLight(this AssetManager assets)
 		{
-			return Typeface.CreateFromAsset(_context, "fonts/Light.otf");
+			return Typeface.CreateFromAsset(assets, "fonts/Light.otf");
 		}
 	}
 }

@@ -89,9 +89,9 @@ namespace TelsaRio.Droid
             bottomSheetBehavior = BottomSheetBehavior.From(sheet);
             bottomSheetBehavior.PeekHeight = 200;
 
-            MyBottomSheetCallBack buttonListener = new MyBottomSheetCallBack();
-            buttonListener.backref = this;
-            bottomSheetBehavior.SetBottomSheetCallback(buttonListener);
+            MyBottomSheetCallBack bottomSheetCallback = new MyBottomSheetCallBack();
+            bottomSheetCallback.backref = this;
+            bottomSheetBehavior.SetBottomSheetCallback(bottomSheetCallback);
 
             TabLayout tabLayout = FindViewById<TabLayout>(Resource.Id.tabs);
             expListView = FindViewById<ExpandableListView>(Resource.Id.exp_list);
@@ -279,8 +279,8 @@ namespace TelsaRio.Droid
             editTextCategory.Selected = true;
             editTextName.Enabled = false;
 
-            ImageView EditText = FindViewById<ImageView>(Resource.Id.ZoneNameClick);
-            EditText.Click += delegate {
+            ImageView zoneNameClick = FindViewById<ImageView>(Resource.Id.ZoneNameClick);
+            zoneNameClick.Click += delegate {
                 // The callback reads the entered text from UiHelper.inputtext and renames the
                 // marked zone, so a zone must be marked when the dialog is confirmed.
                 UiHelper.InputDialog(v.Context, null,
