@@ -43,7 +43,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 
         // API 21 and above get a map at twice the resolution. The value is also copied into
         // MapHelper's static field, which its drawing helpers read.
-        if ((int)Build.VERSION.SdkInt >= 21)
+        if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
         {
             magnifymap = 2;
         }
@@ -158,13 +158,13 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 			Android.Graphics.BitmapFactory.Options options = MapHelper.GetBitmapOptionsOfImageAsync(arr);
 
 			//Actual load
-			Bitmap bitdddd = MapHelper.LoadScaledDownBitmapForDisplayAsync(options, 512, 512, arr);
+			Bitmap groundBitmap = MapHelper.LoadScaledDownBitmapForDisplayAsync(options, 512, 512, arr);
 
 			// On API 21 and above the scaled map is enlarged again without filtering, so
 			// magnifymap 2 gives a bitmap of twice the map's size before the overlays are drawn.
 			if (magnifymap != 1)
 			{
-				bitdddd = Android.Graphics.Bitmap.CreateScaledBitmap(bitdddd,
+				groundBitmap = Android.Graphics.Bitmap.CreateScaledBitmap(groundBitmap,
 									 options.OutWidth * magnifymap,
 									 options.OutHeight * magnifymap, false);
 			}
@@ -185,7 +185,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 
 			var bmOverlay = new Android.Graphics.Canvas(bitmap);
 
-			bmOverlay.DrawBitmap(bitdddd, rosboteSize1, rosboteSize2, new Paint());
+			bmOverlay.DrawBitmap(groundBitmap, rosboteSize1, rosboteSize2, new Paint());
 
 
             //DRAW CHARGEN:
@@ -230,17 +230,17 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 
 			imageMap.SetImageBitmap(bitmap);
 
-			if (cleaning != null && cleaning.IsRobotCleaning() && cleaning.IsRobotPoseReliable == true && (int)Android.OS.Build.VERSION.SdkInt >= 21 && imageRobot != null && bitdddd != null) {
-				MapHelper.DrawAnimCircle(cleaning, imageRobot, bitdddd, width, height, rosboteSize1, rosboteSize2);
+			if (cleaning != null && cleaning.IsRobotCleaning() && cleaning.IsRobotPoseReliable == true && Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop && imageRobot != null && groundBitmap != null) {
+				MapHelper.DrawAnimCircle(cleaning, imageRobot, groundBitmap, width, height, rosboteSize1, rosboteSize2);
 			}
-			// robScal is recycled only after DrawSymbol has used it, and bitdddd only after
+			// robScal is recycled only after DrawSymbol has used it, and groundBitmap only after
 			// DrawAnimCircle; moving these calls earlier would hand recycled bitmaps to those
 			// helpers.
 			robScal.Recycle();
 			robScal = null;
 
-            bitdddd.Recycle();
-            bitdddd = null;
+            groundBitmap.Recycle();
+            groundBitmap = null;
 
 
 		}
@@ -249,8 +249,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 			// Failures are reported only for developer users and are otherwise swallowed, so the
 			// view keeps whatever image it showed before.
 			if (SharedDataManager.Instance.Data.IsDeveloper) {
-                var err = PlatformSpecific.Instance;
-                err.RayGunClientSendInBackground(ex, new List<string>() { "MakeMap" });
+                PlatformSpecific.Instance.RayGunClientSendInBackground(ex, new List<string>() { "MakeMap" });
 			} 
 		}
 	}
@@ -347,8 +346,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 			((ImageView)view.FindViewById(Resource.Id.imagemap)).Visibility = ViewStates.Gone;
 		}
 
-		var text = DashBoardFacade.GetStatusText(key);
-		View.FindViewById<TextView>(Resource.Id.txtstatusmessage).Text = text;
+		View.FindViewById<TextView>(Resource.Id.txtstatusmessage).Text = DashBoardFacade.GetStatusText(key);
     }
 
 	/// <summary>
@@ -357,8 +355,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 	/// <param name="newValue">New robot name.</param>
     void HandleUpdateRobotName(string newValue)
     {
-        var cc = this.View.FindViewById<TextView>(Resource.Id.txtRobotName);
-        cc.Text = newValue;
+        this.View.FindViewById<TextView>(Resource.Id.txtRobotName).Text = newValue;
     }
 
 
@@ -367,8 +364,7 @@ public class DashboardFragment : Android.Support.V4.App.Fragment
 	/// </summary>
     void HandleMonthTootalCleaning()
     {
-        var res = DashBoardFacade.GetTotalAreaText();
-        Console.Write("HandleMonthTootalCleaning:" + res);
+        Console.Write("HandleMonthTootalCleaning:" + DashBoardFacade.GetTotalAreaText());
     }
 
 

@@ -89,9 +89,9 @@ namespace TelsaRio.Droid
             bottomSheetBehavior = BottomSheetBehavior.From(sheet);
             bottomSheetBehavior.PeekHeight = 200;
 
-            MyBottomSheetCallBack buttonListener = new MyBottomSheetCallBack();
-            buttonListener.backref = this;
-            bottomSheetBehavior.SetBottomSheetCallback(buttonListener);
+            MyBottomSheetCallBack bottomSheetCallback = new MyBottomSheetCallBack();
+            bottomSheetCallback.backref = this;
+            bottomSheetBehavior.SetBottomSheetCallback(bottomSheetCallback);
 
             TabLayout tabLayout = FindViewById<TabLayout>(Resource.Id.tabs);
             expListView = FindViewById<ExpandableListView>(Resource.Id.exp_list);
@@ -172,15 +172,15 @@ namespace TelsaRio.Droid
                     guizone = v.CreateGuiZone();
                     guizone.zoneRef.Name = "";
 
-                    ((Android.App.Activity)this).FindViewById<LinearLayout>(Resource.Id.buttons_create_zone).Visibility
+                    FindViewById<LinearLayout>(Resource.Id.buttons_create_zone).Visibility
              = ViewStates.Visible;
-                    ((Android.App.Activity)this).FindViewById<LinearLayout>(Resource.Id.zonesform).Visibility
+                    FindViewById<LinearLayout>(Resource.Id.zonesform).Visibility
                     = ViewStates.Visible;
-                    ((Android.App.Activity)this).FindViewById<LinearLayout>(Resource.Id.zoneListLayout).Visibility
+                    FindViewById<LinearLayout>(Resource.Id.zoneListLayout).Visibility
                     = ViewStates.Gone;
-                    ((Android.App.Activity)this).FindViewById<LinearLayout>(Resource.Id.zoneTypeForm).Visibility
+                    FindViewById<LinearLayout>(Resource.Id.zoneTypeForm).Visibility
                     = ViewStates.Visible;
-                    ((Android.App.Activity)this).FindViewById<LinearLayout>(Resource.Id.zoneTypeAvoidForm).Visibility
+                    FindViewById<LinearLayout>(Resource.Id.zoneTypeAvoidForm).Visibility
                            = ViewStates.Gone;
                     // Selecting the clean tab makes the tab handler set the zone type to clean.
                     tabLayout.GetTabAt(0).Select();
@@ -279,8 +279,8 @@ namespace TelsaRio.Droid
             editTextCategory.Selected = true;
             editTextName.Enabled = false;
 
-            ImageView EditText = FindViewById<ImageView>(Resource.Id.ZoneNameClick);
-            EditText.Click += delegate {
+            ImageView zoneNameClick = FindViewById<ImageView>(Resource.Id.ZoneNameClick);
+            zoneNameClick.Click += delegate {
                 // The callback reads the entered text from UiHelper.inputtext and renames the
                 // marked zone, so a zone must be marked when the dialog is confirmed.
                 UiHelper.InputDialog(v.Context, null,
