@@ -150,14 +150,14 @@ namespace TelsaRio.Droid
             {
                 // API 21 is the first level with process network binding, so on older devices
                 // there is nothing to undo.
-                if ((int)Build.VERSION.SdkInt >= 21)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 {
                     Console.WriteLine("UNBIND for SdkInt: " + Build.VERSION.SdkInt.ToString());
                     ConnectivityManager connectivityManager = (ConnectivityManager)GetSystemService(ConnectivityService);
                         // BindProcessToNetwork exists from API 23; API 21 and 22 only have the
                         // static SetProcessDefaultNetwork. Passing null in either case returns
                         // traffic to the system default network.
-                        if ((int)Build.VERSION.SdkInt >= 23)
+                        if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                         {
                             Console.WriteLine("connectivityManager.BindProcessToNetwork(null);");
                             connectivityManager.BindProcessToNetwork(null);

@@ -56,7 +56,7 @@ namespace TelsaRio.Droid
 
             // API 21 is Lollipop; below it the settings intent used by the click handler is not
             // offered.
-            if ((int)Build.VERSION.SdkInt < 21)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
             {
                 errorLayout.Visibility = ViewStates.Gone;
             }
@@ -168,7 +168,7 @@ namespace TelsaRio.Droid
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
             // This id is android.R.id.home, the toolbar up arrow, which closes this screen.
-            if (item.ItemId == 16908332)
+            if (item.ItemId == Android.Resource.Id.Home)
             {
                 this.Finish();
                 return true;
