@@ -37,7 +37,7 @@ namespace TelsaRio.Droid
 
         public static MobileBarcodeScanningOptions GetTheMobileBarcodeScanningOptions(BarcodeFormat barcodeformat)
         {
-            MobileBarcodeScanningOptions mobileBarcodeScanningOptions = new MobileBarcodeScanningOptions() {
+            return new MobileBarcodeScanningOptions() {
                 PossibleFormats = new System.Collections.Generic.List<BarcodeFormat>() { barcodeformat },
                 CameraResolutionSelector = (System.Collections.Generic.List<CameraResolution> list) => {
                     if (list == null || list.Count == 0)
@@ -54,8 +54,6 @@ namespace TelsaRio.Droid
                     }
                 }
             };
-
-            return mobileBarcodeScanningOptions;
         }
     }
 }

@@ -249,8 +249,7 @@ namespace TelsaRio.Droid
 
         private int ConvertPixelsToDp(float pixelValue)
         {
-            var dp = (int)((pixelValue) / Resources.DisplayMetrics.Density);
-            return dp;
+            return (int)((pixelValue) / Resources.DisplayMetrics.Density);
         }
 
         private void ShowTurnRobotScreen()

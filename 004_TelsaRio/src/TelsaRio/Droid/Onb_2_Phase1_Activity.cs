@@ -310,8 +310,7 @@ namespace TelsaRio.Droid
         protected void OnListItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
             // Rows match tableItems by index, because the adapter was built over this same list.
-            var t = tableItems[e.Position];
-            wifiName = t.Heading;
+            wifiName = tableItems[e.Position].Heading;
 
             ShowConfirmWIFIScreen();
         }

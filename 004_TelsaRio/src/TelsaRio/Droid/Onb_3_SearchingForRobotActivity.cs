@@ -261,8 +261,7 @@ namespace TelsaRio.Droid
         {
             // The search ends early when stop.Task completes; the null check in SearchForRobot
             // treats a null result as interrupted.
-            var robot = await FindRobot2Helper.FindPhase2(robotId, stop.Task);
-            return robot;
+            return await FindRobot2Helper.FindPhase2(robotId, stop.Task);
         }
 
         /// <summary>
@@ -384,8 +383,7 @@ namespace TelsaRio.Droid
                 PlatformSpecific.Instance.RayGunClientSendInBackground(e, new List<string> { "no-cert", "critical-non-crash" });
                 throw e;
             }
-            string cookie = await Cloud.GenerateCookie();
-            string OriginalCookie = cookie;
+            string OriginalCookie = await Cloud.GenerateCookie();
 
             BratazoBinary ob_SignCookieResp = await robotClient.SendWithCallback(OB.SignCookieRequest(OriginalCookie), OBMinor.COOKIE_SIGN_RESPONSE);
             if (ob_SignCookieResp == null)

@@ -182,8 +182,7 @@ namespace TelsaRio.Droid
         {
             // All storage helpers share the "threedvision" preferences file; a missing key returns
             // null here and 0 for ints.
-            var v = TelsaRioApplication.Instance.GetSharedPreferences("threedvision", FileCreationMode.Private).GetString(key, null);
-            return v;
+            return TelsaRioApplication.Instance.GetSharedPreferences("threedvision", FileCreationMode.Private).GetString(key, null);
         }
 
         public void StorageSetString(string value, string key)
@@ -196,8 +195,7 @@ namespace TelsaRio.Droid
 
         public int StorageIntForKey(string key)
         {
-            var v = TelsaRioApplication.Instance.GetSharedPreferences("threedvision", FileCreationMode.Private).GetInt(key, 0);
-            return v;
+            return TelsaRioApplication.Instance.GetSharedPreferences("threedvision", FileCreationMode.Private).GetInt(key, 0);
         }
 
         public void StorageSetInt(int value, string key)

@@ -15,8 +15,7 @@ namespace TelsaRio.Droid
         {
             try
             {
-                View view = inflater.Inflate(Resource.Layout.RobotMenu, container, false);
-                return view;
+                return inflater.Inflate(Resource.Layout.RobotMenu, container, false);
             }
             catch (System.Exception e)
             {
