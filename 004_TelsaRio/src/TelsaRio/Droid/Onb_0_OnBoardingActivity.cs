@@ -521,11 +521,11 @@ namespace TelsaRio.Droid
             // A rebuilt screen 1 plays again with a new player, so the previous one is released.
             player?.Release();
             player = new MediaPlayer();
-            var b = Assets.OpenFd(fullPath);
+            var descriptor = Assets.OpenFd(fullPath);
 
-            if (b != null)
+            if (descriptor != null)
             {
-                player.SetDataSource(b.FileDescriptor, b.StartOffset, b.Length);
+                player.SetDataSource(descriptor.FileDescriptor, descriptor.StartOffset, descriptor.Length);
                 keepplay = true;
                 // The video loops while keepplay is true. Once keepplay is cleared, the player is
                 // released only if it is no longer playing.
