@@ -419,8 +419,8 @@ namespace TelsaRio.Droid
             }
 
             var ob_CSD = OB.CompleteSetupDone();
-            var reply5 = await robotClient.Send(ob_CSD);
-            if (!reply5)
+            var reply = await robotClient.Send(ob_CSD);
+            if (!reply)
             {
                 throw new LocalizedException("LostConnectionToRobot");
             }
