@@ -108,7 +108,7 @@ namespace TelsaRio.Droid
 
             // The cloud host value goes with the Wi-Fi details so the robot can reach the cloud
             // after joining.
-            var ob = OB.SetHomeWIFIClearRequest(BratazoBinary.StringToBytes(this.WifiName), BratazoBinary.StringToBytes(this.WifiPassword), CloudConnection.CurrentHost.Item3);
+            var ob = OB.SetHomeWIFIClearRequest(BratazoBinary.StringToBytes(this.WifiName), BratazoBinary.StringToBytes(this.WifiPassword), CloudConnection.CurrentHost.Code);
             var reply1 = await robotClient.SendWithCallback(ob, OBMinor.SET_HOME_WIFI_RESPONSE);
             if (reply1 == null)
             {

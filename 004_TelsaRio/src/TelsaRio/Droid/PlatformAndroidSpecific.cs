@@ -236,7 +236,7 @@ namespace TelsaRio.Droid
                 tags.Add($"{robot}");
             }
 
-            string cloud = $"Cloud: {CloudConnection.CurrentHost.Item1}";
+            string cloud = $"Cloud: {CloudConnection.CurrentHost.Host}";
 
             if (SharedDataManager.Instance.Data?.Email != null)
             {
