@@ -164,7 +164,7 @@ namespace TelsaRio.Droid
 
             // Maps are drawn at double size on Lollipop and later. MakeMap multiplies every map
             // dimension by this value.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.Lollipop)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
             {
 				
                 magnifymap = 2;
@@ -396,7 +396,7 @@ namespace TelsaRio.Droid
                     if (cleaning.IsRobotCleaning())
 						if ( cleaning.IsRobotPoseReliable == true)
 						{
-							if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.Lollipop)
+							if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
 							{
 								if (imageRobot != null)
 								{

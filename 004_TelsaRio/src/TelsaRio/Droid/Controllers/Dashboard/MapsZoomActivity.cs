@@ -22,7 +22,7 @@ namespace TelsaRio.Droid.Controllers.Dashboard
 			SetContentView(Resource.Layout.mapdetail_zoom);
 			UiHelper.ConfigureGUI(this, this.FindViewById<ViewGroup>(Resource.Id.topLayout));
 
-			if ((int)Android.OS.BuildVersionCodes.Lollipop <= (int)Android.OS.Build.VERSION.SdkInt)
+			if (Android.OS.BuildVersionCodes.Lollipop <= Android.OS.Build.VERSION.SdkInt)
 			{
 				ActionBar.SetBackgroundDrawable(new ColorDrawable(this.Resources.GetColor(Resource.Color.blue_low)));
 			}
